@@ -1,0 +1,47 @@
+using MyFramework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace SpaceShooter
+{
+    class FullScreenEffects
+    {
+        public static FullScreenEffects instance = new FullScreenEffects();
+        BloomComponent bloom;
+        LensFlareComponent lensFlare;
+
+        public FullScreenEffects() { }
+
+        public void Init()
+        {
+            bloom = new BloomComponent();
+            bloom.LoadContent();
+            lensFlare = new LensFlareComponent();
+            lensFlare.LoadContent();
+        }
+
+        public void Deinit()
+        {
+            bloom.UnloadContent();
+            bloom = null;
+            lensFlare.UnloadContent();
+            lensFlare = null;
+        }
+
+        public void init(float randomBloom)
+        {
+            bloom.initSettings(randomBloom);
+        }
+
+        public void Render()
+        {
+            Blend srcBlend = Device.instance.GraphicsDevice.RenderState.SourceBlend;
+            Blend destBlend = Device.instance.GraphicsDevice.RenderState.DestinationBlend;
+            lensFlare.View = SpaceScene.spaceScene.CameraData.View;
+            lensFlare.Projection = SpaceScene.spaceScene.CameraData.Projection;
+            lensFlare.Draw();
+            bloom.Draw();
+            Device.instance.GraphicsDevice.RenderState.SourceBlend = srcBlend;
+            Device.instance.GraphicsDevice.RenderState.DestinationBlend = destBlend;
+        }
+    }
+}

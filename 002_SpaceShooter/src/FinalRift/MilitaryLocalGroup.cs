@@ -1,0 +1,11 @@
+using Microsoft.Xna.Framework;
+using MyFramework;
+using MyFramework.Gui;
+
+namespace SpaceShooter
+{
+    class MilitaryLocalGroup : LocalGroup
+    {
+        public static MilitaryLocalGroup instance = new MilitaryLocalGroup();
+    }
+}

@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using MyFramework;
+
+namespace SpaceShooter
+{
+    class Names
+    {
+       static public Names instance = new Names();
+
+        private string[] vowels = new string[5];
+        private string[] consts = new string[21];
+        private List<string> subWords = new List<string>();
+        private List<string> softs = new List<string>();
+
+        public Names()
+        {
+            vowels[0] = "a";
+            vowels[1] = "e";
+            vowels[2] = "i";
+            vowels[3] = "o";
+            vowels[4] = "u";
+            int count = 0;
+            for (int i = 0; i <= 'z' - 'a'; i++)
+            {
+                char b = 'a';
+                b = (char)(b + (char)i);
+                char[] ar = { b };
+                if (!isVowel(b))
+                {
+                    consts[count++] = new string(ar);
+                }
+                if (isSoft(b))
+                {
+                    softs.Add(new string(ar));
+                }
+            }
+
+            for (int c = 0; c < 21; c++)
+            {
+                for (int f = 0; f < 5; f++)
+                {
+                    for (int g = 0; g < 21; g++)
+                    {
+                        if (!badStartingLetter(consts[c][0]))
+                        {
+                            string word = consts[c] + vowels[f] + consts[g];
+                            subWords.Add(word);
+                        }
+                      }
+                }
+            }
+        }
+
+        private bool badStartingLetter(char c)
+        {
+            return c=='x' || c=='q';
+        }
+
+        public string GetSingular(string name)
+        {
+            if (isVowel(Char.ToLower(name[0])))
+            {
+                return "An";
+            }
+
+            return "A";
+        }
+
+        private bool isVowel(char c)
+        {
+            return (c == 'a' || c == 'e' || c == 'i' || c == 'o' || c == 'u');
+        }
+
+        private bool isSoft(char c)
+        {
+            return isVowel(c) || c == 's';
+        }
+    }
+}

@@ -1,0 +1,152 @@
+using System.Collections.Generic;
+
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace SpaceShooter
+{
+    class Trails
+    {
+        public static Trails instance;
+
+        List<Item> list = new List<Item>(12);
+        List<Item> toRemove = new List<Item>(12);
+
+        private Effect effect;
+        private VertexDeclaration vertDecl;
+
+        int ID;
+
+        public void Init()
+        {
+            effect = MyFramework.LocalServiceProvider.instance.ContentManager.Load<Effect>("content/shaders/textured");
+            instance = this;
+        }
+
+        public void Deinit()
+        {
+            effect = null;
+
+            if (vertDecl != null)
+            {
+                vertDecl.Dispose();
+                vertDecl = null;
+            }
+
+            list.Clear();
+            instance = null;
+        }
+
+        public int AddTrail(Vector3 pos, string texture, RibbonTrails.RibbonTrail.Info info)
+        {
+            Item item = new Item();
+            item.trail = new RibbonTrails.RibbonTrail(pos, info);
+            item.id = ++ID;
+            item.texture = texture;
+            list.Add(item);
+            return item.id;
+        }
+
+        private Item getItem(int id)
+        {
+            foreach (Item item in list)
+                if (item.id == id)
+                    return item;
+            return null;
+        }
+
+        public void UpdateTrail(int id, Vector3 pos)
+        {
+            Item item = getItem(id);
+            if (item != null)
+                item.trail.Position = pos;
+        }
+
+        public void KillTrail(int id)
+        {
+            Item item = getItem(id);
+            if (item != null)
+                item.trail.Alive = false;
+        }
+
+        public void Process(float time)
+        {
+            if (list.Count > 0)
+            {
+                foreach (Item item in list)
+                {
+                    item.trail.Update(time);
+                    if (item.trail.Remove)
+                        toRemove.Add(item);
+                }
+
+                if (toRemove.Count > 0)
+                {
+                    foreach (Item item in toRemove)
+                        list.Remove(item);
+                    toRemove.Clear();
+                }
+            }
+        }
+
+        public void Render(MyFramework.CameraData cameraData)
+        {
+            if (vertDecl == null)
+                vertDecl = new VertexDeclaration(Device.instance.GraphicsDevice, VertexPositionColorTexture.VertexElements);
+            
+            if (list.Count > 0)
+            {
+                CullMode oldCullmode = Device.instance.GraphicsDevice.RenderState.CullMode;
+                Device.instance.GraphicsDevice.RenderState.CullMode = CullMode.None;
+
+                Device.instance.GraphicsDevice.RenderState.SourceBlend = Blend.One;
+                Device.instance.GraphicsDevice.RenderState.DestinationBlend = Blend.One;
+
+                bool zWrite = Device.instance.GraphicsDevice.RenderState.DepthBufferWriteEnable;
+                Device.instance.GraphicsDevice.RenderState.DepthBufferWriteEnable = false;
+
+                Device.instance.GraphicsDevice.VertexDeclaration = vertDecl;
+                effect.CurrentTechnique = effect.Techniques["Textured"];
+
+                effect.Parameters["xWorld"].SetValue(Matrix.Identity);
+                effect.Parameters["xView"].SetValue(cameraData.View);
+                effect.Parameters["xProjection"].SetValue(cameraData.Projection);
+
+                string tex = string.Empty;
+
+                foreach (Item item in list)
+                {
+                    if(item.texture != tex)
+                    {
+                        effect.Parameters["xTexture"].SetValue((Texture)MyFramework.Textures.instance.getTexture(item.texture));
+                        tex = item.texture;
+                    }
+
+                    effect.Begin();
+                    foreach (EffectPass pass in effect.CurrentTechnique.Passes)
+                    {
+                        pass.Begin();
+
+                        item.trail.Draw(Device.instance.GraphicsDevice, cameraData);
+
+                        pass.End();
+                    }
+                    effect.End();
+                }
+
+                Device.instance.GraphicsDevice.RenderState.CullMode = oldCullmode;
+                Device.instance.GraphicsDevice.RenderState.DepthBufferWriteEnable = zWrite;
+
+                Device.instance.GraphicsDevice.RenderState.SourceBlend = Blend.SourceAlpha;
+                Device.instance.GraphicsDevice.RenderState.DestinationBlend = Blend.InverseSourceAlpha;
+            }
+        }
+
+        class Item
+        {
+            public RibbonTrails.RibbonTrail trail;
+            public string texture = string.Empty;
+            public int id = -1;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace SpaceShooter
+{
+    class SceneText
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace SpaceShooter
+{
+    public class GambleTemplate
+    {
+        public float difficulty;
+    }
+}
