@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MyFramework;
-using Particles;
+using static SpaceShooter.Particles;
 
 namespace SpaceShooter
 {
@@ -61,7 +61,7 @@ namespace SpaceShooter
             Matrix inverseWorld = world;
             inverseWorld = Matrix.Invert(inverseWorld);
 
-            Color col = Universe.instance.getCurrentSystemInCurrentCluster().gasColor;
+            Color col = new Color(Universe.instance.getCurrentSystemInCurrentCluster().gasColor);
             float maxdist = 3 * distance;
 
             foreach (ModuleObject it in asteroids)

@@ -1,5 +1,3 @@
-using SweetXml;
-using MemoryPool;
 
 namespace SpaceShooter
 {

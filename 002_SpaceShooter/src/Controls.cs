@@ -20,10 +20,10 @@ namespace SpaceShooter
         {
             public string label;
             public ESchemeType type;
-            public Input.EValue speed = Input.EValue.LeftVert;
+            public Input.EValue speed = Input.EValue.LeftStickY;
             public Input.EValue roll;
-            public Input.EValue pitch = Input.EValue.RightVert;
-            public Input.EValue yaw = Input.EValue.LeftHoriz;
+            public Input.EValue pitch = Input.EValue.RightStickY;
+            public Input.EValue yaw = Input.EValue.LeftStickX;
             public Input.EButton reverseLook = Input.EButton.LeftShoulder;
             public Input.EButton shooting = Input.EButton.RightShoulder;
 
@@ -42,23 +42,23 @@ namespace SpaceShooter
         private Controls() 
         {
             Scheme scheme = new Scheme(ESchemeType.eWelnedex, "Gamer");
-            scheme.pitch = Input.EValue.RightVert;
-            scheme.yaw = Input.EValue.RightHoriz;
-            scheme.roll = Input.EValue.LeftHoriz;
+            scheme.pitch = Input.EValue.RightStickY;
+            scheme.yaw = Input.EValue.RightStickX;
+            scheme.roll = Input.EValue.LeftStickX;
 
             Scheme standard = new Scheme(ESchemeType.eBravelix, "Racing");
-            standard.pitch = Input.EValue.LeftVert;
-            standard.yaw = Input.EValue.LeftHoriz;
-            standard.roll = Input.EValue.RightHoriz;
-            standard.shooting = Input.EButton.ButtonA;
+            standard.pitch = Input.EValue.LeftStickY;
+            standard.yaw = Input.EValue.LeftStickX;
+            standard.roll = Input.EValue.RightStickX;
+            standard.shooting = Input.EButton.A;
             standard.speed = Input.EValue.RightTrigger;
-            standard.reverseLook = Input.EButton.ButtonX;
+            standard.reverseLook = Input.EButton.X;
 
             Scheme arcade = new Scheme(ESchemeType.eRalbeto, "Flight Sim");
-            arcade.pitch = Input.EValue.LeftVert;
-            arcade.yaw = Input.EValue.RightHoriz;
-            arcade.roll = Input.EValue.LeftHoriz;
-            arcade.shooting = Input.EButton.ButtonA;
+            arcade.pitch = Input.EValue.LeftStickY;
+            arcade.yaw = Input.EValue.RightStickX;
+            arcade.roll = Input.EValue.LeftStickX;
+            arcade.shooting = Input.EButton.A;
             arcade.speed = Input.EValue.RightTrigger;
 
             schemes[(int)ESchemeType.eLanrolix] = new Scheme(ESchemeType.eLanrolix, "Standard");
@@ -83,13 +83,13 @@ namespace SpaceShooter
         {
             switch (value)
             {
-                case Input.EValue.LeftHoriz:
+                case Input.EValue.LeftStickX:
                     return "Left Stick Left/Right";
-                case Input.EValue.LeftVert:
+                case Input.EValue.LeftStickY:
                     return "Left Stick Up/Down";
-                case Input.EValue.RightHoriz:
+                case Input.EValue.RightStickX:
                     return "Right Stick Left/Right";
-                case Input.EValue.RightVert:
+                case Input.EValue.RightStickY:
                     return "Right Stick Up/Down";
                 case Input.EValue.RightTrigger:
                     return "Right Trigger";
@@ -102,7 +102,7 @@ namespace SpaceShooter
         {
             switch (value)
             {
-                case Input.EButton.ButtonA:
+                case Input.EButton.A:
                     return "A Button";
                 case Input.EButton.RightShoulder:
                     return "Right Trigger";

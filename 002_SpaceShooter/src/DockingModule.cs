@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using MyFramework;
-using Particles;
+using static SpaceShooter.Particles;
 
 namespace SpaceShooter
 {

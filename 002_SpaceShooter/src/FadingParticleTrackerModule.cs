@@ -1,8 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MyFramework;
-using Particles;
-using SweetXml;
+using static SpaceShooter.Particles;
 
 namespace SpaceShooter
 {
@@ -28,7 +27,7 @@ namespace SpaceShooter
             glow.startColor = Color.Orange;
             glow.endColor = Color.Orange;
             glow.size = 0.1f;
-            Particles.Particles.instance.AddParticle(glow, "missileexhaust");
+            Particles.instance.AddParticle(glow, "missileexhaust");
 
             FadingParticleTrackerModule mod = new FadingParticleTrackerModule(obj, offset, glow);
             mod.SetInfo(Color.Black, Color.LightBlue, 2.0f, index * 0.25f);

@@ -8,7 +8,7 @@ namespace SpaceShooter
         public Idle(String n, String s, String f) : base(n, s, f) { }
         public override StateMachineModule.State.EProcessType Process(StateMachineModule.StateData data)
         {
-            return StateMachineModule.State.EProcessType.eStopProcessing;
+            return StateMachineModule.State.EProcessType.EContinue;
         }
     }
 }

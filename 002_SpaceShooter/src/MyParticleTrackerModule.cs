@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MyFramework;
-using Particles;
+using static SpaceShooter.Particles;
 
 namespace SpaceShooter
 {

@@ -54,6 +54,21 @@ namespace SpaceShooter
             }
         }
 
+        // a planet name: one or two syllables, sometimes ending on a soft letter
+        public string GetName(Random rand)
+        {
+            string name = subWords[rand.Next(subWords.Count)];
+            if (rand.Next(2) == 0)
+            {
+                name += softs[rand.Next(softs.Count)];
+            }
+            if (rand.Next(2) == 0)
+            {
+                name += subWords[rand.Next(subWords.Count)];
+            }
+            return Char.ToUpper(name[0]) + name.Substring(1);
+        }
+
         private bool badStartingLetter(char c)
         {
             return c=='x' || c=='q';

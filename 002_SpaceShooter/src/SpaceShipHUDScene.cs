@@ -1,6 +1,6 @@
 using System;
 using MyFramework;
-using MyFramework.Gui;
+using static MyFramework.Gui;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Design;
@@ -200,7 +200,7 @@ namespace SpaceShooter
             pane.size = new Vector2(0.04f, 0.2f);
             pane.texture = "hud/speedborder";
             pane.color = new Color(PersistentData.instance.UIColor, 100);
-            pane.angle = MyFramework.Math.PI;
+            pane.angle = MathHelper.Pi;
             gui.AddPanel(pane);
             activePanels.Add(pane);
 
@@ -218,7 +218,7 @@ namespace SpaceShooter
             speedPanel.texture = "hud/speed";
             speedPanel.color = new Color(PersistentData.instance.UIColor, 80);
             speedPanel.source = speedRect;
-            speedPanel.angle = MyFramework.Math.PI;
+            speedPanel.angle = MathHelper.Pi;
             gui.AddPanel(speedPanel);
             activePanels.Add(speedPanel);
 
@@ -227,7 +227,7 @@ namespace SpaceShooter
             pane.size = new Vector2(0.04f, 0.2f);
             pane.texture = "hud/thrustborder";
             pane.color = new Color(PersistentData.instance.UIColor, 100);
-            pane.angle = MyFramework.Math.PI;
+            pane.angle = MathHelper.Pi;
             gui.AddPanel(pane);
             activePanels.Add(pane);
             
@@ -245,7 +245,7 @@ namespace SpaceShooter
             thrustPanel.texture = "hud/thrust";
             thrustPanel.color = new Color(PersistentData.instance.UIColor, 80);
             thrustPanel.source = speedRect;
-            thrustPanel.angle = MyFramework.Math.PI;
+            thrustPanel.angle = MathHelper.Pi;
             gui.AddPanel(thrustPanel);
             activePanels.Add(thrustPanel);
 
@@ -256,7 +256,7 @@ namespace SpaceShooter
             fuelBorder.size = new Vector2(0.02f, 0.1f);
             fuelBorder.texture = "hud/thrustborder";
             fuelBorder.color = new Color(PersistentData.instance.UIColor, 100);
-            fuelBorder.angle = MyFramework.Math.PI;
+            fuelBorder.angle = MathHelper.Pi;
             gui.AddPanel(fuelBorder);
             activePanels.Add(fuelBorder);
 
@@ -274,7 +274,7 @@ namespace SpaceShooter
             fuelPanel.texture = "hud/thrust";
             fuelPanel.color = new Color(PersistentData.instance.UIColor, 80);
             fuelPanel.source = speedRect;
-            fuelPanel.angle = MyFramework.Math.PI;
+            fuelPanel.angle = MathHelper.Pi;
             gui.AddPanel(fuelPanel);
             activePanels.Add(fuelPanel);
 
@@ -310,7 +310,7 @@ namespace SpaceShooter
                     seperatorTimeout = 0.0f;
                 }
                 t = 1.0f - (seperatorTimeout / 1.0f);
-                t = (float)System.Math.Sin(t * MyFramework.Math.PI2 * 0.25f);
+                t = (float)System.Math.Sin(t * MathHelper.TwoPi * 0.25f);
             }
 
             float s = SpaceShipInputModule.instance.SpeedPercent;

@@ -1,8 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MyFramework;
-using MyFramework.Gui;
-using SweetXml;
+using static MyFramework.Gui;
 
 namespace SpaceShooter
 {

@@ -5,8 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using MyFramework;
-using MyFramework.Gui;
-using SweetXml;
+using static MyFramework.Gui;
 
 namespace SpaceShooter
 {
@@ -255,7 +254,7 @@ namespace SpaceShooter
         {
             get
             {
-                if (PersistentData.instance.Disguise != PersistentData.EDisguise.ENormal)
+                if (PersistentData.instance.Disguise != PersistentData.EDisguise.ENone)
                     return Color.Red;
                 return base.InfoColor;
             }

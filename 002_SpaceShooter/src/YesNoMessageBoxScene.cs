@@ -88,12 +88,12 @@ namespace SpaceShooter
 
         bool isNoButtonPressed()
         {
-            return Input.instance.IsClicked(Input.EButton.ButtonB);
+            return Input.instance.IsClicked(Input.EButton.B);
         }
 
         protected override bool isOkButtonPressed()
         {
-            return Input.instance.IsClicked(Input.EButton.ButtonA);
+            return Input.instance.IsClicked(Input.EButton.A);
         }
 
         public override void Process(float time)

@@ -111,7 +111,7 @@ namespace MyFramework
         Vector2 pos = Vector2.Zero;
         Vector2 size = Vector2.Zero;
 
-        spriteBatch.Begin();
+        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
         foreach (Panel panel in panels)
         {
           if (panel.active)

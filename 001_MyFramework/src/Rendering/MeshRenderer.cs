@@ -49,10 +49,9 @@ namespace MyFramework
             }
 
             bool zWrite = enableZBufferWrite && model.enableZBufferWrites[index];
-            if (device.RenderState.DepthBufferWriteEnable != zWrite)
+            if (device.DepthStencilState.DepthBufferWriteEnable != zWrite)
             {
-                device.RenderState.DepthBufferWriteEnable = zWrite;
-                device.RenderState.DepthBufferEnable = zWrite;
+                device.DepthStencilState = zWrite ? DepthStencilState.Default : DepthStencilState.None;
             }
 
             if (model.useBasicEffect)

@@ -13,7 +13,7 @@ namespace SpaceShooter
         {
             public ModuleObject obj;
             public float angle;
-            public Microsoft.Xna.Framework.Graphics.Color color = PersistentData.instance.UIColor;
+            public Microsoft.Xna.Framework.Color color = PersistentData.instance.UIColor;
             public Vector3 pos = Vector3.Zero;
             public float radius = 0.2f;
         }

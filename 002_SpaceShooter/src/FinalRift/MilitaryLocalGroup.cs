@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using MyFramework;
-using MyFramework.Gui;
+using static MyFramework.Gui;
 
 namespace SpaceShooter
 {

@@ -158,7 +158,7 @@ namespace SpaceShooter
 
                             // turn on ambush if available
                             // check rift
-                            if (!riftPortal && Types.instance.isUnlocked(Types.EUnlock.eAmbush) && PersistentData.instance.Disguise == Types.EDisguises.UY11_Beetle && Universe.instance.getCurrentCluster().isAmbush())
+                            if (!riftPortal && Types.instance.isUnlocked(Types.EUnlock.eAmbush) && PersistentData.instance.Disguise == PersistentData.EDisguise.ENone && Universe.instance.getCurrentCluster().isAmbush())
                                 PersistentData.instance.Ambush = true;
 
                             CombatResultsScene.Reset();

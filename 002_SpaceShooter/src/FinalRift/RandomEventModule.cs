@@ -56,7 +56,7 @@ namespace SpaceShooter
         {
             Universe.Galaxy system = Universe.instance.getCurrentSystemInCurrentCluster();
 
-            if (system.status != Types.EStatus.EWar && system.status != Types.EStatus.EUnknown)
+            if (system.status != Types.EStatus.EWar && system.status != Types.EStatus.EPeace)
             {
                 return false;
             }

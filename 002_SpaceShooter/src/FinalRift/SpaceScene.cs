@@ -23,7 +23,8 @@ namespace SpaceShooter
 
         private ModuleObject portal;
         private List<ModuleObject> potentialTargets;
-        private ResolveTexture2D resolveTarget;
+        private Texture2D resolveTarget;
+        private Color[] resolveData;
         private SpriteBatch resolveSprite;
         private WarData warData;
 
@@ -65,7 +66,8 @@ namespace SpaceShooter
             SurfaceFormat format = pp.BackBufferFormat;
 
             resolveSprite = new SpriteBatch(Device.instance.GraphicsDevice);
-            resolveTarget = new ResolveTexture2D(Device.instance.GraphicsDevice, width, height, 1, format);
+            resolveTarget = new Texture2D(Device.instance.GraphicsDevice, width, height, false, format);
+            resolveData = new Color[width * height];
         }
 
         public override void Init(GraphicsDevice device)
@@ -429,6 +431,8 @@ namespace SpaceShooter
                 base.CameraData.View *= rot;
             }
 
+            FullScreenEffects.instance.BeginRender();
+
             base.Render(device);
 
             trails.Render(cameraData);
@@ -452,12 +456,13 @@ namespace SpaceShooter
                     
                     byte a = (byte)(220.0f * rawToThrust);
 
-                    resolveSprite.Begin();
+                    resolveSprite.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                     resolveSprite.Draw(resolveTarget, new Rectangle((int)(indentX * 0.5f), (int)(indentY * 0.5f), (int)(x - indentX), (int)(y - indentY)), new Color(Color.White, a));
                     resolveSprite.End();
                 }
 
-                Device.instance.GraphicsDevice.ResolveBackBuffer(resolveTarget);
+                Device.instance.GraphicsDevice.GetBackBufferData(resolveData);
+                resolveTarget.SetData(resolveData);
                 doneResolve = true;
             }
             else
@@ -499,7 +504,7 @@ namespace SpaceShooter
 
             angle += time;
 
-            if (!InGameMenu.InGameMenuActive && Input.instance.IsClicked(Input.EButton.EInGameMenu))
+            if (!InGameMenu.InGameMenuActive && Input.instance.IsClicked(Input.EButton.Back))
             {
                 AddScene(new InGameMenu(Game1.instance), Device.instance.GraphicsDevice);
             }

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using MyFramework;
-using MyFramework.Gui;
+using static MyFramework.Gui;
 
 namespace SpaceShooter
 {

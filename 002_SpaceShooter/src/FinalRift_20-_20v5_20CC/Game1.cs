@@ -54,7 +54,7 @@ namespace SpaceShooter
             Game1.instance = null;
         }
 
-		protected override void OnExiting(Object sender, EventArgs args)
+		protected override void OnExiting(Object sender, ExitingEventArgs args)
 		{
 			base.OnExiting(sender, args);
 

@@ -40,7 +40,7 @@ namespace SpaceShooter
                         p.angle = Rand.instance.Float(0.0f, (float)Math.PI);
                         p.rotateSpeed = Rand.instance.Float(-0.075f, 0.075f);
 
-                        p.startColor = new Microsoft.Xna.Framework.Graphics.Color(Universe.instance.getCurrentSystemInCurrentCluster().gasColor);
+                        p.startColor = new Microsoft.Xna.Framework.Color(Universe.instance.getCurrentSystemInCurrentCluster().gasColor);
 
                         particles.Add(p);
 
@@ -101,7 +101,7 @@ namespace SpaceShooter
                     col *= checkDist / fadeDist;
                 }
 
-                particles[i].startColor = new Microsoft.Xna.Framework.Graphics.Color(col);
+                particles[i].startColor = new Microsoft.Xna.Framework.Color(col);
         
             }
 		}

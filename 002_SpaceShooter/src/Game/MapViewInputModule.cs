@@ -60,9 +60,9 @@ namespace SpaceShooter {
 				}
 			}
 
-			float x = MyFramework.Input.instance.GetValue(MyFramework.Input.EValue.MoveLeftRight);
-			float z = MyFramework.Input.instance.GetValue(MyFramework.Input.EValue.MoveUpDown);
-			viewAngle += MyFramework.Input.instance.GetValue(MyFramework.Input.EValue.AimLeftRight) * 2.0f * time;
+			float x = MyFramework.Input.instance.GetValue(MyFramework.Input.EValue.LeftStickX);
+			float z = MyFramework.Input.instance.GetValue(MyFramework.Input.EValue.LeftStickY);
+			viewAngle += MyFramework.Input.instance.GetValue(MyFramework.Input.EValue.RightStickX) * 2.0f * time;
 
 			ray = new Vector3(x, 0.0f, -z);
 			if(ray.Length() > 0.5f && activeInput && relaxTimeout == 0.0f)

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MyFramework.Graphics;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -409,12 +408,12 @@ namespace SpaceShooter
 					{
 						if(i == 0)
 						{
-							MyFramework.Input.instance.Reset(MyFramework.Input.EButton.XRight);
+							MyFramework.Input.instance.Reset(MyFramework.Input.EButton.LeftStickUp);
 							MyFramework.Input.instance.Reset(MyFramework.Input.EButton.DPadUp);
 						}
 						else if(i == 1)
 						{
-							MyFramework.Input.instance.Reset(MyFramework.Input.EButton.XLeft);
+							MyFramework.Input.instance.Reset(MyFramework.Input.EButton.LeftStickDown);
 							MyFramework.Input.instance.Reset(MyFramework.Input.EButton.DPadDown);
 						}
 					}
@@ -426,24 +425,24 @@ namespace SpaceShooter
 		{
 			Menu oldMenu = activeMenu;
 			
-			if(MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.XRight) || MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.DPadUp))
+			if(MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.LeftStickUp) || MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.DPadUp))
 			{
 				activeMenu.up();
 				buttonTimeouts[0] = 0.25f;
 				newFocus(true);
 			}
-			else if(MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.XLeft) || MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.DPadDown))
+			else if(MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.LeftStickDown) || MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.DPadDown))
 			{
 				activeMenu.down();
 				buttonTimeouts[1] = 0.25f;
 				newFocus(true);
 			}
-			else if(MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.TriggerRight) || MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.DPadRight))
+			else if(MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.LeftStickRight) || MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.DPadRight))
 			{
 				activeMenu = activeMenu.right();
 				newFocus(oldMenu != activeMenu);
 			}
-			else if(MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.TriggerLeft) || MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.DPadLeft) || MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.ButtonB))
+			else if(MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.LeftStickLeft) || MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.DPadLeft) || MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.B))
 			{
 				activeMenu = activeMenu.left();
 				newFocus(oldMenu != activeMenu);
@@ -462,7 +461,7 @@ namespace SpaceShooter
 
 			processJoystick();
 			
-			if(MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.ButtonA))
+			if(MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.A))
 			{
 				clickCurrentMenuItem();
 			}

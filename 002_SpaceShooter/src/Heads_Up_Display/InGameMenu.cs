@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using MyFramework.Gui;
+using static MyFramework.Gui;
 
 namespace SpaceShooter
 {
@@ -272,7 +272,7 @@ namespace SpaceShooter
             }
             if (!firstFrame)
             {
-                if (MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.eBack, true))
+                if (MyFramework.Input.instance.IsClicked(MyFramework.Input.EButton.Back, true))
                 {
                     Resume();
                 }

@@ -92,20 +92,18 @@ namespace SpaceShooter
         public void Render(MyFramework.CameraData cameraData)
         {
             if (vertDecl == null)
-                vertDecl = new VertexDeclaration(Device.instance.GraphicsDevice, VertexPositionColorTexture.VertexElements);
+                vertDecl = VertexPositionColorTexture.VertexDeclaration;
             
             if (list.Count > 0)
             {
-                CullMode oldCullmode = Device.instance.GraphicsDevice.RenderState.CullMode;
-                Device.instance.GraphicsDevice.RenderState.CullMode = CullMode.None;
+                RasterizerState oldCullmode = Device.instance.GraphicsDevice.RasterizerState;
+                Device.instance.GraphicsDevice.RasterizerState = RasterizerState.CullNone;
 
-                Device.instance.GraphicsDevice.RenderState.SourceBlend = Blend.One;
-                Device.instance.GraphicsDevice.RenderState.DestinationBlend = Blend.One;
+                Device.instance.GraphicsDevice.BlendState = MyFramework.RenderModules.AddBlend;
 
-                bool zWrite = Device.instance.GraphicsDevice.RenderState.DepthBufferWriteEnable;
-                Device.instance.GraphicsDevice.RenderState.DepthBufferWriteEnable = false;
+                DepthStencilState zWrite = Device.instance.GraphicsDevice.DepthStencilState;
+                Device.instance.GraphicsDevice.DepthStencilState = DepthStencilState.DepthRead;
 
-                Device.instance.GraphicsDevice.VertexDeclaration = vertDecl;
                 effect.CurrentTechnique = effect.Techniques["Textured"];
 
                 effect.Parameters["xWorld"].SetValue(Matrix.Identity);
@@ -122,23 +120,18 @@ namespace SpaceShooter
                         tex = item.texture;
                     }
 
-                    effect.Begin();
                     foreach (EffectPass pass in effect.CurrentTechnique.Passes)
                     {
-                        pass.Begin();
+                        pass.Apply();
 
                         item.trail.Draw(Device.instance.GraphicsDevice, cameraData);
-
-                        pass.End();
                     }
-                    effect.End();
                 }
 
-                Device.instance.GraphicsDevice.RenderState.CullMode = oldCullmode;
-                Device.instance.GraphicsDevice.RenderState.DepthBufferWriteEnable = zWrite;
+                Device.instance.GraphicsDevice.RasterizerState = oldCullmode;
+                Device.instance.GraphicsDevice.DepthStencilState = zWrite;
 
-                Device.instance.GraphicsDevice.RenderState.SourceBlend = Blend.SourceAlpha;
-                Device.instance.GraphicsDevice.RenderState.DestinationBlend = Blend.InverseSourceAlpha;
+                Device.instance.GraphicsDevice.BlendState = BlendState.NonPremultiplied;
             }
         }
 

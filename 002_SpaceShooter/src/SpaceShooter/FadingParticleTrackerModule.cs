@@ -1,7 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Particles;
+using static SpaceShooter.Particles;
 using MyFramework;
 
 namespace SpaceShooter

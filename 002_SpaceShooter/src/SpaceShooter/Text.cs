@@ -69,7 +69,7 @@ namespace SpaceShooter
         {
             if (textList.List.Count > 0)
             {
-                spriteBatch.Begin();
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 foreach (TextList.Entry entry in textList.List)
                 {
                     float scale = globalScale * entry.scale;

@@ -121,7 +121,7 @@ namespace SpaceShooter
 
         void ProcessMapScene()
         {
-            const Input.EButton button = Input.EButton.EMap;
+            const Input.EButton button = Input.EButton.Start;
             if (Input.instance.IsClicked(button) 
                 && PersistentData.instance.DoneHint(PersistentData.EHint.EFirstLaunch) 
                 && !MessageBoxScene.MessageBoxSceneActive 

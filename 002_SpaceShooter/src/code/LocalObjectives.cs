@@ -503,7 +503,7 @@ namespace SpaceShooter
 				return -1;
 			}
 			
-			public virtual Microsoft.Xna.Framework.Graphics.Color TabColor
+			public virtual Microsoft.Xna.Framework.Color TabColor
 			{
 				get { return PersistentData.instance.UIColor; }
 			}
@@ -574,9 +574,9 @@ namespace SpaceShooter
 				base.purchase();
 			}
 
-			public virtual Microsoft.Xna.Framework.Graphics.Color ButtonColor
+			public virtual Microsoft.Xna.Framework.Color ButtonColor
 			{
-				get { return Microsoft.Xna.Framework.Graphics.Color.White; }
+				get { return Microsoft.Xna.Framework.Color.White; }
 			}
 
 			public virtual bool matches(int id)
@@ -643,9 +643,9 @@ namespace SpaceShooter
 				return ret;
 			}
 
-			public override Microsoft.Xna.Framework.Graphics.Color ButtonColor
+			public override Microsoft.Xna.Framework.Color ButtonColor
 			{
-				get { return Microsoft.Xna.Framework.Graphics.Color.Blue; }
+				get { return Microsoft.Xna.Framework.Color.Blue; }
 			}
 			
 			public override void purchase()
@@ -777,9 +777,9 @@ namespace SpaceShooter
 				PersistentData.instance.Hold.Release(template.holdType);
 			}
 
-			public override Microsoft.Xna.Framework.Graphics.Color TabColor
+			public override Microsoft.Xna.Framework.Color TabColor
 			{
-				get { return Microsoft.Xna.Framework.Graphics.Color.Lerp(PersistentData.instance.UIColor, Microsoft.Xna.Framework.Graphics.Color.Blue, 0.5f); }
+				get { return Microsoft.Xna.Framework.Color.Lerp(PersistentData.instance.UIColor, Microsoft.Xna.Framework.Color.Blue, 0.5f); }
 			}
 
 		}
@@ -830,9 +830,9 @@ namespace SpaceShooter
 				return list[rand];
 			}
 
-			public override Microsoft.Xna.Framework.Graphics.Color ButtonColor
+			public override Microsoft.Xna.Framework.Color ButtonColor
 			{
-				get { return Microsoft.Xna.Framework.Graphics.Color.Green; }
+				get { return Microsoft.Xna.Framework.Color.Green; }
 			}			
 			
 			protected override PurchasedItem createPurchasedItem()
@@ -908,12 +908,12 @@ namespace SpaceShooter
 				return "Transport";
 			}
 
-			public static Microsoft.Xna.Framework.Graphics.Color TheColor
+			public static Microsoft.Xna.Framework.Color TheColor
 			{
-				get { return Microsoft.Xna.Framework.Graphics.Color.Lerp(PersistentData.instance.UIColor, Microsoft.Xna.Framework.Graphics.Color.Green, 0.5f); }
+				get { return Microsoft.Xna.Framework.Color.Lerp(PersistentData.instance.UIColor, Microsoft.Xna.Framework.Color.Green, 0.5f); }
 			}
 
-			public override Microsoft.Xna.Framework.Graphics.Color TabColor
+			public override Microsoft.Xna.Framework.Color TabColor
 			{
 				get { return TheColor; }
 			}
@@ -992,9 +992,9 @@ namespace SpaceShooter
 				}
 			}
 			
-			public override Microsoft.Xna.Framework.Graphics.Color ButtonColor
+			public override Microsoft.Xna.Framework.Color ButtonColor
 			{
-				get { return Microsoft.Xna.Framework.Graphics.Color.Red; }
+				get { return Microsoft.Xna.Framework.Color.Red; }
 			}
 		}
 
@@ -1121,9 +1121,9 @@ namespace SpaceShooter
 				cancelItem(ccred, tcred, ref citem);
 			}
 
-			public override Microsoft.Xna.Framework.Graphics.Color TabColor
+			public override Microsoft.Xna.Framework.Color TabColor
 			{
-				get { return Microsoft.Xna.Framework.Graphics.Color.Lerp(PersistentData.instance.UIColor, Microsoft.Xna.Framework.Graphics.Color.Red, 0.5f); }
+				get { return Microsoft.Xna.Framework.Color.Lerp(PersistentData.instance.UIColor, Microsoft.Xna.Framework.Color.Red, 0.5f); }
 			}
 		}
 		
@@ -1453,9 +1453,9 @@ namespace SpaceShooter
 				return template;
 			}
 
-			public override Microsoft.Xna.Framework.Graphics.Color ButtonColor
+			public override Microsoft.Xna.Framework.Color ButtonColor
 			{
-				get { return Microsoft.Xna.Framework.Graphics.Color.Yellow; }
+				get { return Microsoft.Xna.Framework.Color.Yellow; }
 			}
 		}
 
@@ -1474,7 +1474,7 @@ namespace SpaceShooter
 
 				ObjectFactory.RandomShipInfo info = new ObjectFactory.RandomShipInfo();
 				info.world = world;
-				info.radarColor = Microsoft.Xna.Framework.Graphics.Color.Yellow;
+				info.radarColor = Microsoft.Xna.Framework.Color.Yellow;
 				
 				info.escort = true;
 				ModuleObject cargo = ObjectFactory.instance.CreateCargoShip(info);
@@ -1550,9 +1550,9 @@ namespace SpaceShooter
 				return template;
 			}
 
-			public override Microsoft.Xna.Framework.Graphics.Color TabColor
+			public override Microsoft.Xna.Framework.Color TabColor
 			{
-				get { return Microsoft.Xna.Framework.Graphics.Color.Lerp(PersistentData.instance.UIColor, Microsoft.Xna.Framework.Graphics.Color.Yellow, 0.5f); }
+				get { return Microsoft.Xna.Framework.Color.Lerp(PersistentData.instance.UIColor, Microsoft.Xna.Framework.Color.Yellow, 0.5f); }
 			}
 		}
 
@@ -1579,9 +1579,9 @@ namespace SpaceShooter
 				return ret;
 			}
 
-			public override Microsoft.Xna.Framework.Graphics.Color ButtonColor
+			public override Microsoft.Xna.Framework.Color ButtonColor
 			{
-				get { return Microsoft.Xna.Framework.Graphics.Color.Red; }
+				get { return Microsoft.Xna.Framework.Color.Red; }
 			}
 			
 			public override bool matches(int target)
@@ -1663,9 +1663,9 @@ namespace SpaceShooter
 				return bountyTemplate;
 			}
 
-			public override Microsoft.Xna.Framework.Graphics.Color TabColor
+			public override Microsoft.Xna.Framework.Color TabColor
 			{
-				get { return Microsoft.Xna.Framework.Graphics.Color.Lerp(PersistentData.instance.UIColor, Microsoft.Xna.Framework.Graphics.Color.Red, 0.5f); }
+				get { return Microsoft.Xna.Framework.Color.Lerp(PersistentData.instance.UIColor, Microsoft.Xna.Framework.Color.Red, 0.5f); }
 			}
 		}
 	}

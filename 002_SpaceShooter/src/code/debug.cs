@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using MyFramework;
-using MyFramework.ContentManagement;
-using Particles;
+using static SpaceShooter.Particles;
 
 namespace SpaceShooter
 {

@@ -57,7 +57,7 @@ namespace SpaceShooter
             {
                 if (stateMachine.Data.target < 0 || source == MainShip.instance.Id)
                 {
-                    if (collisionResponse != CharacterResponses.EResponse.EMax && source == MainShip.instance.Id && type == EDamageType.ELaserWeapon)
+                    if (collisionResponse != CharacterResponses.EResponse.EMax && source == MainShip.instance.Id && type == EDamageType.EWeapon)
                     {
                         HUDTextScene.instance.addAlertText(collisionResponse, 2.0f, 0.5f, HUDTextScene.EAlertType.EAlarm);
                     }

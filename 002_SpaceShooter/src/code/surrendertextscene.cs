@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MyFramework;
-using MyFramework.ContentManagement;
 
 namespace SpaceShooter
 {
@@ -120,7 +119,7 @@ namespace SpaceShooter
                 Vector3 col = Vector3.One * Math.Abs((float)Math.Sin(angle));
                 SceneText.AddText(txt, pos, new Color(col));
 
-                if (Input.instance.IsClicked(Input.EButton.EButton3))
+                if (Input.instance.IsClicked(Input.EButton.Y))
                     surrender();
             }
         }

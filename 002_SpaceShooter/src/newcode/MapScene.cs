@@ -9,7 +9,7 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Design;
 
 using MyFramework;
-using MyFramework.Gui;
+using static MyFramework.Gui;
 
 using Microsoft.Xna.Framework.Storage;
 
@@ -396,9 +396,7 @@ namespace SpaceShooter
 
         public override void Render(GraphicsDevice device)
         {
-            device.RenderState.AlphaBlendEnable = true;
-            device.RenderState.SourceBlend = Blend.SourceAlpha;
-            device.RenderState.DestinationBlend = Blend.InverseSourceAlpha;
+            device.BlendState = BlendState.NonPremultiplied;
 
             if (doneProcess)
             {
@@ -499,7 +497,7 @@ namespace SpaceShooter
         private void processInput()
         {
             if (help.active && !MessageBoxScene.MessageBoxSceneActive &&
-                Input.instance.IsClicked(Input.EButton.EY))
+                Input.instance.IsClicked(Input.EButton.Y))
             {
                 Audio.instance.Play("ui04");
                 Universe.Galaxy planet = Universe.instance.CurrentSystems[hoverIndex];
@@ -645,7 +643,7 @@ namespace SpaceShooter
                     pos = temp3.position;
                     scale = temp3.starSize;
 
-                    if (Input.instance.IsClicked(Input.EButton.EA))
+                    if (Input.instance.IsClicked(Input.EButton.A))
                     {
                         // stops player trying exploring unconnected planet
                         bool error = false;

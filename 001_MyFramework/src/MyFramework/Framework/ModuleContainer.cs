@@ -86,10 +86,12 @@ namespace MyFramework
 		    }
 	    }
 
+	    public static readonly BlendState AddBlend = new BlendState { ColorSourceBlend = Blend.One, AlphaSourceBlend = Blend.One,
+		    ColorDestinationBlend = Blend.One, AlphaDestinationBlend = Blend.One };
+
 	    public void RenderTransparent(GraphicsDevice device)
 	    {
-		    device.RenderState.SourceBlend = Blend.One;
-		    device.RenderState.DestinationBlend = Blend.One;
+		    device.BlendState = AddBlend;
 
 		    foreach (RenderModule mod in modules)
 		    {
@@ -97,8 +99,7 @@ namespace MyFramework
 				    mod.RenderTransparent(device);
 		    }
 
-		    device.RenderState.SourceBlend = Blend.SourceAlpha;
-		    device.RenderState.DestinationBlend = Blend.InverseSourceAlpha;
+		    device.BlendState = BlendState.NonPremultiplied;
 	    }
     }
 }

@@ -359,15 +359,15 @@ namespace SpaceShooter
 
             if (this.gui.GetNumberOfPanels() > 0)
             {
-                if (Input.instance.IsClicked(Input.EButton.eRight))
+                if (Input.instance.IsClicked(Input.EButton.X))
                 {
                     clicked();
                 }
-                else if (Input.instance.IsClicked(Input.EButton.eUp))
+                else if (Input.instance.IsClicked(Input.EButton.DPadUp))
                 {
                     this.changeSelection(1);
                 }
-                else if (Input.instance.IsClicked(Input.EButton.eDown))
+                else if (Input.instance.IsClicked(Input.EButton.DPadDown))
                 {
                     this.changeSelection(-1);
                 }
@@ -593,7 +593,7 @@ namespace SpaceShooter
                 }
             }
 
-            if (PersistentData.instance.Disguise == PersistentData.EDisguises.None)
+            if (PersistentData.instance.Disguise == PersistentData.EDisguise.ENone)
             {
                 ypos = 0.8f;
 

@@ -236,23 +236,20 @@ namespace SpaceShooter
     {
       if (vertDecl == null)
       {
-        vertDecl = new VertexDeclaration(Device.instance.GraphicsDevice, VertexPositionColorTexture.VertexElements);
+        vertDecl = VertexPositionColorTexture.VertexDeclaration;
       }
 
       if (textureItems.Count > 0)
       {
-        CullMode oldCull = Device.instance.GraphicsDevice.RenderState.CullMode;
-        Device.instance.GraphicsDevice.RenderState.CullMode = CullMode.None;
+        RasterizerState oldCull = Device.instance.GraphicsDevice.RasterizerState;
+        Device.instance.GraphicsDevice.RasterizerState = RasterizerState.CullNone;
 
-        bool oldZWrite = Device.instance.GraphicsDevice.RenderState.DepthBufferWriteEnable;
-        Device.instance.GraphicsDevice.RenderState.DepthBufferWriteEnable = false;
+        DepthStencilState oldZWrite = Device.instance.GraphicsDevice.DepthStencilState;
+        Device.instance.GraphicsDevice.DepthStencilState = DepthStencilState.DepthRead;
 
-        Blend oldBlendSrc = Device.instance.GraphicsDevice.RenderState.SourceBlend;
-        Blend oldBlendDest = Device.instance.GraphicsDevice.RenderState.DestinationBlend;
-        Device.instance.GraphicsDevice.RenderState.SourceBlend = Blend.One;
-        Device.instance.GraphicsDevice.RenderState.DestinationBlend = Blend.One;
+        BlendState oldBlend = Device.instance.GraphicsDevice.BlendState;
+        Device.instance.GraphicsDevice.BlendState = RenderModules.AddBlend;
         
-        Device.instance.GraphicsDevice.VertexDeclaration = vertDecl;
 
         effect.CurrentTechnique = effect.Techniques["Textured"];
 
@@ -304,10 +301,9 @@ namespace SpaceShooter
           {
             effect.Parameters["xTexture"].SetValue(Textures.instance.getTexture(item.texture));
 
-            effect.Begin();
             foreach (EffectPass pass in effect.CurrentTechnique.Passes)
             {
-              pass.Begin();
+              pass.Apply();
 
               int primitiveCount = 0;
               int currentVertex = 0;
@@ -406,8 +402,8 @@ namespace SpaceShooter
               {
                 if (item.vertexBuffer[0] == null)
                 {
-                  item.vertexBuffer[0] = new VertexBuffer(Device.instance.GraphicsDevice, item.vertices.Length * VertexPositionColorTexture.SizeInBytes, BufferUsage.WriteOnly);
-                  item.vertexBuffer[1] = new VertexBuffer(Device.instance.GraphicsDevice, item.vertices.Length * VertexPositionColorTexture.SizeInBytes, BufferUsage.WriteOnly);
+                  item.vertexBuffer[0] = new VertexBuffer(Device.instance.GraphicsDevice, vertDecl, item.vertices.Length, BufferUsage.WriteOnly);
+                  item.vertexBuffer[1] = new VertexBuffer(Device.instance.GraphicsDevice, vertDecl, item.vertices.Length, BufferUsage.WriteOnly);
                   item.indexBuffer[0] = new IndexBuffer(Device.instance.GraphicsDevice, typeof(int), item.indices.Length, BufferUsage.WriteOnly);
                   item.indexBuffer[1] = new IndexBuffer(Device.instance.GraphicsDevice, typeof(int), item.indices.Length, BufferUsage.WriteOnly);
                 }
@@ -416,22 +412,19 @@ namespace SpaceShooter
                 item.indexBuffer[item.vertexIndex].SetData(item.indices);
 
                 Device.instance.GraphicsDevice.Indices = item.indexBuffer[item.vertexIndex];
-                Device.instance.GraphicsDevice.Vertices[0].SetSource(item.vertexBuffer[item.vertexIndex], 0, VertexPositionColorTexture.SizeInBytes);
+                Device.instance.GraphicsDevice.SetVertexBuffer(item.vertexBuffer[item.vertexIndex]);
                 Device.instance.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, item.vertices.Length, 0, primitiveCount);
 
                 ++item.vertexIndex;
                 item.vertexIndex %= 2;
               }
-              pass.End();
             }//pass
-            effect.End();
           }
         }//item
 
-        Device.instance.GraphicsDevice.RenderState.CullMode = oldCull;
-        Device.instance.GraphicsDevice.RenderState.DepthBufferWriteEnable = oldZWrite;
-        Device.instance.GraphicsDevice.RenderState.SourceBlend = oldBlendSrc;
-        Device.instance.GraphicsDevice.RenderState.DestinationBlend = oldBlendDest;
+        Device.instance.GraphicsDevice.RasterizerState = oldCull;
+        Device.instance.GraphicsDevice.DepthStencilState = oldZWrite;
+        Device.instance.GraphicsDevice.BlendState = oldBlend;
       }
     }
 

@@ -13,7 +13,7 @@ namespace SpaceShooter
         Effect bloomCombineEffect;
         Effect gaussianBlurEffect;
 
-        ResolveTexture2D resolveTarget;
+        RenderTarget2D resolveTarget;
         RenderTarget2D renderTarget1;
         RenderTarget2D renderTarget2;
 
@@ -61,8 +61,9 @@ namespace SpaceShooter
 
             SurfaceFormat format = pp.BackBufferFormat;
 
-            // Create a texture for reading back the backbuffer contents.
-            resolveTarget = new ResolveTexture2D(Device.instance.GraphicsDevice, width, height, 1, format);
+            // Create a render target that the scene is drawn into (BeginDraw).
+            resolveTarget = new RenderTarget2D(Device.instance.GraphicsDevice, width, height, false, format,
+                                               DepthFormat.Depth24, pp.MultiSampleCount, RenderTargetUsage.DiscardContents);
 
             // Create two rendertargets for the bloom processing. These are half the
             // size of the backbuffer, in order to minimize fillrate costs. Reducing
@@ -71,12 +72,12 @@ namespace SpaceShooter
             width /= 2;
             height /= 2;
 
-            renderTarget1 = new RenderTarget2D(Device.instance.GraphicsDevice, width, height, 1, format,
-                                               pp.MultiSampleType, pp.MultiSampleQuality,
+            renderTarget1 = new RenderTarget2D(Device.instance.GraphicsDevice, width, height, false, format,
+                                               DepthFormat.None, 0,
                                                RenderTargetUsage.DiscardContents);
 
-            renderTarget2 = new RenderTarget2D(Device.instance.GraphicsDevice, width, height, 1, format,
-                                               pp.MultiSampleType, pp.MultiSampleQuality,
+            renderTarget2 = new RenderTarget2D(Device.instance.GraphicsDevice, width, height, false, format,
+                                               DepthFormat.None, 0,
                                                RenderTargetUsage.DiscardContents);
         }
 
@@ -87,11 +88,17 @@ namespace SpaceShooter
             renderTarget2.Dispose();
         }
 
+        // The scene is drawn into resolveTarget, so that Draw can use it as input data for the bloom processing.
+        public void BeginDraw()
+        {
+            Device.instance.GraphicsDevice.SetRenderTarget(resolveTarget);
+            Device.instance.GraphicsDevice.Clear(Color.Black);
+        }
+
         public void Draw()
         {
-            // Resolve the scene into a texture, so we can
-            // use it as input data for the bloom processing.
-            Device.instance.GraphicsDevice.ResolveBackBuffer(resolveTarget);
+            // End drawing the scene into its texture.
+            Device.instance.GraphicsDevice.SetRenderTarget(null);
 
             // Pass 1: draw the bloom extract texture.
             bloomExtractEffect.Parameters["BloomThreshold"].SetValue(settings.BloomThreshold);
@@ -102,7 +109,7 @@ namespace SpaceShooter
             // using a shader to apply a horizontal gaussian blur filter.
             SetBlurEffectParameters(1.0f / (float)renderTarget1.Width, 0);
 
-            DrawFullscreenQuad(renderTarget1.GetTexture(), renderTarget2,
+            DrawFullscreenQuad(renderTarget1, renderTarget2,
                                gaussianBlurEffect,
                                IntermediateBuffer.BlurredHorizontally);
 
@@ -110,14 +117,14 @@ namespace SpaceShooter
             // using a shader to apply a vertical gaussian blur filter.
             SetBlurEffectParameters(0, 1.0f / (float)renderTarget1.Height);
 
-            DrawFullscreenQuad(renderTarget2.GetTexture(), renderTarget1,
+            DrawFullscreenQuad(renderTarget2, renderTarget1,
                                gaussianBlurEffect,
                                IntermediateBuffer.BlurredBothWays);
 
             // Pass 4: draw both rendertarget 1 and the original scene
             // image back into the main backbuffer, using a shader that
             // combines them to produce the final bloomed result.
-            Device.instance.GraphicsDevice.SetRenderTarget(0, null);
+            Device.instance.GraphicsDevice.SetRenderTarget(null);
 
             EffectParameterCollection parameters = bloomCombineEffect.Parameters;
 
@@ -127,10 +134,11 @@ namespace SpaceShooter
             parameters["BaseSaturation"].SetValue(settings.BaseSaturation);
 
             Device.instance.GraphicsDevice.Textures[1] = resolveTarget;
+            Device.instance.GraphicsDevice.SamplerStates[1] = SamplerState.LinearClamp;
 
             Viewport viewport = Device.instance.GraphicsDevice.Viewport;
 
-            DrawFullscreenQuad(renderTarget1.GetTexture(),
+            DrawFullscreenQuad(renderTarget1,
                                viewport.Width, viewport.Height,
                                bloomCombineEffect,
                                IntermediateBuffer.FinalResult);
@@ -139,37 +147,24 @@ namespace SpaceShooter
         void DrawFullscreenQuad(Texture2D texture, RenderTarget2D renderTarget,
                                 Effect effect, IntermediateBuffer currentBuffer)
         {
-            Device.instance.GraphicsDevice.SetRenderTarget(0, renderTarget);
+            Device.instance.GraphicsDevice.SetRenderTarget(renderTarget);
 
             DrawFullscreenQuad(texture,
                                renderTarget.Width, renderTarget.Height,
                                effect, currentBuffer);
 
-            Device.instance.GraphicsDevice.SetRenderTarget(0, null);
+            Device.instance.GraphicsDevice.SetRenderTarget(null);
         }
 
         void DrawFullscreenQuad(Texture2D texture, int width, int height,
                                 Effect effect, IntermediateBuffer currentBuffer)
         {
-            spriteBatch.Begin(SpriteBlendMode.None,
-                              SpriteSortMode.Deferred,
-                              SaveStateMode.None);
-
-            if (showBuffer >= currentBuffer)
-            {
-                effect.Begin();
-                effect.CurrentTechnique.Passes[0].Begin();
-            }
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, null, null, null,
+                              showBuffer >= currentBuffer ? effect : null);
 
             spriteBatch.Draw(texture, new Rectangle(0, 0, width, height), Color.White);
 
             spriteBatch.End();
-
-            if (showBuffer >= currentBuffer)
-            {
-                effect.CurrentTechnique.Passes[0].End();
-                effect.End();
-            }
         }
 
         void SetBlurEffectParameters(float dx, float dy)

@@ -32,16 +32,21 @@ namespace SpaceShooter
             bloom.initSettings(randomBloom);
         }
 
+        public void BeginRender()
+        {
+            bloom.BeginDraw();
+        }
+
         public void Render()
         {
-            Blend srcBlend = Device.instance.GraphicsDevice.RenderState.SourceBlend;
-            Blend destBlend = Device.instance.GraphicsDevice.RenderState.DestinationBlend;
+            BlendState blendState = Device.instance.GraphicsDevice.BlendState;
+            DepthStencilState depthState = Device.instance.GraphicsDevice.DepthStencilState;
             lensFlare.View = SpaceScene.spaceScene.CameraData.View;
             lensFlare.Projection = SpaceScene.spaceScene.CameraData.Projection;
             lensFlare.Draw();
             bloom.Draw();
-            Device.instance.GraphicsDevice.RenderState.SourceBlend = srcBlend;
-            Device.instance.GraphicsDevice.RenderState.DestinationBlend = destBlend;
+            Device.instance.GraphicsDevice.BlendState = blendState;
+            Device.instance.GraphicsDevice.DepthStencilState = depthState;
         }
     }
 }

@@ -134,7 +134,7 @@ namespace SpaceShooter
             }
             public override bool canSell()
             {
-                if (PersistentData.instance.Disguise != Types.ETypes.ENone)
+                if (PersistentData.instance.Disguise != PersistentData.EDisguise.ENone)
                 {
                     return false;
                 }
@@ -148,7 +148,7 @@ namespace SpaceShooter
             {
                 get
                 {
-                    if (PersistentData.instance.Disguise != Types.ETypes.ENone)
+                    if (PersistentData.instance.Disguise != PersistentData.EDisguise.ENone)
                     {
                         return "You cannot sell any equipment in this disguised ship! Complete the System Saviour objective then restore your ship.";
                     }
@@ -268,7 +268,7 @@ namespace SpaceShooter
             }
             public override bool canPurchase()
             {
-                if (PersistentData.instance.Disguise != Types.ETypes.ENone)
+                if (PersistentData.instance.Disguise != PersistentData.EDisguise.ENone)
                 {
                     return false;
                 }
@@ -366,7 +366,7 @@ namespace SpaceShooter
             {
                 get
                 {
-                    if (PersistentData.instance.Disguise != Types.ETypes.ENone)
+                    if (PersistentData.instance.Disguise != PersistentData.EDisguise.ENone)
                     {
                         return "You cannot purchase any equipment in this disguised ship! Complete the System Saviour objective then restore your ship.";
                     }

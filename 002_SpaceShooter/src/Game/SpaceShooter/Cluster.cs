@@ -83,7 +83,7 @@ namespace SpaceShooter
                 List<int> origins = new List<int>(MaxGalaxies);
                 foreach(Universe.Galaxy g in systems)
                 {
-                    if (g.status == Types.EStatus.ENormal)
+                    if (g.status == Types.EStatus.EPeace)
                         if(PersistentData.instance.SpecialItems.Original.Contains(g.index))
                             origins.Add(g.index);
                 }
@@ -203,7 +203,7 @@ namespace SpaceShooter
                 {
                     Universe.Galaxy g1 = systems[link.index1];
                     Universe.Galaxy g2 = systems[link.index2];
-                    if (g1.type != Types.EPlanetType.EUninhabited && g2.type != Types.EPlanetType.EUninhabited && g1.status == Types.EStatus.ENormal && g2.status == Types.EStatus.ENormal && g1.government != g2.government)
+                    if (g1.type != Types.EPlanetType.EUninhabited && g2.type != Types.EPlanetType.EUninhabited && g1.status == Types.EStatus.EPeace && g2.status == Types.EStatus.EPeace && g1.government != g2.government)
                     {
                         g1.setStatus(Types.EStatus.EWar, true);
                         g1.statusGalaxy = link.index2;
@@ -220,7 +220,7 @@ namespace SpaceShooter
             for (int i = 100; i > 0; i--)
             {
                 int randItem = Rand.Int(rand, 1, systems.Count - 1);
-                if (systems[randItem].status == Types.EStatus.ENormal)
+                if (systems[randItem].status == Types.EStatus.EPeace)
                 {
                     if (index%2 == 0)
                         systems[randItem].setStatus(Types.EStatus.EOccupiedPirate, true);
@@ -240,7 +240,7 @@ namespace SpaceShooter
             for (int i = 100; i > 0; i--)
             {
                 int randItem = Rand.Int(rand, 1, systems.Count - 1);
-                if (systems[randItem].status == Types.EStatus.ENormal)
+                if (systems[randItem].status == Types.EStatus.EPeace)
                 {
                     if (index%2 == 0)
                         systems[randItem].setStatus(Types.EStatus.EPirateAttack, true);

@@ -1,12 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MyFramework;
-using MyFramework.ContentManagement;
-using MyFramework.Graphics;
-using MyFramework.Audio;
-using MyFramework.IO;
-using MyFramework.Utils;
-using Particles;
+using static SpaceShooter.Particles;
 
 namespace SpaceShooter
 {

@@ -266,7 +266,7 @@ namespace SpaceShooter
 			public override bool canSell()
 			{
 				// check if we are a disguised ship (no hold space!)
-				if (PersistentData.instance.Disguise != PersistentData.EDisguiseState.ENone) return false;
+				if (PersistentData.instance.Disguise != PersistentData.EDisguise.ENone) return false;
 
 				// can't sell illegal goods in Military governments!
 				if (!template.legal)
@@ -284,7 +284,7 @@ namespace SpaceShooter
 				get 
 				{
 					// check if we are a disguised ship (no hold space!)
-					if (PersistentData.instance.Disguise != PersistentData.EDisguiseState.ENone)
+					if (PersistentData.instance.Disguise != PersistentData.EDisguise.ENone)
 						return "This disguised ship does not have a hold! Complete the System Saviour objective then collect your ship.";
 
 					// Military governments won't deal in illegal goods
@@ -459,7 +459,7 @@ namespace SpaceShooter
 			public override bool canPurchase()
 			{
 				// check if we are a disguised ship (no hold space!)
-				if (PersistentData.instance.Disguise != PersistentData.EDisguiseState.ENone) return false;
+				if (PersistentData.instance.Disguise != PersistentData.EDisguise.ENone) return false;
 
 				if (PersistentData.instance.Money < template.cost)
 				{
@@ -551,7 +551,7 @@ namespace SpaceShooter
 				get
 				{
 					// check if we are a disguised ship (no hold space!)
-					if (PersistentData.instance.Disguise != PersistentData.EDisguiseState.ENone)
+					if (PersistentData.instance.Disguise != PersistentData.EDisguise.ENone)
 						return "This disguised ship does not have a hold! Complete the System Saviour objective then collect your ship.";
 
 					// more money needed

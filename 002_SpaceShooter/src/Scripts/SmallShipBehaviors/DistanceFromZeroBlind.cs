@@ -19,8 +19,8 @@ namespace SpaceShooter
             if (Microsoft.Xna.Framework.Vector3.Dot(pos, data.obj.World.Forward) > 0)
                 if (pos.LengthSquared() > distSqr)
                     if (Microsoft.Xna.Framework.Vector3.DistanceSquared(pos, MainShip.instance.World.Translation) > 40000)
-                        return EProcessType.Break;
-            return EProcessType.Jump;
+                        return EProcessType.ESuccess;
+            return EProcessType.EFailure;
         }
     }
 
@@ -37,7 +37,7 @@ namespace SpaceShooter
             m = Microsoft.Xna.Framework.Matrix.Invert(m);
             m.Translation = pos;
             data.obj.World = m;
-            return EProcessType.Break;
+            return EProcessType.ESuccess;
         }
     }
 
@@ -50,7 +50,7 @@ namespace SpaceShooter
         public override StateMachineModule.State.EProcessType Process(StateMachineModule.StateData data)
         {
             data.destination = Rand.instance.Vector3(-100, 100);
-            return EProcessType.Break;
+            return EProcessType.ESuccess;
         }
     }
 

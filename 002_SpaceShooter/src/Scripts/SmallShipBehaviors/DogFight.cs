@@ -68,7 +68,7 @@ namespace SpaceShooter
         {
             if (!validateTargets(data))
             {
-                return EProcessType.Jump;
+                return EProcessType.EFailure;
             }
 
             ModuleObject target = ModuleObject.GetObject(data.target);
@@ -76,7 +76,7 @@ namespace SpaceShooter
             activateWeapons(true);
             updateWeapons(target);
 
-            return EProcessType.Break;
+            return EProcessType.ESuccess;
         }
     }
 
@@ -223,8 +223,8 @@ namespace SpaceShooter
 
         public override StateMachineModule.State.EProcessType Process(StateMachineModule.StateData data)
         {
-            if (base.Process(data) == EProcessType.Jump)
-                return EProcessType.Jump;
+            if (base.Process(data) == EProcessType.EFailure)
+                return EProcessType.EFailure;
 
             ModuleObject target = ModuleObject.GetObject(data.target);
 
@@ -243,7 +243,7 @@ namespace SpaceShooter
                     pickTargetModule.BreakOffAttack(target.Id);
 
                 data.target = -1;
-                return EProcessType.Jump;
+                return EProcessType.EFailure;
             }
 
             rayToTarget.Normalize();
@@ -286,7 +286,7 @@ namespace SpaceShooter
 
             data.obj.World *= Microsoft.Xna.Framework.Matrix.CreateTranslation(data.obj.World.Forward * currentSpeed * data.time);
 
-            return EProcessType.Contiune;
+            return EProcessType.EContinue;
         }
 
     }

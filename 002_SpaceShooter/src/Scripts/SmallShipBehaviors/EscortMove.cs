@@ -26,7 +26,7 @@ namespace SpaceShooter
             data.obj.World = Microsoft.Xna.Framework.Matrix.CreateRotationX(rotAmountX) * Microsoft.Xna.Framework.Matrix.CreateRotationZ(rotAmountZ) * data.obj.World;
 
             data.obj.World *= Microsoft.Xna.Framework.Matrix.CreateTranslation(data.obj.World.Forward * speed * data.time);
-            return EProcessType.Contiune;
+            return EProcessType.EContinue;
         }
     }
 }

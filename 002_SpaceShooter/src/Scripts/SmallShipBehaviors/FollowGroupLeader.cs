@@ -26,7 +26,7 @@ namespace SpaceShooter
 
             data.obj.World *= Microsoft.Xna.Framework.Matrix.CreateTranslation(facing * data.time);
 
-            return EProcessType.Contiune;
+            return EProcessType.EContinue;
         }
     }
 
@@ -72,7 +72,7 @@ namespace SpaceShooter
                 if (groupInfo.leaderStateMachine.Data.target >= 0)
                 {
                     data.target = groupInfo.leaderStateMachine.Data.target;
-                    return EProcessType.Break;
+                    return EProcessType.ESuccess;
                 }
 
                 Microsoft.Xna.Framework.Vector3 pos = Microsoft.Xna.Framework.Vector3.Transform(groupInfo.offset, leader.World);

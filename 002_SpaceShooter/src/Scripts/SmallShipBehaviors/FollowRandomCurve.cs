@@ -43,10 +43,10 @@ namespace SpaceShooter
 
                 data.obj.World *= Microsoft.Xna.Framework.Matrix.CreateTranslation(data.obj.World.Forward * speed * data.time);
 
-                return EProcessType.Contiune;
+                return EProcessType.EContinue;
             }
 
-            return EProcessType.Break;
+            return EProcessType.ESuccess;
         }
     }
 }

@@ -75,7 +75,7 @@ namespace SpaceShooter
             }
             data.obj.World *= Microsoft.Xna.Framework.Matrix.CreateTranslation(data.obj.World.Forward * speed * data.time);
 
-            return EProcessType.Contiune;
+            return EProcessType.EContinue;
         }
     }
 
@@ -149,7 +149,7 @@ namespace SpaceShooter
             }
 
             base.Process(data);
-            return EProcessType.Contiune;
+            return EProcessType.EContinue;
         }
     }
 
@@ -185,10 +185,10 @@ namespace SpaceShooter
             
             if(dist < 1)
             {
-                return EProcessType.Break;
+                return EProcessType.ESuccess;
             }
 
-            return EProcessType.Contiune;
+            return EProcessType.EContinue;
 
         }
     }

@@ -66,7 +66,7 @@ namespace SpaceShooter
                 }
             }
 
-            return EProcessType.Break;
+            return EProcessType.ESuccess;
         }
     }
 }

@@ -33,7 +33,7 @@ namespace SpaceShooter
 
             timeout -= data.time;
 
-            return timeout > 0 ? EProcessType.Contiune : EProcessType.Break;
+            return timeout > 0 ? EProcessType.EContinue : EProcessType.ESuccess;
             
         }
     }

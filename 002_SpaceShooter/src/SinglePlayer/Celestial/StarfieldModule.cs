@@ -21,7 +21,7 @@ namespace SpaceShooter
             pointSpritesEffect.Parameters["SpriteTexture"].SetValue(Textures.instance.getTexture("dust01"));
 
             spriteArray = new VertexPositionColor[256];
-            vertexPosColDecl = new VertexDeclaration(device, VertexPositionColor.VertexElements);
+            vertexPosColDecl = VertexPositionColor.VertexDeclaration;
         }
 
         public override void Reset(GraphicsDevice device)
@@ -47,7 +47,6 @@ namespace SpaceShooter
         {
             base.Deinit();
 
-            vertexPosColDecl.Dispose();
             pointSpritesEffect = null;
             vertexPosColDecl = null;
 
@@ -71,31 +70,20 @@ namespace SpaceShooter
                 }
             }
 
-            device.RenderState.PointSpriteEnable = true;
-            device.RenderState.PointSize = 12;
-            device.RenderState.AlphaBlendEnable = true;
-            device.RenderState.DepthBufferWriteEnable = false;
-
-            device.VertexDeclaration = vertexPosColDecl;
+            device.BlendState = BlendState.NonPremultiplied;
+            device.DepthStencilState = DepthStencilState.DepthRead;
 
             Matrix wvp = Matrix.Identity * scene.CameraData.View * scene.CameraData.Projection;
             pointSpritesEffect.Parameters["WVPMatrix"].SetValue(wvp);
             pointSpritesEffect.Parameters["CameraPosition"].SetValue(camera.Translation);
 
-            pointSpritesEffect.Begin();
-
             foreach (EffectPass pass in pointSpritesEffect.CurrentTechnique.Passes)
             {
-                pass.Begin();
+                pass.Apply();
                 device.DrawUserPrimitives(PrimitiveType.PointList, spriteArray, 0, spriteArray.Length);
-                pass.End();
             }
 
-            pointSpritesEffect.End();
-
-            device.RenderState.PointSpriteEnable = false;
-            device.RenderState.DepthBufferWriteEnable = true;
-            device.RenderState.DepthBufferEnable = true;
+            device.DepthStencilState = DepthStencilState.Default;
         }
     }
 }

@@ -59,7 +59,7 @@ namespace SpaceShooter
             public int[]            weaponSlots;
             public Hold             hold;
 
-            public Controls.ESchemeType     controlType     = Controls.ESchemeType.clamp;
+            public Controls.ESchemeType     controlType     = Controls.ESchemeType.eLanrolix;
             public bool                     invertY         = true;
             public bool                     sfx             = true;
 

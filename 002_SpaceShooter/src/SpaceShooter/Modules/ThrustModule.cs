@@ -133,7 +133,7 @@ namespace SpaceShooter
 
             Input input = Input.instance;
 
-            if ((PersistentData.instance.Fuel > 0) && input.IsPressed(Input.EButton.W))
+            if ((PersistentData.instance.Fuel > 0) && input.IsPressed(Input.EButton.RightShoulder))
             {
                 thrust += time * maxThrust;
 

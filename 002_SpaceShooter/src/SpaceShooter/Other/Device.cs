@@ -135,18 +135,17 @@ namespace SpaceShooter
             graphics.PreferredBackBufferWidth = width;
             graphics.PreferredBackBufferHeight = height;
 
-            graphics.DeviceReset += new EventHandler(graphics_DeviceReset);
-            graphics.DeviceCreated += new EventHandler(graphics_DeviceCreated);
+            graphics.GraphicsProfile = GraphicsProfile.HiDef;
+            graphics.DeviceReset += graphics_DeviceReset;
+            graphics.DeviceCreated += graphics_DeviceCreated;
             graphics.PreparingDeviceSettings += new EventHandler<PreparingDeviceSettingsEventArgs>(graphics_PreparingDeviceSettings);
         }
 
         // Set some graphics settings
         public void SetUpGraphics()
         {
-            graphics.GraphicsDevice.RenderState.AlphaBlendEnable = true;
-            graphics.GraphicsDevice.RenderState.SourceBlend = Blend.SourceAlpha;
-            graphics.GraphicsDevice.RenderState.DestinationBlend = Blend.InverseSourceAlpha;
-            graphics.GraphicsDevice.RenderState.DepthBufferEnable = true;
+            graphics.GraphicsDevice.BlendState = BlendState.NonPremultiplied;
+            graphics.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
             graphics.PreferMultiSampling = true;
         }
 
@@ -167,8 +166,7 @@ namespace SpaceShooter
         void graphics_PreparingDeviceSettings(object sender, PreparingDeviceSettingsEventArgs e)
         {
             PresentationParameters pp = e.GraphicsDeviceInformation.PresentationParameters;
-            pp.MultiSampleQuality = 0;
-            pp.MultiSampleType = MultiSampleType.FourSamples;
+            pp.MultiSampleCount = 4;
             pp.RenderTargetUsage = RenderTargetUsage.PreserveContents;
 
             // Switch to a 4:3 resolution on narrow displays

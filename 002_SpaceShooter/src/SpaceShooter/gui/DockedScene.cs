@@ -961,7 +961,7 @@ namespace SpaceShooter
 
             // check for any help messages
             if (currentHelpMessage != Help.EType.EMaxHelpStrings &&
-                MyFramework.Input.instance.IsClicked(Input.EButton.YButton))
+                MyFramework.Input.instance.IsClicked(Input.EButton.Y))
             {
                 if (!MessageBoxScene.MessageBoxSceneActive)
                 {
@@ -970,7 +970,7 @@ namespace SpaceShooter
             }
 
             if (currentDetailsMessage != Help.EType.EMaxHelpStrings &&
-                MyFramework.Input.instance.IsClicked(Input.EButton.XButton))
+                MyFramework.Input.instance.IsClicked(Input.EButton.X))
             {
                 if (!MessageBoxScene.MessageBoxSceneActive)
                 {

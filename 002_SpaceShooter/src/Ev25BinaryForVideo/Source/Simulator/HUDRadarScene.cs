@@ -98,7 +98,7 @@ namespace SpaceShooter
             if (!SpaceShipInputModule.LookingBackwards)
             {
                 gui.AddPanel(circle);
-                if ((int)MainShip.instance.RadarLevel >= (int)RadarModule.ERadarLevel.EAdvanced)
+                if ((int)MainShip.instance.RadarLevel >= (int)Types.ERadarLevel.EAdvanced)
                 {
                     addAdvancedPanels();
                 }

@@ -141,7 +141,7 @@ namespace SpaceShooter
             {
                 get
                 {
-                    if (PersistentData.instance.Disguise != Types.EEnvironmentalHazard.ENone)
+                    if (PersistentData.instance.Disguise != PersistentData.EDisguise.ENone)
                     {
                         return "The locals will not .";
                     }

@@ -251,14 +251,14 @@ namespace SpaceShooter
             if (existingGames == null)
             {
                 Scene.AddScene(new StartScene(), Device.instance.GraphicsDevice);
-                if (MyFramework.MessageBoxScene.MessageBoxSceneActive == true)
+                if (MessageBoxScene.MessageBoxSceneActive == true)
                 {
-                    MyFramework.MessageBoxScene.CloseMessageBox();
+                    MessageBoxScene.CloseMessageBox();
                 }
 
                 if (SaveLoadScene.lastError.Length > 0)
                 {
-                    Scene.AddScene(new MyFramework.MessageBoxScene("Error\n" + SaveLoadScene.lastError, 0f), Device.instance.GraphicsDevice);
+                    Scene.AddScene(new MessageBoxScene("Error\n" + SaveLoadScene.lastError, 0f), Device.instance.GraphicsDevice);
                 }
 
                 Scene.RemoveScene(this);

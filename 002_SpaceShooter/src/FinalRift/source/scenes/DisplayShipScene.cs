@@ -2,8 +2,8 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MyFramework;
-using MyFramework.Gui;
-using MyFramework.MeshesModule;
+using static MyFramework.Gui;
+using static MyFramework.MeshesModule;
 
 namespace SpaceShooter
 {
@@ -113,14 +113,14 @@ namespace SpaceShooter
       base.Render(device);
 
 
-      device.RenderState.DepthBufferEnable = true;
+      device.DepthStencilState = DepthStencilState.Default;
       Matrix m = Matrix.CreateRotationY(-0.11f);
 
       m *= Matrix.CreateRotationY(angle.Y);
       m *= Matrix.CreateTranslation(GetOffset());
 
       device.Clear(ClearOptions.DepthBuffer, Color.Black, 1.0f, 0);
-      MeshRenderer.drawModel(device, shipObj, cameraData, m, false, true);
+      MeshRenderer.drawModel(device, shipObj, cameraData, m, false, true, null);
 
       m = Matrix.CreateScale(1.0f, 0.01f, 1.0f);
       m *= Matrix.CreateRotationY(-0.11f);

@@ -1,5 +1,5 @@
 using MyFramework;
-using MyFramework.Gui;
+using static MyFramework.Gui;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -72,7 +72,7 @@ namespace SpaceShooter
       descPanel.position.X = 0.05f;
       descPanel.position.Y = 0.7f;
       descPanel.texture = "invpanel";
-      descPanel.color = new Microsoft.Xna.Framework.Graphics.Color(PersistentData.instance.UIColor, 180);
+      descPanel.color = new Microsoft.Xna.Framework.Color(PersistentData.instance.UIColor, 180);
 
       gui.AddPanel(descPanel);
 

@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MyFramework;
-using MyFramework.Gui;
+using static MyFramework.Gui;
 
 namespace SpaceShooter
 {
@@ -48,6 +48,16 @@ namespace SpaceShooter
     protected void createTextPanels(int count)
     {
       createTextPanels(count, 0f);
+    }
+
+    protected void drawText(GraphicsDevice device, int index, string str)
+    {
+      drawText(device, index, str, true, true);
+    }
+
+    protected void drawText(GraphicsDevice device, int index, string str, bool left)
+    {
+      drawText(device, index, str, left, true);
     }
 
     protected void drawText(GraphicsDevice device, int index, string str, bool left, bool centre)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MyFramework;
-using MyFramework.Gui;
+using static MyFramework.Gui;
 
 namespace SpaceShooter
 {
@@ -188,7 +188,7 @@ namespace SpaceShooter
 
     protected virtual bool isOkButtonPressed()
     {
-      return Input.instance.IsClicked(Input.EButton.EBButton, true);
+      return Input.instance.IsClicked(Input.EButton.B, true);
     }
 
     public override void Process(float time)

@@ -4,7 +4,7 @@ namespace SpaceShooter
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Input;
     using MyFramework;
-    using MyFramework.MeshesModule;
+    using static MyFramework.MeshesModule;
     using System;
     using System.Collections.Generic;
 
@@ -84,7 +84,7 @@ namespace SpaceShooter
                     float aspectRatio = Device.instance.AspectRatio;
                     base.CameraData.Projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(45f), aspectRatio, 0.1f, 100f);
                     base.CameraData.View = Matrix.CreateLookAt(this.pos, this.look, Vector3.Up);
-                    MeshRenderer.drawModel(graphics, this.plane, base.CameraData, Matrix.Identity);
+                    MeshRenderer.drawModel(graphics, this.plane, base.CameraData, Matrix.Identity, false, true, null);
                     this.gui.RemoveAllPanels();
                     int height = Device.instance.Height;
                     int width = Device.instance.Width;

@@ -13,8 +13,8 @@ namespace RibbonTrails
             public int length = 75;
             public float radius = 0.2f;
             public float frequency = 0.1f;
-            public Microsoft.Xna.Framework.Graphics.Color startColor;
-            public Microsoft.Xna.Framework.Graphics.Color endColor;
+            public Microsoft.Xna.Framework.Color startColor;
+            public Microsoft.Xna.Framework.Color endColor;
         }
 
         private class RibbonSegment

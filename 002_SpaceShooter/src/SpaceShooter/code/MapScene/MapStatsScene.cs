@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using MyFramework;
-using MyFramework.Gui;
+using static MyFramework.Gui;
 
 namespace SpaceShooter
 {

@@ -108,7 +108,7 @@ namespace SpaceShooter
                     float duration = 4.0f;
                     if (type == EType.eMilitary || type == EType.eRogueMilitary)
                     {
-                        if (PersistentData.instance.Disguise != EType.eMilitary)
+                        if (PersistentData.instance.Disguise != PersistentData.EDisguise.ENone)
                         {
                             duration = 0.0f;
                         }
@@ -122,7 +122,7 @@ namespace SpaceShooter
                         }
                         else if ((g.status == Types.EStatus.EOccupiedAlien) || (g.status == Types.EStatus.EOccupiedPirate))
                         {
-                            if (PersistentData.instance.Disguise == EType.eMilitary)
+                            if (PersistentData.instance.Disguise == PersistentData.EDisguise.ENone)
                             {
                                 duration = 0.0f;
                             }

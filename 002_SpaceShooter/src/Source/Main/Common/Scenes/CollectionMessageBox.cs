@@ -1,9 +1,7 @@
 using MyFramework;
-using MyFramework.Physics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MyFramework.Gui;
-using Platform;
+using static MyFramework.Gui;
 
 namespace SpaceShooter
 {
