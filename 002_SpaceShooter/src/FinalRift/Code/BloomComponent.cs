@@ -133,7 +133,7 @@ namespace SpaceShooter
             parameters["BloomSaturation"].SetValue(settings.BloomSaturation);
             parameters["BaseSaturation"].SetValue(settings.BaseSaturation);
 
-            Device.instance.GraphicsDevice.Textures[1] = resolveTarget;
+            parameters["BaseTexture"].SetValue(resolveTarget);
             Device.instance.GraphicsDevice.SamplerStates[1] = SamplerState.LinearClamp;
 
             Viewport viewport = Device.instance.GraphicsDevice.Viewport;
