@@ -545,6 +545,7 @@ namespace SpaceShooter
 
             using(Game1 g = game = new Game1())
             {
+                game.Components.Add(new VirtualGamePad(game));
                 try
                 {
                     game.Run();
