@@ -214,7 +214,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         blank = new Texture2D(GraphicsDevice, 1, 1);
         blank.SetData(new[] { Color.White });
       }
-      batch.Begin();
+      batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
       Guide.DrawKeyboard(batch, font, blank, GraphicsDevice.Viewport.Bounds);
       batch.End();
     }

@@ -46,6 +46,7 @@ namespace Microsoft.Xna.Framework
 
     public VirtualGamePad(Game game) : base(game)
     {
+      UpdateOrder = -1;                     // before the Guide, so that the key that closes it is seen as held
       // the SDL library that MonoGame itself loaded
       IntPtr sdl = (IntPtr)typeof(Game).Assembly.GetType("Sdl").GetField("NativeLibrary").GetValue(null);
       attachVirtualEx = (delegate* unmanaged[Cdecl]<VirtualJoystickDesc*, int>)NativeLibrary.GetExport(sdl, "SDL_JoystickAttachVirtualEx");

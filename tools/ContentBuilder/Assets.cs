@@ -42,6 +42,12 @@ namespace ContentBuilder
       "radarbase", "mappane", "cylinder",
     };
 
+    // models whose meshes the code addresses beyond the first (CreateDock turns dock02's third mesh)
+    public static int MeshCount(string model)
+    {
+      return model == "dock02" ? 3 : 1;
+    }
+
     public static readonly string[] Textures =
     {
       "title/Title01", "title/title02", "invpanel",

@@ -61,7 +61,7 @@ namespace ContentBuilder
     static string prelude(EffectSource effect, bool vertex)
     {
       string array = vertex ? "vs_uniforms_vec4" : "ps_uniforms_vec4";
-      StringBuilder s = new StringBuilder();
+      StringBuilder s = new StringBuilder("#version 120\n");
       int slots = slotsOf(effect, vertex);
       if (slots > 0)
         s.Append("uniform vec4 " + array + "[" + slots + "];\n");

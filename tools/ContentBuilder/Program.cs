@@ -90,7 +90,7 @@ namespace ContentBuilder
       });
     }
 
-    // one bone, one mesh of one part: a unit box or a low sphere of radius one, position, normal and texture
+    // one bone, one mesh (or as many as the code turns) of one part: a unit box or a low sphere of radius one, position, normal and texture
     // coordinate per vertex, with a BasicEffect or the game's model effect
     static void writeModel(string name)
     {
@@ -119,21 +119,25 @@ namespace ContentBuilder
           w.Write(f);
         w.Write((byte)0);                    // parent: none
         w.Write(0u);                         // children
-        w.Write(1);                          // meshes
-        w.Write7BitEncodedInt(0);            // name: null
-        w.Write((byte)1);                    // parent bone 0
-        w.Write(0f, 0f, 0f);                 // bounding sphere
-        w.Write(1f);
-        w.Write7BitEncodedInt(0);            // tag
-        w.Write(1);                          // parts
-        w.Write(0);                          // vertex offset
-        w.Write(vertexCount);
-        w.Write(0);                          // start index
-        w.Write(indices.Count / 3);
-        w.Write7BitEncodedInt(0);            // tag
-        w.Write7BitEncodedInt(1);            // shared resources: vertex buffer, index buffer, effect
-        w.Write7BitEncodedInt(2);
-        w.Write7BitEncodedInt(3);
+        int meshes = Assets.MeshCount(name);
+        w.Write(meshes);
+        for (int mesh = 0; mesh < meshes; mesh++)
+        {
+          w.Write7BitEncodedInt(0);          // name: null
+          w.Write((byte)1);                  // parent bone 0
+          w.Write(0f, 0f, 0f);               // bounding sphere
+          w.Write(1f);
+          w.Write7BitEncodedInt(0);          // tag
+          w.Write(1);                        // parts
+          w.Write(0);                        // vertex offset
+          w.Write(vertexCount);
+          w.Write(0);                        // start index
+          w.Write(indices.Count / 3);
+          w.Write7BitEncodedInt(0);          // tag
+          w.Write7BitEncodedInt(1);          // shared resources: vertex buffer, index buffer, effect
+          w.Write7BitEncodedInt(2);
+          w.Write7BitEncodedInt(3);
+        }
         w.Write((byte)1);                    // root bone
         w.Write7BitEncodedInt(0);            // tag
 

@@ -404,8 +404,8 @@ namespace SpaceShooter
                 {
                   item.vertexBuffer[0] = new VertexBuffer(Device.instance.GraphicsDevice, vertDecl, item.vertices.Length, BufferUsage.WriteOnly);
                   item.vertexBuffer[1] = new VertexBuffer(Device.instance.GraphicsDevice, vertDecl, item.vertices.Length, BufferUsage.WriteOnly);
-                  item.indexBuffer[0] = new IndexBuffer(Device.instance.GraphicsDevice, typeof(int), item.indices.Length, BufferUsage.WriteOnly);
-                  item.indexBuffer[1] = new IndexBuffer(Device.instance.GraphicsDevice, typeof(int), item.indices.Length, BufferUsage.WriteOnly);
+                  item.indexBuffer[0] = new IndexBuffer(Device.instance.GraphicsDevice, IndexElementSize.ThirtyTwoBits, item.indices.Length, BufferUsage.WriteOnly);
+                  item.indexBuffer[1] = new IndexBuffer(Device.instance.GraphicsDevice, IndexElementSize.ThirtyTwoBits, item.indices.Length, BufferUsage.WriteOnly);
                 }
 
                 item.vertexBuffer[item.vertexIndex].SetData(item.vertices);

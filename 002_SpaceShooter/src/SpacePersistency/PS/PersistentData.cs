@@ -205,6 +205,10 @@ namespace SpaceShooter
 
             LocalEquipment.PurchasedItem weapon = LocalEquipment.CreateInitialWeapon(techTree);
             saveData.equipment.Add(weapon);
+
+            // start at the home base, system 0 (SpaceScene.Init makes the selected system current)
+            saveData.hoverSystem = 0;
+            saveData.selectSystem = 0;
         }
 
         private void initForFirstCluster(Cluster cluster)
