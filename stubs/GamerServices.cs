@@ -183,7 +183,7 @@ namespace Microsoft.Xna.Framework.GamerServices
   // over the game with the game's own default font (Content/fonts/default).
   public class GamerServicesComponent : DrawableGameComponent
   {
-    KeyboardState lastKeys;
+    readonly Queue<Keys> keysPressed = new Queue<Keys>();
     SpriteBatch batch;
     SpriteFont font;
     Texture2D blank;
@@ -192,15 +192,13 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
       DrawOrder = int.MaxValue;
       game.Window.TextInput += (sender, e) => Guide.TypeCharacter(e.Character);
+      game.Window.KeyDown += (sender, e) => keysPressed.Enqueue(e.Key);
     }
 
     public override void Update(GameTime gameTime)
     {
-      KeyboardState keys = Keyboard.GetState();
-      foreach (Keys key in new[] { Keys.Back, Keys.Enter, Keys.Escape })
-        if (keys.IsKeyDown(key) && lastKeys.IsKeyUp(key))
-          Guide.PressKey(key);
-      lastKeys = keys;
+      while (keysPressed.Count > 0)
+        Guide.PressKey(keysPressed.Dequeue());
     }
 
     public override void Draw(GameTime gameTime)

@@ -37,16 +37,20 @@ namespace Microsoft.Xna.Framework
     readonly delegate* unmanaged[Cdecl]<IntPtr, void> close;
     readonly delegate* unmanaged[Cdecl]<IntPtr, int, short, int> setAxis;
     readonly delegate* unmanaged[Cdecl]<IntPtr, int, byte, int> setButton;
+    readonly delegate* unmanaged[Cdecl]<void> joystickUpdate;
 
     IntPtr name = Marshal.StringToHGlobalAnsi("Final Rift keyboard pad");
     IntPtr joystick;
     int deviceIndex = -1;
     bool unplugKeyDown;
     readonly System.Collections.Generic.HashSet<Keys> heldFromGuide = new System.Collections.Generic.HashSet<Keys>();
+    readonly System.Collections.Generic.HashSet<Keys> tapped = new System.Collections.Generic.HashSet<Keys>();
 
     public VirtualGamePad(Game game) : base(game)
     {
       UpdateOrder = -1;                     // before the Guide, so that the key that closes it is seen as held
+      // a key pressed and released between two frames still presses its button for one frame
+      game.Window.KeyDown += (sender, e) => tapped.Add(e.Key);
       // the SDL library that MonoGame itself loaded
       IntPtr sdl = (IntPtr)typeof(Game).Assembly.GetType("Sdl").GetField("NativeLibrary").GetValue(null);
       attachVirtualEx = (delegate* unmanaged[Cdecl]<VirtualJoystickDesc*, int>)NativeLibrary.GetExport(sdl, "SDL_JoystickAttachVirtualEx");
@@ -55,6 +59,7 @@ namespace Microsoft.Xna.Framework
       close = (delegate* unmanaged[Cdecl]<IntPtr, void>)NativeLibrary.GetExport(sdl, "SDL_JoystickClose");
       setAxis = (delegate* unmanaged[Cdecl]<IntPtr, int, short, int>)NativeLibrary.GetExport(sdl, "SDL_JoystickSetVirtualAxis");
       setButton = (delegate* unmanaged[Cdecl]<IntPtr, int, byte, int>)NativeLibrary.GetExport(sdl, "SDL_JoystickSetVirtualButton");
+      joystickUpdate = (delegate* unmanaged[Cdecl]<void>)NativeLibrary.GetExport(sdl, "SDL_JoystickUpdate");
       Plug();
     }
 
@@ -93,6 +98,9 @@ namespace Microsoft.Xna.Framework
         heldFromGuide.UnionWith(state.GetPressedKeys());
       heldFromGuide.RemoveWhere(k => state.IsKeyUp(k));
       System.Collections.Generic.List<Keys> pressed = new System.Collections.Generic.List<Keys>(state.GetPressedKeys());
+      if (!Guide.IsVisible)
+        pressed.AddRange(tapped);
+      tapped.Clear();
       pressed.RemoveAll(heldFromGuide.Contains);
       KeyboardState keys = new KeyboardState(pressed.ToArray());
 
@@ -122,6 +130,8 @@ namespace Microsoft.Xna.Framework
       setAxis(joystick, 3, axis(keys, Keys.I, Keys.K));
       setAxis(joystick, 4, keys.IsKeyDown(Keys.Z) ? AxisMax : (short)0);
       setAxis(joystick, 5, keys.IsKeyDown(Keys.C) ? AxisMax : (short)0);
+      // the next Update reads the new state, also when several Updates run between two event pumps
+      joystickUpdate();
     }
   }
 }
