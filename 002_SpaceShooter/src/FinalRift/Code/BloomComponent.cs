@@ -63,7 +63,7 @@ namespace SpaceShooter
 
             // Create a render target that the scene is drawn into (BeginDraw).
             resolveTarget = new RenderTarget2D(Device.instance.GraphicsDevice, width, height, false, format,
-                                               DepthFormat.Depth24, 0, RenderTargetUsage.DiscardContents);
+                                               DepthFormat.Depth24, pp.MultiSampleCount, RenderTargetUsage.DiscardContents);
 
             // Create two rendertargets for the bloom processing. These are half the
             // size of the backbuffer, in order to minimize fillrate costs. Reducing

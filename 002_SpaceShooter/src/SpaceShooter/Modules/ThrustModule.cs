@@ -133,7 +133,7 @@ namespace SpaceShooter
 
             Input input = Input.instance;
 
-            if ((PersistentData.instance.Fuel > 0) && input.IsPressed(Input.EButton.RightShoulder))
+            if ((PersistentData.instance.Fuel > 0) && input.IsPressed(Input.EButton.RightTrigger))
             {
                 thrust += time * maxThrust;
 

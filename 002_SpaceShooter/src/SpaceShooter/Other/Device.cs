@@ -166,7 +166,8 @@ namespace SpaceShooter
         void graphics_PreparingDeviceSettings(object sender, PreparingDeviceSettingsEventArgs e)
         {
             PresentationParameters pp = e.GraphicsDeviceInformation.PresentationParameters;
-            pp.MultiSampleCount = 4;
+            // no multisampling (four samples on the Xbox 360): Mesa's software renderer crashes in its multisample paths
+            pp.MultiSampleCount = 0;
             pp.RenderTargetUsage = RenderTargetUsage.PreserveContents;
 
             // Switch to a 4:3 resolution on narrow displays
