@@ -43,7 +43,7 @@ namespace SpaceShooter
             target.size = Device.instance.GetSquareSize(targetRadius * 2.0f);
             target.position = targetCentre - target.size * 0.5f;
             target.texture = "gambletarget";
-            target.color = PersistentData.instance.UIColor;
+            target.color = Color.White;
             gui.AddPanel(target);
 
             dotPanel = new Panel();
