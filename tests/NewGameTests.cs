@@ -58,5 +58,24 @@ namespace FinalRift.Tests
       Assert.Equal(1, loaded.hold.UsedSlots(Types.EHoldType.ECargo));
       Assert.Equal(0, loaded.selectSystem);
     }
+
+    [Fact]
+    public void GoodsFillTheCargoHoldButSpecialItemsTakeNoSlot()
+    {
+      Hold hold = new Hold(2);
+      GoodsTemplate goods = new GoodsTemplate();
+      GoodsTemplate specialItem = new GoodsTemplate { holdType = Types.EHoldType.ENone };
+
+      hold.Store(goods.holdType);
+      Assert.True(hold.CanContain(goods.holdType));
+      hold.Store(goods.holdType);
+      Assert.False(hold.CanContain(goods.holdType));
+      Assert.False(hold.CanContain(Types.EHoldType.EPassengers));
+      Assert.True(hold.CanContain(specialItem.holdType));
+
+      hold.Release(goods.holdType);
+      Assert.True(hold.CanContain(goods.holdType));
+      Assert.Equal(1, hold.UsedSlots(Types.EHoldType.ECargo));
+    }
   }
 }
