@@ -73,11 +73,11 @@ namespace SpaceShooter
             height /= 2;
 
             renderTarget1 = new RenderTarget2D(Device.instance.GraphicsDevice, width, height, false, format,
-                                               DepthFormat.None, 0,
+                                               DepthFormat.None, pp.MultiSampleCount,
                                                RenderTargetUsage.DiscardContents);
 
             renderTarget2 = new RenderTarget2D(Device.instance.GraphicsDevice, width, height, false, format,
-                                               DepthFormat.None, 0,
+                                               DepthFormat.None, pp.MultiSampleCount,
                                                RenderTargetUsage.DiscardContents);
         }
 
