@@ -1,8 +1,10 @@
 // Stand-in for the Xbox 360 controller: attaches an SDL virtual game controller (in the SDL library that
 // MonoGame loaded, so MonoGame reports it connected at PlayerIndex.One) and sets its buttons, triggers and
 // sticks from the keyboard every frame. F12 unplugs it and plugs it back in. While the Guide's keyboard is
-// open it reads no keys (nor, after it closes, the keys still held from it) and the pad rests. The key map is in the README.
+// open it reads no keys (nor, after it closes, the keys still held from it) and the pad rests.
+// The key map is in the README.
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -39,12 +41,12 @@ namespace Microsoft.Xna.Framework
     readonly delegate* unmanaged[Cdecl]<IntPtr, int, byte, int> setButton;
     readonly delegate* unmanaged[Cdecl]<void> joystickUpdate;
 
-    IntPtr name = Marshal.StringToHGlobalAnsi("Final Rift keyboard pad");
+    readonly IntPtr name = Marshal.StringToHGlobalAnsi("Final Rift keyboard pad");
     IntPtr joystick;
     int deviceIndex = -1;
     bool unplugKeyDown;
-    readonly System.Collections.Generic.HashSet<Keys> heldFromGuide = new System.Collections.Generic.HashSet<Keys>();
-    readonly System.Collections.Generic.HashSet<Keys> tapped = new System.Collections.Generic.HashSet<Keys>();
+    readonly HashSet<Keys> heldFromGuide = new HashSet<Keys>();
+    readonly HashSet<Keys> tapped = new HashSet<Keys>();
 
     public VirtualGamePad(Game game) : base(game)
     {
@@ -97,7 +99,7 @@ namespace Microsoft.Xna.Framework
       if (Guide.IsVisible)
         heldFromGuide.UnionWith(state.GetPressedKeys());
       heldFromGuide.RemoveWhere(k => state.IsKeyUp(k));
-      System.Collections.Generic.List<Keys> pressed = new System.Collections.Generic.List<Keys>(state.GetPressedKeys());
+      List<Keys> pressed = new List<Keys>(state.GetPressedKeys());
       if (!Guide.IsVisible)
         pressed.AddRange(tapped);
       tapped.Clear();
