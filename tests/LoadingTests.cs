@@ -31,6 +31,32 @@ namespace FinalRift.Tests
         Assert.NotNull(DockedScene.instance);
         Assert.Equal(0, PersistentData.instance.CurrentSystem);
 
+        // a cargo objective for this system is delivered on docking: paid, and listed in "Objectives completed!"
+        LocalObjectives.PurchasedCargo cargo = new LocalObjectives.PurchasedCargo();
+        cargo.template = new CargoTemplate { destinationIndex = 0, rewardValue = 40, reward = "40", type = "Medicine",
+          holdType = Types.EHoldType.ECargo, riskValue = 0.2f };
+        PersistentData.instance.Objectives.Add(cargo);
+        int money = PersistentData.instance.Money;
+        LocalObjectives.instance.CheckForCompletedCargo();
+        game.RunOneFrame();
+        Assert.Equal(money + 40, PersistentData.instance.Money);
+        Assert.Empty(PersistentData.instance.Objectives);
+        ObjectivesDeliveredScene delivered = Assert.IsType<ObjectivesDeliveredScene>(lastScene());
+        Assert.Contains("Cash: 40", delivered.Objectives[0].res);
+        MessageBoxScene.CloseMessageBox();
+        game.RunOneFrame();
+
+        // the player kills this galaxy's dragon: "Dragon Killed!" with the dragons, combat cred and a trader token
+        int combatCred = PersistentData.instance.CombatCredibility;
+        new DragonDeathModule(new MyFramework.ModuleObject()).Dead(MainShip.instance.Id);
+        game.RunOneFrame();
+        Assert.IsType<DragonMessageBoxScene>(lastScene());
+        Assert.True(PersistentData.instance.DragonsKilled[0]);
+        Assert.Equal(combatCred + 20, PersistentData.instance.CombatCredibility);
+        Assert.Equal(1, PersistentData.instance.TraderTokens);
+        MessageBoxScene.CloseMessageBox();
+        game.RunOneFrame();
+
         DockedScene.instance.Launch();
         for (int frame = 0; frame < 10; frame++)
           game.RunOneFrame();
