@@ -62,7 +62,29 @@ namespace FinalRift.Tests
           game.RunOneFrame();
         Assert.Null(DockedScene.instance);
         Assert.NotNull(MainShip.instance);
+
+        // a military capital ship, once attacked, launches its fighters
+        MyFramework.Scene.activeScene = SpaceScene.spaceScene;
+        MyFramework.ModuleObject capital = ObjectFactory.instance.CreateMilitaryCapitalShip(90.0f, 0.0f, false);
+        MyFramework.Scene.activeScene = null;
+        int fighters = countObjectsWith<SmallShipHullModule>();
+        HullModule hull = (HullModule)capital.Modules.Find(m => m is CapitalShipHullModule);
+        hull.DoDamage(1, HullModule.EDamageType.EAntiCapitalWeapon, capital.World.Translation, Vector3.Forward, MainShip.instance.Id);
+        for (int frame = 0; frame < 100 && countObjectsWith<SmallShipHullModule>() == fighters; frame++)
+          game.RunOneFrame();
+        Assert.True(countObjectsWith<SmallShipHullModule>() > fighters);
       }
+    }
+
+    static int countObjectsWith<T>()
+    {
+      System.Reflection.FieldInfo field = typeof(MyFramework.ModuleObject).GetField("list",
+        System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+      int count = 0;
+      foreach (MyFramework.ModuleObject obj in ((System.Collections.Generic.Dictionary<int, MyFramework.ModuleObject>)field.GetValue(null)).Values)
+        if (!obj.Remove && obj.Modules.Exists(m => m is T))
+          count++;
+      return count;
     }
 
     static MyFramework.Scene lastScene()
