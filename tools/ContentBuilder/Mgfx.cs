@@ -117,7 +117,7 @@ namespace ContentBuilder
       // constant buffers: [vertex], [pixel]
       List<bool> buffers = new List<bool>();
       foreach (bool vertex in new[] { true, false })
-        if (slotsOf(effect, vertex) > 0 && (vertex ? effect.VertexShader != null : true))
+        if (slotsOf(effect, vertex) > 0 && (!vertex || effect.VertexShader != null))
           buffers.Add(vertex);
       w.Write(buffers.Count);
       foreach (bool vertex in buffers)
