@@ -209,6 +209,7 @@ namespace Microsoft.Xna.Framework.GamerServices
       {
         batch = new SpriteBatch(GraphicsDevice);
         font = Game.Content.Load<SpriteFont>("fonts/default");
+        font.DefaultCharacter = '?';   // a typed character the font lacks is drawn as '?', and handed on as typed
         blank = new Texture2D(GraphicsDevice, 1, 1);
         blank.SetData(new[] { Color.White });
       }

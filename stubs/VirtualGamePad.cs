@@ -47,6 +47,7 @@ namespace Microsoft.Xna.Framework
     bool unplugKeyDown;
     readonly HashSet<Keys> heldFromGuide = new HashSet<Keys>();
     readonly HashSet<Keys> tapped = new HashSet<Keys>();
+    readonly HashSet<Keys> held = new HashSet<Keys>();
 
     public VirtualGamePad(Game game) : base(game)
     {
@@ -66,6 +67,10 @@ namespace Microsoft.Xna.Framework
     }
 
     public bool Connected { get { return joystick != IntPtr.Zero; } }
+
+    // For tests: a key pressed for one frame, or held until released, as if typed in the window.
+    public void Tap(Keys key) { tapped.Add(key); }
+    public void Hold(Keys key, bool down) { if (down) held.Add(key); else held.Remove(key); }
 
     public void Plug()
     {
@@ -101,7 +106,10 @@ namespace Microsoft.Xna.Framework
       heldFromGuide.RemoveWhere(k => state.IsKeyUp(k));
       List<Keys> pressed = new List<Keys>(state.GetPressedKeys());
       if (!Guide.IsVisible)
+      {
         pressed.AddRange(tapped);
+        pressed.AddRange(held);
+      }
       tapped.Clear();
       pressed.RemoveAll(heldFromGuide.Contains);
       KeyboardState keys = new KeyboardState(pressed.ToArray());

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using MyFramework;
+using SpaceShooter;
+using Xunit;
+
+namespace FinalRift.Tests
+{
+  // The game as Program.Main starts it, with the stand-in pad, loaded once for every test that needs
+  // the graphics device (a window: under xvfb-run on a machine without a display).
+  public class GameFixture : IDisposable
+  {
+    public readonly Game1Stepper Game;
+    public readonly VirtualGamePad Pad;
+    public readonly string Storage = Path.Combine(Path.GetTempPath(), "finalrift-tests");
+    public readonly Scene SceneAfterLoading;
+
+    public GameFixture()
+    {
+      if (Directory.Exists(Storage))
+        Directory.Delete(Storage, true);
+      Environment.SetEnvironmentVariable("FINALRIFT_STORAGE", Storage);
+      Game = new Game1Stepper();
+      Pad = new VirtualGamePad(Game);
+      Game.Components.Add(Pad);
+      for (int frame = 0; frame < 2000 && !Game.loaded; frame++)
+        Game.RunOneFrame();
+      SceneAfterLoading = LastScene;
+    }
+
+    public void Dispose()
+    {
+      Game.Dispose();
+    }
+
+    // a pad button pressed for one frame: the pad sets it after this frame's update, the game reads it in the next
+    public void Press(Keys key)
+    {
+      Pad.Tap(key);
+      Game.Step(3);
+    }
+
+    public static List<Scene> Scenes
+    {
+      get { return (List<Scene>)typeof(Scene).GetField("scenes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
+    }
+
+    public static Scene LastScene
+    {
+      get { return Scenes[Scenes.Count - 1]; }
+    }
+
+    // the title line of the message box on top
+    public static string BoxTitle
+    {
+      get { return (string)typeof(MessageBoxScene).GetField("title", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(LastScene); }
+    }
+
+    // a clean start: no scenes, no box, pad 1, nothing paused
+    public void Reset()
+    {
+      Scene.RemoveAllScenes();
+      MessageBoxScene.MessageBoxSceneActive = false;
+      MyFramework.Input.instance.PlayerIndex = PlayerIndex.One;
+      Game.Step(1);
+    }
+  }
+
+  // Game1 with its own update run at a fixed 1/60 s step and no drawing, as a frame of the game does it.
+  public class Game1Stepper : Game1
+  {
+    public void Step(int frames)
+    {
+      for (int frame = 0; frame < frames; frame++)
+        Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1.0 / 60.0)));
+    }
+  }
+
+  [CollectionDefinition("Game")]
+  public class GameCollection : ICollectionFixture<GameFixture>
+  {
+  }
+}
