@@ -44,6 +44,17 @@ namespace FinalRift.Tests
       Game.Step(3);
     }
 
+    // a new game as FrontEndScene.startGame starts it, run until docked at the home base
+    public void StartDocked(string name)
+    {
+      Reset();
+      PersistentData.InitForNewGame(name);
+      Scene.AddScene(new ExitFrontEndToNewGameTransition(), Device.instance.GraphicsDevice);
+      for (int frame = 0; frame < 200 && DockedScene.instance == null; frame++)
+        Game.RunOneFrame();
+      Game.RunOneFrame();
+    }
+
     public static List<Scene> Scenes
     {
       get { return (List<Scene>)typeof(Scene).GetField("scenes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }

@@ -145,6 +145,17 @@ namespace SpaceShooter
                 info = "You lost!\nBetter luck next time.";
             }
 
+            // beating the local wins a piece of this Canteen's gossip, free
+            LocalGossip.Item gossip = result >= 0.6f ? LocalGossip.instance.CreateRandomGossip() : null;
+            if (gossip != null)
+            {
+                LocalGossip.AllowMoneyTransation = false;
+                gossip.purchase();
+                LocalGossip.AllowMoneyTransation = true;
+                info = gossip.hazardText;
+                DockedScene.instance.GossipWasWon();
+            }
+
             PersistentData.instance.TraderCredibility += trader;
             PersistentData.instance.CombatCredibility += combat;
             PersistentData.instance.Money += cash;
