@@ -3,8 +3,16 @@ using Xunit;
 
 namespace FinalRift.Tests
 {
+  [Collection("Game")]
   public class StoryAndHazardTests
   {
+    readonly GameFixture game;
+
+    public StoryAndHazardTests(GameFixture fixture)
+    {
+      game = fixture;
+    }
+
     [Fact]
     public void EveryStoryChapterTheGameOpensHasATitleAndText()
     {
@@ -23,6 +31,25 @@ namespace FinalRift.Tests
       }
       Assert.Equal(used.Count, new System.Collections.Generic.HashSet<int>(used).Count);
       Assert.Contains("Final Rift", Story.Endings(0));
+    }
+
+    [Fact]
+    public void DockChapterAtIndex15ComesHalfwayAndOpensTheHiredGunChapter()
+    {
+      game.Reset();
+      PersistentData.InitForNewGame("Storyteller");
+      StoryScene.hiredGun = true;
+      PersistentData.instance.CurrentCluster = 3;     // halfway through the six galaxies
+      StoryScene.execute(null);
+      Assert.Equal("Chapter Three: Old Wars", GameFixture.BoxTitle);
+      Assert.True(PersistentData.instance.DoneStory(15));
+      Assert.True(StoryScene.hiredGun);
+      MessageBoxScene.CloseMessageBox();
+
+      StoryScene.execute(null);
+      Assert.Equal("The Hired Gun", GameFixture.BoxTitle);
+      Assert.False(StoryScene.hiredGun);
+      MessageBoxScene.CloseMessageBox();
     }
 
     [Fact]
