@@ -35,7 +35,8 @@ namespace SpaceShooter
             if (timeout < 0)
             {
                 owner.Remove = true;
-                purchasedItem.sell();
+                if (purchasedItem != null)
+                    purchasedItem.sell();
                 purchasedItem = null;
             }
             else if (timeout < 2)
