@@ -55,6 +55,22 @@ namespace FinalRift.Tests
       Game.RunOneFrame();
     }
 
+    // menu items chosen with the stick, by label: down to each, right into its submenu, A on the last
+    public void Choose(Scene menuScene, params string[] labels)
+    {
+      FieldInfo active = typeof(MenuScene).GetField("activeMenu", BindingFlags.NonPublic | BindingFlags.Instance);
+      for (int i = 0; i < labels.Length; i++)
+      {
+        MenuScene.Menu menu = (MenuScene.Menu)active.GetValue(menuScene);
+        int target = menu.Items.FindIndex(item => item.label == labels[i]);
+        Assert.True(target >= 0, labels[i] + " is not in the menu");
+        for (int n = 0; n < menu.Items.Count && menu.CurrentIndex != target; n++)
+          Press(Keys.Down);
+        Assert.Equal(labels[i], menu.Items[menu.CurrentIndex].label);
+        Press(i < labels.Length - 1 ? Keys.Right : Keys.Enter);
+      }
+    }
+
     public static List<Scene> Scenes
     {
       get { return (List<Scene>)typeof(Scene).GetField("scenes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
@@ -69,6 +85,12 @@ namespace FinalRift.Tests
     public static string BoxTitle
     {
       get { return (string)typeof(MessageBoxScene).GetField("title", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(LastScene); }
+    }
+
+    // the text under the title of the message box on top
+    public static string BoxText
+    {
+      get { return (string)typeof(MessageBoxScene).GetField("allText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(LastScene); }
     }
 
     // a clean start: no scenes, no box, pad 1, nothing paused
