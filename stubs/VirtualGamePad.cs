@@ -138,8 +138,9 @@ namespace Microsoft.Xna.Framework
       setAxis(joystick, 1, axis(keys, Keys.Up, Keys.Down));
       setAxis(joystick, 2, axis(keys, Keys.J, Keys.L));
       setAxis(joystick, 3, axis(keys, Keys.I, Keys.K));
-      setAxis(joystick, 4, keys.IsKeyDown(Keys.Z) ? AxisMax : (short)0);
-      setAxis(joystick, 5, keys.IsKeyDown(Keys.C) ? AxisMax : (short)0);
+      // SDL reads a trigger over the whole axis: released at its minimum
+      setAxis(joystick, 4, keys.IsKeyDown(Keys.Z) ? AxisMax : short.MinValue);
+      setAxis(joystick, 5, keys.IsKeyDown(Keys.C) ? AxisMax : short.MinValue);
       // the next Update reads the new state, also when several Updates run between two event pumps
       joystickUpdate();
     }

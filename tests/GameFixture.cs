@@ -71,6 +71,43 @@ namespace FinalRift.Tests
       }
     }
 
+    // a new game launched from the home base, the hint boxes closed
+    public void Launch(string name)
+    {
+      StartDocked(name);
+      DockedScene.instance.Launch();
+      for (int frame = 0; frame < 3; frame++)
+        Game.RunOneFrame();
+      CloseBoxes();
+    }
+
+    public void CloseBoxes()
+    {
+      for (int n = 0; n < 10 && MessageBoxScene.MessageBoxSceneActive; n++)
+      {
+        MessageBoxScene.CloseMessageBox();
+        Game.Step(1);
+      }
+    }
+
+    public void Hold(Keys key, bool down)
+    {
+      Pad.Hold(key, down);
+    }
+
+    // the dock's own objective with this label: its list drawn again, as on arriving here, until it offers one
+    public static LocalObjectives.AvailableItem ObjectiveOffered(string label)
+    {
+      for (int n = 0; n < 200; n++)
+      {
+        LocalObjectives.Item offer = LocalObjectives.instance.Items.Find(item => item.label == label);
+        if (offer != null)
+          return (LocalObjectives.AvailableItem)offer;
+        LocalObjectives.instance.initForLocalSystem(SpaceScene.EInitType.ENewGame);
+      }
+      throw new Xunit.Sdk.XunitException("no " + label + " objective offered");
+    }
+
     public static List<Scene> Scenes
     {
       get { return (List<Scene>)typeof(Scene).GetField("scenes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
