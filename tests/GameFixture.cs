@@ -130,10 +130,12 @@ namespace FinalRift.Tests
       get { return (string)typeof(MessageBoxScene).GetField("allText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(LastScene); }
     }
 
-    // a clean start: no scenes, no box, pad 1, nothing paused
+    // a clean start: no scenes, no box, pad 1, nothing paused (scenes are taken off one at a time, as a
+    // scene's Deinit may add another)
     public void Reset()
     {
-      Scene.RemoveAllScenes();
+      for (int n = 0; n < 100 && Scenes.Count > 0; n++)
+        Scene.RemoveScene(Scenes[0]);
       MessageBoxScene.MessageBoxSceneActive = false;
       MyFramework.Input.instance.PlayerIndex = PlayerIndex.One;
       Game.Step(1);
