@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using MyFramework;
 using SpaceShooter;
@@ -63,6 +64,324 @@ namespace FinalRift.Tests
       Assert.Equal(planetsKnown + 1, Array.FindAll(PersistentData.instance.SystemInfo, known => known).Length);
       Assert.Equal(money + field<int>(results, "cashAmount"), PersistentData.instance.Money);
       Assert.True(LocalGossip.AllowMoneyTransation);
+    }
+  
+    static string invalid(string what)
+    {
+      string title = GameFixture.BoxTitle, text = GameFixture.BoxText;
+      MessageBoxScene.CloseMessageBox();
+      Assert.Equal(what, title);
+      return text;
+    }
+
+    // the dock's own item with this label: its list drawn again, as on each visit, until it offers one
+    static T offered<T>(System.Collections.IList items, System.Action drawAgain, string label) where T : GenericDockItem
+    {
+      for (int n = 0; n < 300; n++)
+      {
+        foreach (GenericDockItem item in items)
+          if (item.label == label)
+            return (T)item;
+        drawAgain();
+      }
+      throw new Xunit.Sdk.XunitException("the dock offers no " + label);
+    }
+
+    [Fact]
+    public void GetObjectiveTakesItOnOrSaysWhyNot()
+    {
+      game.StartDocked("Trader");
+      DockedScene dock = DockedScene.instance;
+      LocalObjectives.AvailableItem cargo = GameFixture.ObjectiveOffered("Cargo");
+      LocalObjectives.AvailableItem transport = GameFixture.ObjectiveOffered("Transport");
+
+      PersistentData.instance.TraderCredibility = 100;
+      PersistentData.instance.CombatCredibility = 100;
+      dock.BuyObjective(cargo);
+      Assert.Equal("This feature is locked.", invalid("Invalid Purchase!"));
+      PersistentData.instance.SetHint(PersistentData.EHint.EFirstWarp);
+      PersistentData.instance.TraderCredibility = 0;
+      dock.BuyObjective(cargo);
+      Assert.StartsWith("Not enough Trader Cred", invalid("Invalid Purchase!"));
+      PersistentData.instance.TraderCredibility = 100;
+      PersistentData.instance.CombatCredibility = 0;
+      dock.BuyObjective(cargo);
+      Assert.StartsWith("Not enough Combat Cred", invalid("Invalid Purchase!"));
+      PersistentData.instance.CombatCredibility = 100;
+      PersistentData.instance.Disguise = PersistentData.EDisguise.EAlien;
+      dock.BuyObjective(cargo);
+      Assert.StartsWith("You cannot get more objectives", invalid("Invalid Purchase!"));
+      PersistentData.instance.Disguise = PersistentData.EDisguise.ENone;
+      dock.BuyObjective(transport);
+      Assert.StartsWith("Must convert a cargo hold", invalid("Invalid Purchase!"));
+
+      PersistentData.instance.Hold.Store(Types.EHoldType.ECargo);
+      PersistentData.instance.Hold.Store(Types.EHoldType.ECargo);
+      dock.BuyObjective(cargo);
+      Assert.StartsWith("Cargo hold too small", invalid("Invalid Purchase!"));
+      PersistentData.instance.Hold.Release(Types.EHoldType.ECargo);
+
+      dock.BuyObjective(cargo);
+      Assert.False(MessageBoxScene.MessageBoxSceneActive);
+      Assert.IsType<LocalObjectives.PurchasedCargo>(Assert.Single(PersistentData.instance.Objectives));
+      Assert.DoesNotContain(cargo, LocalObjectives.instance.Items);
+      Assert.Equal(2, PersistentData.instance.Hold.UsedSlots(Types.EHoldType.ECargo));
+    }
+
+    [Fact]
+    public void CancelObjectiveCostsCredAndFreesItsHold()
+    {
+      game.StartDocked("Quitter");
+      PersistentData.instance.SetHint(PersistentData.EHint.EFirstWarp);
+      PersistentData.instance.TraderCredibility = 100;
+      PersistentData.instance.CombatCredibility = 100;
+      DockedScene.instance.BuyObjective(GameFixture.ObjectiveOffered("Cargo"));
+      LocalObjectives.PurchasedItem cargo = PersistentData.instance.Objectives[0];
+
+      DockedScene.instance.CancelObjective(cargo);
+      Assert.Equal("Objectives Cancelled!", GameFixture.BoxTitle);
+      Assert.Empty(PersistentData.instance.Objectives);
+      Assert.Equal(0, PersistentData.instance.Hold.UsedSlots(Types.EHoldType.ECargo));
+      Assert.True(PersistentData.instance.TraderCredibility < 100 || PersistentData.instance.CombatCredibility < 100);
+    }
+
+    LocalEquipment.AvailableItem equipmentOffered(string label)
+    {
+      Universe.instance.getCurrentSystemInCurrentCluster().tech = 10;      // a planet of the highest tech
+      return offered<LocalEquipment.AvailableItem>(LocalEquipment.instance.Items, LocalEquipment.instance.initForLocalSystem, label);
+    }
+
+    [Fact]
+    public void BuyEquipmentChargesCashOrSaysWhyNotAndTrialModeRefusesTwoItems()
+    {
+      game.StartDocked("Engineer");
+      DockedScene dock = DockedScene.instance;
+      PersistentData.instance.TraderCredibility = 100;
+      PersistentData.instance.CombatCredibility = 100;
+      dock.BuyEquipment(equipmentOffered("Targeting Computer"));
+      Assert.Equal("Unable to purchase this equipment in Trial mode!", invalid("Invalid Purchase!"));
+      dock.BuyEquipment(equipmentOffered("Improved Energy Cell"));
+      Assert.Equal("Unable to purchase this equipment in Trial mode!", invalid("Invalid Purchase!"));
+
+      LocalEquipment.AvailableItem hold = equipmentOffered("Extra hold");
+      PersistentData.instance.Money = 0;
+      dock.BuyEquipment(hold);
+      Assert.StartsWith("Not enough Cash", invalid("Invalid Purchase!"));
+      PersistentData.instance.Money = 1000;
+      PersistentData.instance.Disguise = PersistentData.EDisguise.EPirate;
+      dock.BuyEquipment(hold);
+      Assert.StartsWith("You cannot purchase any equipment in this disguised ship", invalid("Invalid Purchase!"));
+      PersistentData.instance.Disguise = PersistentData.EDisguise.ENone;
+
+      dock.BuyEquipment(hold);
+      Assert.False(MessageBoxScene.MessageBoxSceneActive);
+      Assert.True(PersistentData.instance.Money < 1000);
+      Assert.Contains(PersistentData.instance.Equipment, item => item.label == "Extra hold");
+      dock.BuyEquipment(equipmentOffered("Mine Detector"));
+      Assert.StartsWith("An Upgraded Radar is required", invalid("Invalid Purchase!"));
+      dock.BuyEquipment(equipmentOffered("Snare Laser"));
+      Assert.StartsWith("This equipment is locked!", invalid("Invalid Purchase!"));
+      LocalEquipment.AvailableItem refuel = equipmentOffered("Replenish Fuel");
+      dock.BuyEquipment(refuel);
+      dock.BuyEquipment(refuel);
+      Assert.Equal("Your ship already has this equipment.", invalid("Invalid Purchase!"));
+    }
+
+    [Fact]
+    public void SellingTheOnlyWeaponAsksFirstThenPaysForIt()
+    {
+      game.StartDocked("Pacifist");
+      LocalEquipment.PurchasedItem laser = PersistentData.instance.Equipment.Find(item => item is LocalEquipment.PurchasedAddWeapon);
+      int money = PersistentData.instance.Money;
+      DockedScene.instance.SellEquipment(laser);
+      Assert.Equal("Confirm Sell", GameFixture.BoxTitle);
+      game.Press(Keys.Escape);                    // No
+      Assert.Contains(laser, PersistentData.instance.Equipment);
+
+      DockedScene.instance.SellEquipment(laser);  // asked only once
+      Assert.DoesNotContain(laser, PersistentData.instance.Equipment);
+      Assert.True(PersistentData.instance.Money > money);
+      Assert.Contains(LocalEquipment.instance.Items, item => item.label == laser.label);
+    }
+
+    [Fact]
+    public void BuyGoodsWithCashOrATraderTokenAndASpecialItemCountsTowardsTheRiftPortal()
+    {
+      game.StartDocked("Merchant");
+      game.CloseBoxes();
+      DockedScene dock = DockedScene.instance;
+      PersistentData.instance.Money = 1000;
+      PersistentData.instance.CombatCredibility = 100;
+      LocalGoods.AvailableItem first = (LocalGoods.AvailableItem)LocalGoods.instance.Items.Find(item => !((LocalGoods.AvailableItem)item).specialColour);
+      dock.BuyGoods(first);
+      Assert.Equal(1000 - first.template.cost, PersistentData.instance.Money);
+      Assert.Equal(1, PersistentData.instance.Hold.UsedSlots(Types.EHoldType.ECargo));
+
+      // with a Trader Token the dock asks; Yes pays with the token
+      PersistentData.instance.TraderTokens = 1;
+      LocalGoods.AvailableItem second = (LocalGoods.AvailableItem)LocalGoods.instance.Items.Find(item => !((LocalGoods.AvailableItem)item).specialColour);
+      game.Choose(dock, "Goods", "Buy Goods", second.template.name);
+      Assert.Equal("Trader Tokens", GameFixture.BoxTitle);
+      game.Press(Keys.Enter);
+      game.Game.Step(2);
+      Assert.Equal(0, PersistentData.instance.TraderTokens);
+      Assert.Equal(1000 - first.template.cost, PersistentData.instance.Money);
+      Assert.Equal(2, PersistentData.instance.Goods.Count);
+
+      // this planet's special item (one of the galaxy's six placed here), which takes no hold
+      if (!PersistentData.instance.SpecialItems.Available.Contains(0))
+        PersistentData.instance.SpecialItems.Available[0] = 0;
+      LocalGoods.instance.initForLocalSystem();
+      LocalGoods.AvailableItem special = (LocalGoods.AvailableItem)LocalGoods.instance.Items.Find(item => ((LocalGoods.AvailableItem)item).specialColour);
+      int left = PersistentData.instance.SpecialItems.Available.Count - 1;
+      dock.BuyGoods(special);
+      Assert.IsType<SpecialItemMessageBoxScene>(GameFixture.LastScene);
+      Assert.Contains(0, PersistentData.instance.SpecialItems.Purchased);
+      Assert.Equal(left, PersistentData.instance.SpecialItems.Available.Count);
+      Assert.Equal(GamerPresenceMode.Score, Gamer.SignedInGamers[PlayerIndex.One].Presence.PresenceMode);
+    }
+
+    [Fact]
+    public void SellGoodsPaysTheLocalPriceTripleForDesiredGoodsAndMilitaryRefusesIllegalGoods()
+    {
+      game.StartDocked("Smuggler");
+      PersistentData.instance.Money = 1000;
+      PersistentData.instance.CombatCredibility = 100;
+      Universe.Galaxy here = Universe.instance.getCurrentSystemInCurrentCluster();
+      LocalGoods.AvailableItem goods = (LocalGoods.AvailableItem)LocalGoods.instance.Items.Find(item => !((LocalGoods.AvailableItem)item).specialColour);
+      DockedScene.instance.BuyGoods(goods);
+      LocalGoods.PurchasedItem bought = PersistentData.instance.Goods[0];
+      PersistentData.instance.TraderCredibility = 50;
+      int money = PersistentData.instance.Money, trader = PersistentData.instance.TraderCredibility;
+
+      here.government = Types.EGovernment.EMilitary;
+      bought.template.legal = false;
+      DockedScene.instance.SellGoods(bought);
+      Assert.StartsWith("As upstanding citizens of a Military Government", invalid("Invalid Sale!"));
+      bought.template.legal = true;
+
+      DockedScene.instance.SellGoods(bought);
+      Assert.Equal("Goods Sold", GameFixture.BoxTitle);
+      int price = PersistentData.instance.Money - money;
+      Assert.Equal(trader + (int)System.Math.Ceiling((price - bought.template.cost) * 0.5f), PersistentData.instance.TraderCredibility);
+      Assert.Empty(PersistentData.instance.Goods);
+      MessageBoxScene.CloseMessageBox();
+
+      // the same goods wanted here (Insider Dealing bought): three times the price, and a Trader Token
+      if (here.desiredGoods == null)
+        here.desiredGoods = new Universe.Galaxy.DesiredGoods();
+      PersistentData.instance.DesiredGoods[here.index] = PersistentData.EDesiredGoodsState.EPurchased;
+      PersistentData.instance.Goods.Add(bought);
+      PersistentData.instance.Hold.Store(bought.template.holdType);
+      bought.template.name = here.desiredGoods.GetDesiredGoods().name;
+      money = PersistentData.instance.Money;
+      int tokens = PersistentData.instance.TraderTokens;
+      DockedScene.instance.SellGoods(bought);
+      Assert.Equal("Desired Goods Sold!", GameFixture.BoxTitle);
+      Assert.Equal(money + 3 * price, PersistentData.instance.Money);
+      Assert.Equal(tokens + 1, PersistentData.instance.TraderTokens);
+    }
+  
+    static LocalGossip.AvailableItem gossipOffered(string label)
+    {
+      return offered<LocalGossip.AvailableItem>(LocalGossip.instance.Items, LocalGossip.instance.initForLocalSystem, label);
+    }
+
+    static int count(bool[] flags)
+    {
+      return System.Array.FindAll(flags, flag => flag).Length;
+    }
+
+    [Fact]
+    public void EachKindOfCanteenGossipTakesEffectWhenBought()
+    {
+      game.StartDocked("Listener");
+      DockedScene dock = DockedScene.instance;
+      PersistentData.instance.Money = 1000;
+      PersistentData.instance.CombatCredibility = 100;
+      Universe.instance.getCurrentSystemInCurrentCluster().stability = Types.EStability.EStable;   // signatures are sold here
+
+      int planetsKnown = count(PersistentData.instance.SystemInfo);
+      dock.BuyGossip(gossipOffered("Planet Info"));
+      Assert.StartsWith("Planet info for ", invalid("Planet Information"));
+      Assert.Equal(planetsKnown + 1, count(PersistentData.instance.SystemInfo));
+
+      dock.BuyGossip(gossipOffered("Insider Dealing"));
+      Assert.Equal("Insider Dealing Info", GameFixture.BoxTitle);
+      MessageBoxScene.CloseMessageBox();
+      Assert.Contains(PersistentData.EDesiredGoodsState.EPurchased, PersistentData.instance.DesiredGoods);
+
+      dock.BuyGossip(gossipOffered("Dragon Location"));
+      MessageBoxScene.CloseMessageBox();
+      Assert.Equal(Universe.instance.getCurrentCluster().DragonIndex, PersistentData.instance.DragonLocation);
+
+      dock.BuyGossip(gossipOffered("Dragon Signature"));
+      MessageBoxScene.CloseMessageBox();
+      Assert.Contains(PersistentData.instance.Gossip, item => item is LocalGossip.PurchasedDragonSignature);
+
+      dock.BuyGossip(gossipOffered(Universe.instance.getCurrentSpecialItem() + " Location"));
+      MessageBoxScene.CloseMessageBox();
+      Assert.Contains(PersistentData.instance.Gossip, item => item.specialItemSystem >= 0);
+      Assert.True(PersistentData.instance.Money < 1000);
+
+      PersistentData.instance.Money = 0;
+      dock.BuyGossip(gossipOffered("Planet Info"));
+      Assert.StartsWith("Not enough Cash", invalid("Invalid Purchase!"));
+    }
+
+    [Fact]
+    public void LaunchRebuildsTheShipWithItsEquipmentAndRefuels()
+    {
+      game.StartDocked("Mechanic");
+      PersistentData.instance.Money = 1000;
+      PersistentData.instance.TraderCredibility = 100;
+      DockedScene.instance.BuyEquipment(equipmentOffered("Replenish Fuel"));
+      MainShip docked = MainShip.instance;
+      PersistentData.instance.Fuel = 0.0f;
+
+      DockedScene.instance.Launch();
+      game.Game.Step(2);
+      Assert.NotSame(docked, MainShip.instance);
+      Assert.Equal(MainShip.instance.ThrustModule.BurnTime, PersistentData.instance.Fuel);
+      Assert.Contains(MainShip.instance.Modules, module => module is UserInputWeaponModule);
+
+      // the Replenish Fuel equipment refills the tank in flight
+      PersistentData.instance.Fuel = 0.0f;
+      game.Game.Step(240);
+      Assert.InRange(PersistentData.instance.Fuel, 0.9f, 1.1f);
+    }
+
+    [Fact]
+    public void HelpAndTheDetailsOfEachKindOfItemOpenFromTheDock()
+    {
+      game.StartDocked("Reader");
+      game.CloseBoxes();
+      game.Press(Keys.Y);                         // help on the focused item, Objectives
+      Assert.Equal("Objectives", GameFixture.BoxTitle);
+      game.Press(Keys.Escape);
+
+      game.Choose(DockedScene.instance, "Objectives", "Get Objective", "Cargo");
+      game.CloseBoxes();
+      game.Press(Keys.X);                         // details of the focused objective
+      Assert.Equal("Cargo details", GameFixture.BoxTitle);
+      game.Press(Keys.Escape);
+
+      PersistentData.instance.CombatCredibility = 100;
+      GenericDockItem[] items =
+      {
+        GameFixture.ObjectiveOffered("Transport"), GameFixture.ObjectiveOffered("Escort"),
+        LocalGoods.instance.Items[0], PersistentData.instance.Equipment.Find(item => item is LocalEquipment.PurchasedAddWeapon),
+        equipmentOffered("Extra hold"),
+      };
+      string[] titles = { "Transport details", "Escort details", "Goods details", "Needle Laser", "Extra hold" };
+      for (int i = 0; i < items.Length; i++)
+      {
+        Help.instance.DisplayHelp(items[i].DetailsMessage, items[i]);
+        game.Game.RunOneFrame();
+        Assert.Equal(titles[i], GameFixture.BoxTitle);
+        MessageBoxScene.CloseMessageBox();
+        game.Game.Step(1);
+      }
     }
   }
 }
