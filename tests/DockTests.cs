@@ -74,19 +74,6 @@ namespace FinalRift.Tests
       return text;
     }
 
-    // the dock's own item with this label: its list drawn again, as on each visit, until it offers one
-    static T offered<T>(System.Collections.IList items, System.Action drawAgain, string label) where T : GenericDockItem
-    {
-      for (int n = 0; n < 300; n++)
-      {
-        foreach (GenericDockItem item in items)
-          if (item.label == label)
-            return (T)item;
-        drawAgain();
-      }
-      throw new Xunit.Sdk.XunitException("the dock offers no " + label);
-    }
-
     [Fact]
     public void GetObjectiveTakesItOnOrSaysWhyNot()
     {
@@ -145,12 +132,6 @@ namespace FinalRift.Tests
       Assert.True(PersistentData.instance.TraderCredibility < 100 || PersistentData.instance.CombatCredibility < 100);
     }
 
-    LocalEquipment.AvailableItem equipmentOffered(string label)
-    {
-      Universe.instance.getCurrentSystemInCurrentCluster().tech = 10;      // a planet of the highest tech
-      return offered<LocalEquipment.AvailableItem>(LocalEquipment.instance.Items, LocalEquipment.instance.initForLocalSystem, label);
-    }
-
     [Fact]
     public void BuyEquipmentChargesCashOrSaysWhyNotAndTrialModeRefusesTwoItems()
     {
@@ -158,12 +139,12 @@ namespace FinalRift.Tests
       DockedScene dock = DockedScene.instance;
       PersistentData.instance.TraderCredibility = 100;
       PersistentData.instance.CombatCredibility = 100;
-      dock.BuyEquipment(equipmentOffered("Targeting Computer"));
+      dock.BuyEquipment(GameFixture.EquipmentOffered("Targeting Computer"));
       Assert.Equal("Unable to purchase this equipment in Trial mode!", invalid("Invalid Purchase!"));
-      dock.BuyEquipment(equipmentOffered("Improved Energy Cell"));
+      dock.BuyEquipment(GameFixture.EquipmentOffered("Improved Energy Cell"));
       Assert.Equal("Unable to purchase this equipment in Trial mode!", invalid("Invalid Purchase!"));
 
-      LocalEquipment.AvailableItem hold = equipmentOffered("Extra hold");
+      LocalEquipment.AvailableItem hold = GameFixture.EquipmentOffered("Extra hold");
       PersistentData.instance.Money = 0;
       dock.BuyEquipment(hold);
       Assert.StartsWith("Not enough Cash", invalid("Invalid Purchase!"));
@@ -177,11 +158,11 @@ namespace FinalRift.Tests
       Assert.False(MessageBoxScene.MessageBoxSceneActive);
       Assert.True(PersistentData.instance.Money < 1000);
       Assert.Contains(PersistentData.instance.Equipment, item => item.label == "Extra hold");
-      dock.BuyEquipment(equipmentOffered("Mine Detector"));
+      dock.BuyEquipment(GameFixture.EquipmentOffered("Mine Detector"));
       Assert.StartsWith("An Upgraded Radar is required", invalid("Invalid Purchase!"));
-      dock.BuyEquipment(equipmentOffered("Snare Laser"));
+      dock.BuyEquipment(GameFixture.EquipmentOffered("Snare Laser"));
       Assert.StartsWith("This equipment is locked!", invalid("Invalid Purchase!"));
-      LocalEquipment.AvailableItem refuel = equipmentOffered("Replenish Fuel");
+      LocalEquipment.AvailableItem refuel = GameFixture.EquipmentOffered("Replenish Fuel");
       dock.BuyEquipment(refuel);
       dock.BuyEquipment(refuel);
       Assert.Equal("Your ship already has this equipment.", invalid("Invalid Purchase!"));
@@ -284,7 +265,7 @@ namespace FinalRift.Tests
   
     static LocalGossip.AvailableItem gossipOffered(string label)
     {
-      return offered<LocalGossip.AvailableItem>(LocalGossip.instance.Items, LocalGossip.instance.initForLocalSystem, label);
+      return GameFixture.Offered<LocalGossip.AvailableItem>(LocalGossip.instance.Items, LocalGossip.instance.initForLocalSystem, label);
     }
 
     static int count(bool[] flags)
@@ -335,7 +316,7 @@ namespace FinalRift.Tests
       game.StartDocked("Mechanic");
       PersistentData.instance.Money = 1000;
       PersistentData.instance.TraderCredibility = 100;
-      DockedScene.instance.BuyEquipment(equipmentOffered("Replenish Fuel"));
+      DockedScene.instance.BuyEquipment(GameFixture.EquipmentOffered("Replenish Fuel"));
       MainShip docked = MainShip.instance;
       PersistentData.instance.Fuel = 0.0f;
 
@@ -371,7 +352,7 @@ namespace FinalRift.Tests
       {
         GameFixture.ObjectiveOffered("Transport"), GameFixture.ObjectiveOffered("Escort"),
         LocalGoods.instance.Items[0], PersistentData.instance.Equipment.Find(item => item is LocalEquipment.PurchasedAddWeapon),
-        equipmentOffered("Extra hold"),
+        GameFixture.EquipmentOffered("Extra hold"),
       };
       string[] titles = { "Transport details", "Escort details", "Goods details", "Needle Laser", "Extra hold" };
       for (int i = 0; i < items.Length; i++)

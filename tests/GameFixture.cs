@@ -98,14 +98,81 @@ namespace FinalRift.Tests
     // the dock's own objective with this label: its list drawn again, as on arriving here, until it offers one
     public static LocalObjectives.AvailableItem ObjectiveOffered(string label)
     {
+      return ObjectiveOffered(label, item => true);
+    }
+
+    public static LocalObjectives.AvailableItem ObjectiveOffered(string label, Predicate<LocalObjectives.Item> fits)
+    {
       for (int n = 0; n < 200; n++)
       {
-        LocalObjectives.Item offer = LocalObjectives.instance.Items.Find(item => item.label == label);
+        LocalObjectives.Item offer = LocalObjectives.instance.Items.Find(item => item.label == label && fits(item));
         if (offer != null)
           return (LocalObjectives.AvailableItem)offer;
         LocalObjectives.instance.initForLocalSystem(SpaceScene.EInitType.ENewGame);
       }
       throw new Xunit.Sdk.XunitException("no " + label + " objective offered");
+    }
+
+    // the gates of a portal, in the order they must be flown
+    public static List<Vector3> Gates(ModuleObject portal)
+    {
+      List<Vector3> centres = new List<Vector3>();
+      foreach (MyFramework.Module module in portal.Modules)
+        if (module is GateModule)
+          centres.Add(((BoundingSphere)typeof(GateModule).GetField("boundingSphere", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(module)).Center);
+      return centres;
+    }
+
+    // a destination chosen as the map does it, and the gates of the portal that the space scene builds
+    public List<Vector3> PortalTo(int destination)
+    {
+      PersistentData.instance.SelectSystem = destination;
+      PersistentData.instance.SystemWarpSelected = destination;
+      Game.Step(1);
+      return Gates((ModuleObject)typeof(SpaceScene).GetField("portal", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SpaceScene.spaceScene));
+    }
+
+    public void FlyThrough(Vector3 gate)
+    {
+      Matrix world = MainShip.instance.World;
+      world.Translation = gate;
+      MainShip.instance.World = world;
+      Game.Step(2);                               // the gate counts it, then the portal
+    }
+
+    // flown from here to a linked planet through the portal, then into its dock
+    public void WarpTo(int destination)
+    {
+      foreach (Vector3 gate in PortalTo(destination))
+        FlyThrough(gate);
+      Game.Step(150);
+      CloseBoxes();
+    }
+
+    public void Dock()
+    {
+      Matrix port = DockModule.instance.GetDockPosition();
+      MainShip.instance.World = Matrix.CreateWorld(port.Translation + port.Forward * 0.1f, port.Backward, Vector3.Up);
+      Game.Step(2);
+    }
+
+    // the dock's own item with this label: its list drawn again, as on each visit, until it offers one
+    public static T Offered<T>(System.Collections.IList items, Action drawAgain, string label) where T : GenericDockItem
+    {
+      for (int n = 0; n < 300; n++)
+      {
+        foreach (GenericDockItem item in items)
+          if (item.label == label)
+            return (T)item;
+        drawAgain();
+      }
+      throw new Xunit.Sdk.XunitException("the dock offers no " + label);
+    }
+
+    public static LocalEquipment.AvailableItem EquipmentOffered(string label)
+    {
+      Universe.instance.getCurrentSystemInCurrentCluster().tech = 10;      // a planet of the highest tech
+      return Offered<LocalEquipment.AvailableItem>(LocalEquipment.instance.Items, LocalEquipment.instance.initForLocalSystem, label);
     }
 
     public static List<Scene> Scenes

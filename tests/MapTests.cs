@@ -97,33 +97,6 @@ namespace FinalRift.Tests
       Assert.NotNull(read<ModuleObject>(SpaceScene.spaceScene, typeof(SpaceScene), "portal"));
     }
 
-    // the gates of the portal, in the order they must be flown
-    static List<Vector3> gates(ModuleObject portal)
-    {
-      List<Vector3> centres = new List<Vector3>();
-      foreach (MyFramework.Module module in portal.Modules)
-        if (module is GateModule)
-          centres.Add(read<BoundingSphere>(module, typeof(GateModule), "boundingSphere").Center);
-      return centres;
-    }
-
-    // a destination chosen as the map does it, and the portal it builds
-    List<Vector3> portalTo(int destination)
-    {
-      PersistentData.instance.SelectSystem = destination;
-      PersistentData.instance.SystemWarpSelected = destination;
-      game.Game.Step(1);
-      return gates(read<ModuleObject>(SpaceScene.spaceScene, typeof(SpaceScene), "portal"));
-    }
-
-    void flyThrough(Vector3 gate)
-    {
-      Matrix world = MainShip.instance.World;
-      world.Translation = gate;
-      MainShip.instance.World = world;
-      game.Game.Step(2);                          // the gate counts it, then the portal
-    }
-
     static bool hudShows(string text)
     {
       return HUDTextScene.instance.SceneText.List.Exists(entry => entry.str == text);
@@ -134,10 +107,10 @@ namespace FinalRift.Tests
     {
       game.Launch("Navigator");
       int destination = Universe.instance.getCurrentCluster().getLinksFrom(0)[0];
-      List<Vector3> path = portalTo(destination);
+      List<Vector3> path = game.PortalTo(destination);
       Assert.InRange(path.Count, 10, 26);
       foreach (Vector3 gate in path)
-        flyThrough(gate);
+        game.FlyThrough(gate);
       Assert.True(hudShows("Warp sequence 100% complete"));
 
       game.Game.Step(150);
@@ -150,13 +123,13 @@ namespace FinalRift.Tests
     {
       game.Launch("Navigator");
       int destination = Universe.instance.getCurrentCluster().getLinksFrom(0)[0];
-      List<Vector3> path = portalTo(destination);
-      flyThrough(path[1]);
+      List<Vector3> path = game.PortalTo(destination);
+      game.FlyThrough(path[1]);
       Assert.True(hudShows("Warp sequence incomplete"));
 
-      path = portalTo(destination);
-      flyThrough(path[0]);
-      flyThrough(path[1]);
+      path = game.PortalTo(destination);
+      game.FlyThrough(path[0]);
+      game.FlyThrough(path[1]);
       Assert.Contains(HUDTextScene.instance.SceneText.List, entry => entry.str.StartsWith("Warp sequence ") && entry.str.EndsWith("% complete"));
       MainShip.instance.World *= Matrix.CreateTranslation(50.0f, 0.0f, 0.0f);   // off the portal's line
       game.Game.Step(320);                        // no gate for longer than the 5 s of a first warp
@@ -172,8 +145,8 @@ namespace FinalRift.Tests
       Scene.activeScene = SpaceScene.spaceScene;
       ModuleObject portal = ObjectFactory.instance.CreatePortal(true);
       Scene.activeScene = null;
-      foreach (Vector3 gate in gates(portal))
-        flyThrough(gate);
+      foreach (Vector3 gate in GameFixture.Gates(portal))
+        game.FlyThrough(gate);
       game.Game.Step(150);
     }
 
@@ -214,10 +187,10 @@ namespace FinalRift.Tests
     {
       game.Launch("Ambushed");
       int destination = Universe.instance.getCurrentCluster().getLinksFrom(0)[0];
-      List<Vector3> path = portalTo(destination);
+      List<Vector3> path = game.PortalTo(destination);
       PersistentData.instance.Ambush = true;      // the warp lands in an ambush
       foreach (Vector3 gate in path)
-        flyThrough(gate);
+        game.FlyThrough(gate);
       game.Game.Step(150);
       AmbushScene ambush = Assert.IsType<AmbushScene>(SpaceScene.spaceScene);
 

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Microsoft.Xna.Framework;
 using MyFramework;
 using SpaceShooter;
 using Xunit;
@@ -14,20 +17,174 @@ namespace FinalRift.Tests
       game = fixture;
     }
 
+    // docked at the home base with the creds that objectives ask for, after the first warp
+    void startDocked(string name)
+    {
+      game.StartDocked(name);
+      game.CloseBoxes();
+      PersistentData.instance.SetHint(PersistentData.EHint.EFirstWarp);
+      PersistentData.instance.TraderCredibility = 100;
+      PersistentData.instance.CombatCredibility = 100;
+    }
+
     void launch()
     {
       DockedScene.instance.Launch();
-      for (int frame = 0; frame < 5; frame++)
-        game.Game.RunOneFrame();
+      game.Game.Step(3);
+      game.CloseBoxes();
+    }
+
+    static List<int> linksFrom(int system)
+    {
+      return Universe.instance.getCurrentCluster().getLinksFrom(system);
+    }
+
+    static HullModule hullOf(ModuleObject ship)
+    {
+      return (HullModule)ship.Modules.Find(m => m is HullModule);
+    }
+
+    // destroyed by the player
+    static void destroy(ModuleObject ship, HullModule.EDamageType type)
+    {
+      hullOf(ship).DoDamage(100000, type, ship.World.Translation, Vector3.Forward, MainShip.instance.Id);
+    }
+
+    static ModuleObject inSpace(System.Func<ModuleObject> create)
+    {
+      Scene.activeScene = SpaceScene.spaceScene;
+      ModuleObject created = create();
+      Scene.activeScene = null;
+      return created;
+    }
+
+    [Fact]
+    public void BountyPaysWhenThePlayerDestroysTheTargetAndIsLostToAnyoneElse()
+    {
+      startDocked("Hunter");
+      // two bounty ships in the system (more made as the space scene makes them, where fewer are about)
+      for (int i = 0; i < 2 && LocalObjectives.instance.Items.FindAll(item => item.label == "Bounty").Count < 2; i++)
+        inSpace(() => ObjectFactory.instance.CreateRandomShip(new ObjectFactory.RandomShipInfo
+          { world = Matrix.CreateTranslation(40 + 10 * i, 0, 0), bountyPercentage = 1.0f }));
+      List<ModuleObject> targets = new List<ModuleObject>();
+      foreach (LocalObjectives.AvailableBounty offer in LocalObjectives.instance.Items.FindAll(item => item.label == "Bounty"))
+      {
+        targets.Add(ModuleObject.GetObject(offer.id));
+        DockedScene.instance.BuyObjective(offer);
+      }
+      Assert.Equal(2, PersistentData.instance.Objectives.Count);
+      LocalObjectives.PurchasedBounty first = (LocalObjectives.PurchasedBounty)PersistentData.instance.Objectives[0];
+      launch();
+
+      int money = PersistentData.instance.Money;
+      destroy(targets[0], HullModule.EDamageType.ECollision);
+      Assert.Equal(money + first.bountyTemplate.bounty, PersistentData.instance.Money);
+      hullOf(targets[1]).DoDamage(100000, HullModule.EDamageType.ECollision, Vector3.Zero, Vector3.Forward, -1);
+      Assert.Equal(money + first.bountyTemplate.bounty, PersistentData.instance.Money);
+      Assert.Empty(PersistentData.instance.Objectives);
+    }
+
+    [Fact]
+    public void CargoDeliveredOnDockingAtItsDestinationPays()
+    {
+      startDocked("Hauler");
+      DockedScene.instance.BuyObjective(GameFixture.ObjectiveOffered("Cargo",
+        offer => linksFrom(0).Contains(((LocalObjectives.AvailableCargo)offer).template.destinationIndex)));
+      LocalObjectives.PurchasedCargo cargo = (LocalObjectives.PurchasedCargo)PersistentData.instance.Objectives[0];
+      launch();
+      game.WarpTo(cargo.template.destinationIndex);
+      int money = PersistentData.instance.Money, combatCred = PersistentData.instance.CombatCredibility;
+      game.Dock();
+
+      ObjectivesDeliveredScene delivered = Assert.IsType<ObjectivesDeliveredScene>(GameFixture.Scenes.Find(scene => scene is ObjectivesDeliveredScene));
+      Assert.Contains("Cash: " + cargo.template.reward, delivered.Objectives[0].res);
+      Assert.Equal(money + cargo.template.rewardValue, PersistentData.instance.Money);
+      Assert.Equal(combatCred + (int)(cargo.template.riskValue * 50), PersistentData.instance.CombatCredibility);
+      Assert.Empty(PersistentData.instance.Objectives);
+      Assert.Equal(0, PersistentData.instance.Hold.UsedSlots(Types.EHoldType.ECargo));
+    }
+
+    [Fact]
+    public void PassengersThreeWarpsLateDoNotPay()
+    {
+      startDocked("Ferry");
+      PersistentData.instance.Money = 1000;
+      DockedScene.instance.BuyEquipment(GameFixture.EquipmentOffered("Convert hold"));
+      DockedScene.instance.Launch();              // the berth is fitted at launch
+      game.Game.Step(3);
+      game.CloseBoxes();
+      int away = linksFrom(0)[0];
+      game.WarpTo(away);
+      game.Dock();
+      game.CloseBoxes();
+      DockedScene.instance.BuyObjective(GameFixture.ObjectiveOffered("Transport",
+        offer => ((LocalObjectives.AvailableCargo)offer).template.destinationIndex != 0));
+      LocalObjectives.PurchasedPassengers passengers = (LocalObjectives.PurchasedPassengers)PersistentData.instance.Objectives[0];
+      int money = PersistentData.instance.Money;
+      launch();
+      for (int warp = 0; warp < 3; warp++)
+        game.WarpTo(warp % 2 == 0 ? 0 : away);
+      game.Dock();
+
+      ObjectivesDeliveredScene delivered = (ObjectivesDeliveredScene)GameFixture.Scenes.Find(scene => scene is ObjectivesDeliveredScene);
+      Assert.Equal(passengers.template.type + " not transported in time, they're not paying!", delivered.Objectives[0].error);
+      Assert.Equal(money, PersistentData.instance.Money);
+      Assert.Empty(PersistentData.instance.Objectives);
+    }
+  
+    static IEnumerable<ModuleObject> shipsInSpace()
+    {
+      FieldInfo list = typeof(ModuleObject).GetField("list", BindingFlags.NonPublic | BindingFlags.Static);
+      foreach (ModuleObject obj in new List<ModuleObject>(((Dictionary<int, ModuleObject>)list.GetValue(null)).Values))
+        if (!obj.Remove && obj != MainShip.instance && obj.Modules.Exists(m => m is SmallShipHullModule))
+          yield return obj;
+    }
+
+    // the escort kept safe: every other ship about is destroyed (not by the player) as the time goes by
+    void defendUntil(ModuleObject escort, System.Func<bool> done, int seconds)
+    {
+      for (int second = 0; second < seconds && !done(); second++)
+      {
+        foreach (ModuleObject ship in shipsInSpace())
+          if (ship != escort)
+            hullOf(ship).DoDamage(100000, HullModule.EDamageType.ECollision, ship.World.Translation, Vector3.Forward, -1);
+        game.Game.Step(60);
+      }
+    }
+
+    [Fact]
+    public void EscortPaysWhenItWarpsOutAndIsLostWhenDestroyed()
+    {
+      startDocked("Guardian");
+      DockedScene.instance.BuyObjective(GameFixture.ObjectiveOffered("Escort"));
+      LocalObjectives.PurchasedEscort escort = (LocalObjectives.PurchasedEscort)PersistentData.instance.Objectives[0];
+      int money = PersistentData.instance.Money, combatCred = PersistentData.instance.CombatCredibility, tokens = PersistentData.instance.TraderTokens;
+      launch();
+      ModuleObject lifter = ModuleObject.GetObject(escort.escortTarget);
+      defendUntil(lifter, () => PersistentData.instance.Objectives.Count == 0, 250);
+      Assert.Contains(GameFixture.Scenes, scene => scene is EscortCompleteScene);
+      Assert.Equal(money + escort.template.reward, PersistentData.instance.Money);
+      Assert.Equal(combatCred + (int)(5f + 10f * escort.template.risk), PersistentData.instance.CombatCredibility);
+      Assert.Equal(tokens + 1, PersistentData.instance.TraderTokens);
+      game.CloseBoxes();
+
+      game.Dock();
+      DockedScene.instance.BuyObjective(GameFixture.ObjectiveOffered("Escort"));
+      escort = (LocalObjectives.PurchasedEscort)PersistentData.instance.Objectives[0];
+      combatCred = PersistentData.instance.CombatCredibility;
+      launch();
+      lifter = ModuleObject.GetObject(escort.escortTarget);
+      hullOf(lifter).DoDamage(100000, HullModule.EDamageType.EWeapon, lifter.World.Translation, Vector3.Forward, -1);
+      Assert.Empty(PersistentData.instance.Objectives);
+      Assert.Equal(combatCred - (int)(escort.template.risk * 30), PersistentData.instance.CombatCredibility);
     }
 
     [Fact]
     public void EscortCancelledByDockingWarpsOutAtTheEndOfItsTimerWithThePenaltyOnce()
     {
-      game.StartDocked("Escort");
+      startDocked("Escort");
       PersistentData.instance.CombatCredibility = 40;
       PersistentData.instance.TraderCredibility = 40;
-      PersistentData.instance.SetHint(PersistentData.EHint.EFirstWarp);      // objectives open after the first warp
       DockedScene.instance.BuyObjective(GameFixture.ObjectiveOffered("Escort"));
       LocalObjectives.PurchasedEscort escort = (LocalObjectives.PurchasedEscort)PersistentData.instance.Objectives[0];
       int combatLoss = (int)(escort.template.risk * 30), traderLoss = combatLoss / 2;
@@ -48,6 +205,48 @@ namespace FinalRift.Tests
       Assert.True(lifter.Remove);
       Assert.Equal(money, PersistentData.instance.Money);
       Assert.Equal(40 - combatLoss, PersistentData.instance.CombatCredibility);
+    }
+
+    [Fact]
+    public void HiredGunCapitalShipFallsOnlyToTheLoanedIonCannonAndPays()
+    {
+      startDocked("Mercenary");
+      // a planet at war with a neighbour, in a galaxy (the fourth) where its target is a capital ship
+      PersistentData.instance.CurrentCluster = 3;
+      Universe.Galaxy here = Universe.instance.getCurrentSystemInCurrentCluster();
+      int enemy = linksFrom(0)[0];
+      here.status = Types.EStatus.EWar;
+      here.statusGalaxy = enemy;
+      if (!PersistentData.instance.SpecialItems.Available.Contains(0))
+        PersistentData.instance.SpecialItems.Available[0] = 0;
+      DockedScene.instance.BuyObjective(GameFixture.ObjectiveOffered("Hired Gun"));
+      Assert.Equal("Extra Equipment!", GameFixture.BoxTitle);
+      LocalObjectives.PurchasedInfiltrate hiredGun = (LocalObjectives.PurchasedInfiltrate)PersistentData.instance.Objectives[0];
+      launch();
+      Assert.Contains(MainShip.instance.Modules, m => m is UserInputWeaponModule && ((WeaponModule)m).GetType() == typeof(UserInputWeaponModule));
+      game.WarpTo(enemy);
+
+      ModuleObject capital = ModuleObject.GetObject(hiredGun.target);
+      Assert.Contains(capital.Modules, m => m is CapitalShipHullModule);
+      HullModule hull = hullOf(capital);
+      int health = hull.Health;
+      hull.DoDamage(50, HullModule.EDamageType.EWeapon, capital.World.Translation, Vector3.Forward, MainShip.instance.Id);
+      Assert.Equal(health, hull.Health);
+
+      // once hit by the ion cannon it launches its fighters, and falls
+      int fighters = System.Linq.Enumerable.Count(shipsInSpace());
+      hull.DoDamage(1, HullModule.EDamageType.EAntiCapitalWeapon, capital.World.Translation, Vector3.Forward, MainShip.instance.Id);
+      for (int frame = 0; frame < 600 && System.Linq.Enumerable.Count(shipsInSpace()) == fighters; frame++)
+        game.Game.Step(1);
+      Assert.True(System.Linq.Enumerable.Count(shipsInSpace()) > fighters);
+      int money = PersistentData.instance.Money;
+      destroy(capital, HullModule.EDamageType.EAntiCapitalWeapon);
+      game.Game.Step(5 * 60);
+      Assert.Contains(GameFixture.Scenes, scene => scene is HiredGunRewardScene);
+      Assert.Equal(money + hiredGun.template.bountyTemplate.bounty, PersistentData.instance.Money);
+      Assert.True(PersistentData.instance.InfiltrationsCompleted[0]);
+      Assert.True(StoryScene.hiredGun);
+      StoryScene.hiredGun = false;
     }
   }
 }
