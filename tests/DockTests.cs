@@ -123,13 +123,15 @@ namespace FinalRift.Tests
       PersistentData.instance.TraderCredibility = 100;
       PersistentData.instance.CombatCredibility = 100;
       DockedScene.instance.BuyObjective(GameFixture.ObjectiveOffered("Cargo"));
-      LocalObjectives.PurchasedItem cargo = PersistentData.instance.Objectives[0];
+      LocalObjectives.PurchasedCargo cargo = (LocalObjectives.PurchasedCargo)PersistentData.instance.Objectives[0];
+      int penalty = (int)(cargo.template.riskValue * 40);
 
       DockedScene.instance.CancelObjective(cargo);
       Assert.Equal("Objectives Cancelled!", GameFixture.BoxTitle);
       Assert.Empty(PersistentData.instance.Objectives);
       Assert.Equal(0, PersistentData.instance.Hold.UsedSlots(Types.EHoldType.ECargo));
-      Assert.True(PersistentData.instance.TraderCredibility < 100 || PersistentData.instance.CombatCredibility < 100);
+      Assert.Equal(100 - penalty, PersistentData.instance.TraderCredibility);
+      Assert.Equal(100 - penalty / 2, PersistentData.instance.CombatCredibility);
     }
 
     [Fact]

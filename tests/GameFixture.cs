@@ -18,6 +18,7 @@ namespace FinalRift.Tests
     public readonly VirtualGamePad Pad;
     public readonly string Storage = Path.Combine(Path.GetTempPath(), "finalrift-tests");
     public readonly Scene SceneAfterLoading;
+    public readonly Microsoft.Xna.Framework.GamerServices.GamerPresenceMode PresenceAfterLoading;
 
     public GameFixture()
     {
@@ -30,6 +31,13 @@ namespace FinalRift.Tests
       for (int frame = 0; frame < 2000 && !Game.loaded; frame++)
         Game.RunOneFrame();
       SceneAfterLoading = LastScene;
+      PresenceAfterLoading = Presence.PresenceMode;
+    }
+
+    // the rich presence of the signed-in profile
+    public static Microsoft.Xna.Framework.GamerServices.GamerPresence Presence
+    {
+      get { return Microsoft.Xna.Framework.GamerServices.Gamer.SignedInGamers[PlayerIndex.One].Presence; }
     }
 
     public void Dispose()
@@ -188,13 +196,18 @@ namespace FinalRift.Tests
     // the title line of the message box on top
     public static string BoxTitle
     {
-      get { return (string)typeof(MessageBoxScene).GetField("title", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(LastScene); }
+      get { return (string)typeof(MessageBoxScene).GetField("title", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lastBox); }
+    }
+
+    static Scene lastBox
+    {
+      get { return Scenes.FindLast(scene => scene is MessageBoxScene); }
     }
 
     // the text under the title of the message box on top
     public static string BoxText
     {
-      get { return (string)typeof(MessageBoxScene).GetField("allText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(LastScene); }
+      get { return (string)typeof(MessageBoxScene).GetField("allText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lastBox); }
     }
 
     // a clean start: no scenes, no box, pad 1, nothing paused (scenes are taken off one at a time, as a

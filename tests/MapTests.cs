@@ -156,6 +156,8 @@ namespace FinalRift.Tests
       game.Launch("Voyager");
       flyTheRiftPortal();
       Assert.Equal(1, PersistentData.instance.CurrentCluster);
+      Assert.Equal(2, GameFixture.Presence.PresenceValue);
+      Assert.Equal(Microsoft.Xna.Framework.GamerServices.GamerPresenceMode.Level, GameFixture.Presence.PresenceMode);
       Assert.Equal(Story.Titles(Story.LevelTextIndex(1)), GameFixture.BoxTitle);
       game.Game.Step(300);
       game.Press(Keys.Escape);
@@ -175,6 +177,7 @@ namespace FinalRift.Tests
         game.Press(Keys.Escape);                  // B closes the hint boxes, then the chapter
       Assert.IsType<FinalScene>(GameFixture.LastScene);
       Assert.Contains("You have navigated all six Rifts", GameFixture.BoxText);
+      Assert.Equal(Microsoft.Xna.Framework.GamerServices.GamerPresenceMode.GameOver, GameFixture.Presence.PresenceMode);
       game.Game.Step(300);
       game.Press(Keys.Escape);
       for (int frame = 0; frame < 60 && !GameFixture.Scenes.Exists(scene => scene is FrontEndScene); frame++)

@@ -132,12 +132,15 @@ namespace FinalRift.Tests
       Assert.Empty(PersistentData.instance.Objectives);
     }
   
-    static IEnumerable<ModuleObject> shipsInSpace()
+    static List<ModuleObject> objects()
     {
       FieldInfo list = typeof(ModuleObject).GetField("list", BindingFlags.NonPublic | BindingFlags.Static);
-      foreach (ModuleObject obj in new List<ModuleObject>(((Dictionary<int, ModuleObject>)list.GetValue(null)).Values))
-        if (!obj.Remove && obj != MainShip.instance && obj.Modules.Exists(m => m is SmallShipHullModule))
-          yield return obj;
+      return new List<ModuleObject>(((Dictionary<int, ModuleObject>)list.GetValue(null)).Values).FindAll(obj => !obj.Remove);
+    }
+
+    static List<ModuleObject> shipsInSpace()
+    {
+      return objects().FindAll(obj => obj != MainShip.instance && obj.Modules.Exists(m => m is SmallShipHullModule));
     }
 
     // the escort kept safe: every other ship about is destroyed (not by the player) as the time goes by
@@ -234,11 +237,11 @@ namespace FinalRift.Tests
       Assert.Equal(health, hull.Health);
 
       // once hit by the ion cannon it launches its fighters, and falls
-      int fighters = System.Linq.Enumerable.Count(shipsInSpace());
+      int fighters = shipsInSpace().Count;
       hull.DoDamage(1, HullModule.EDamageType.EAntiCapitalWeapon, capital.World.Translation, Vector3.Forward, MainShip.instance.Id);
-      for (int frame = 0; frame < 600 && System.Linq.Enumerable.Count(shipsInSpace()) == fighters; frame++)
+      for (int frame = 0; frame < 600 && shipsInSpace().Count == fighters; frame++)
         game.Game.Step(1);
-      Assert.True(System.Linq.Enumerable.Count(shipsInSpace()) > fighters);
+      Assert.True(shipsInSpace().Count > fighters);
       int money = PersistentData.instance.Money;
       destroy(capital, HullModule.EDamageType.EAntiCapitalWeapon);
       game.Game.Step(5 * 60);
@@ -247,6 +250,125 @@ namespace FinalRift.Tests
       Assert.True(PersistentData.instance.InfiltrationsCompleted[0]);
       Assert.True(StoryScene.hiredGun);
       StoryScene.hiredGun = false;
+    }
+  
+    // a neighbour occupied by aliens or pirates, and the System Saviour objective the dock offers against it
+    LocalObjectives.PurchasedAlienSystemSaviour takeSystemSaviour(Types.EStatus occupation)
+    {
+      int occupied = linksFrom(0)[0];
+      foreach (int link in linksFrom(0))
+        Universe.instance.CurrentSystems[link].status = link == occupied ? occupation : Types.EStatus.EPeace;
+      Universe.instance.getCurrentSystemInCurrentCluster().status = Types.EStatus.EPeace;
+      DockedScene.instance.BuyObjective(GameFixture.ObjectiveOffered("System Saviour"));
+      return (LocalObjectives.PurchasedAlienSystemSaviour)PersistentData.instance.Objectives[0];
+    }
+
+    [Fact]
+    public void AlienSystemSaviourDisguisesTheShipAndTheMothershipDownedRestoresItAtHome()
+    {
+      startDocked("Saviour");
+      LocalObjectives.PurchasedAlienSystemSaviour saviour = takeSystemSaviour(Types.EStatus.EOccupiedAlien);
+      int occupied = saviour.template.destinationValue;
+      Assert.Equal(PersistentData.EDisguise.EAlien, PersistentData.instance.Disguise);
+      launch();
+      game.WarpTo(occupied);
+
+      ModuleObject mothership = ModuleObject.GetObject(saviour.target);
+      Assert.Contains(mothership.Modules, m => m is MotherShipHullModule);
+      destroy(mothership, HullModule.EDamageType.EWeapon);
+      game.Game.Step(60);
+      Assert.Equal(Types.EStatus.EPeace, Universe.instance.CurrentSystems[occupied].status);
+      LocalObjectives.PurchasedCollectShip restore = Assert.IsType<LocalObjectives.PurchasedCollectShip>(Assert.Single(PersistentData.instance.Objectives));
+
+      game.WarpTo(0);
+      int money = PersistentData.instance.Money;
+      game.Dock();
+      Assert.Equal("The Alien Mothership", GameFixture.BoxTitle);     // the story chapter, then the results
+      for (int box = 0; box < 3 && !GameFixture.Scenes.Exists(scene => scene is ObjectivesDeliveredScene); box++)
+      {
+        game.Game.Step(300);
+        game.Press(Microsoft.Xna.Framework.Input.Keys.Escape);
+      }
+      ObjectivesDeliveredScene delivered = (ObjectivesDeliveredScene)GameFixture.Scenes.Find(scene => scene is ObjectivesDeliveredScene);
+      Assert.Equal("Ship restored.", delivered.Objectives[1].obj);
+      Assert.Equal(money + restore.template.cashReward, PersistentData.instance.Money);
+      Assert.Equal(PersistentData.EDisguise.ENone, PersistentData.instance.Disguise);
+    }
+
+    [Fact]
+    public void PirateSystemSaviourAbandonedIsCancelledAndTheShipIsCollectedAtHome()
+    {
+      startDocked("Deserter");
+      LocalObjectives.PurchasedAlienSystemSaviour saviour = takeSystemSaviour(Types.EStatus.EOccupiedPirate);
+      Assert.IsType<LocalObjectives.PurchasedPirateSystemSaviour>(saviour);
+      Assert.Equal(PersistentData.EDisguise.EPirate, PersistentData.instance.Disguise);
+      launch();
+      game.WarpTo(saviour.template.destinationValue);
+      Assert.NotNull(ModuleObject.GetObject(saviour.target));    // the pirates' leader
+
+      game.WarpTo(0);                             // left without defeating them
+      Assert.IsType<LocalObjectives.PurchasedCollectShipIncomplete>(Assert.Single(PersistentData.instance.Objectives));
+      game.Dock();
+      ObjectivesDeliveredScene delivered = (ObjectivesDeliveredScene)GameFixture.Scenes.Find(scene => scene is ObjectivesDeliveredScene);
+      Assert.Equal("Ship collected.", delivered.Objectives[0].obj);
+      Assert.Equal(PersistentData.EDisguise.ENone, PersistentData.instance.Disguise);
+    }
+
+    [Fact]
+    public void SystemUnderAttackPaysForEachRaiderOnceAllAreDestroyed()
+    {
+      startDocked("Defender");
+      launch();
+      int attacked = linksFrom(0)[0];
+      Universe.instance.CurrentSystems[attacked].status = Types.EStatus.EPirateAttack;
+      PersistentData.instance.SystemValues[attacked] = 3;
+      game.WarpTo(attacked);
+      game.Game.Step(7 * 60);
+
+      int money = PersistentData.instance.Money;
+      List<int> raiders = new List<int>((List<int>)typeof(GenericInvasionObjectiveScene).GetField("targets", BindingFlags.NonPublic | BindingFlags.Instance)
+        .GetValue(SystemObjectiveScene.instance));
+      Assert.Equal(3, raiders.Count);
+      foreach (int raider in raiders)
+        destroy(ModuleObject.GetObject(raider), HullModule.EDamageType.ECollision);
+      game.Game.Step(60);
+      Assert.Contains(GameFixture.Scenes, scene => scene is SystemObjectiveCompleteScene);
+      Assert.True(PersistentData.instance.Money >= money + 3 * 8);
+      Assert.Equal(Types.EStatus.EPeace, Universe.instance.CurrentSystems[attacked].status);
+    }
+
+    [Fact]
+    public void DragonDestroyedShowsTheDragonsAndPaysCombatCredAndAToken()
+    {
+      startDocked("Slayer");
+      launch();
+      ModuleObject dragon = inSpace(() => ObjectFactory.instance.CreateDragon(Matrix.CreateTranslation(0, 0, -60)));
+      int combatCred = PersistentData.instance.CombatCredibility, tokens = PersistentData.instance.TraderTokens;
+      destroy(dragon, HullModule.EDamageType.EWeapon);
+      game.Game.Step(2);
+      Assert.Contains(GameFixture.Scenes, scene => scene is DragonMessageBoxScene);
+      Assert.True(PersistentData.instance.DragonsKilled[0]);
+      Assert.True(PersistentData.instance.CombatCredibility >= combatCred + 20);
+      Assert.Equal(tokens + 1, PersistentData.instance.TraderTokens);
+    }
+
+    [Fact]
+    public void RiftPortalIsSoldOnlyForTheWholeSetOfSpecialItemsAndOpensHere()
+    {
+      startDocked("Collector");
+      Universe.instance.getCurrentSystemInCurrentCluster().portal = true;       // the galaxy's highest-tech planet
+      LocalEquipment.AvailableItem riftPortal = GameFixture.EquipmentOffered("Rift Portal");
+      int left = PersistentData.instance.SpecialItems.Available.Count;
+      DockedScene.instance.BuyEquipment(riftPortal);
+      Assert.EndsWith("there are still " + left + " to find.", GameFixture.BoxText);
+      MessageBoxScene.CloseMessageBox();
+
+      PersistentData.instance.SpecialItems.Purchased.AddRange(PersistentData.instance.SpecialItems.Available);
+      PersistentData.instance.SpecialItems.Available.Clear();
+      DockedScene.instance.BuyEquipment(riftPortal);
+      Assert.False(MessageBoxScene.MessageBoxSceneActive);
+      Assert.Equal(0, PersistentData.instance.ClusterPortalLocation);
+      Assert.Contains(objects(), obj => obj is Portal);
     }
   }
 }
