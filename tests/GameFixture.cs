@@ -183,6 +183,13 @@ namespace FinalRift.Tests
       return Offered<LocalEquipment.AvailableItem>(LocalEquipment.instance.Items, LocalEquipment.instance.initForLocalSystem, label);
     }
 
+    // the window's events taken in, as the game's own loop does before each frame (a pad plugged or unplugged)
+    public void PumpEvents()
+    {
+      object platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
+      platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(platform, null);
+    }
+
     public static List<Scene> Scenes
     {
       get { return (List<Scene>)typeof(Scene).GetField("scenes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
