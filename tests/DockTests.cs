@@ -19,18 +19,13 @@ namespace FinalRift.Tests
       game = fixture;
     }
 
-    static T field<T>(object obj, string name)
-    {
-      return (T)obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
-    }
-
     // Hazard played with the left stick, steering the sphere back to the centre, until the results box
     void playHazard(GambleScene hazard)
     {
       Scene.AddScene(hazard, Device.instance.GraphicsDevice);
       while (GambleScene.Open)
       {
-        Vector2 aim = field<Vector2>(hazard, "dot") + field<Vector2>(hazard, "velocity") * 0.5f;
+        Vector2 aim = GameFixture.Read<Vector2>(hazard, typeof(GambleScene), "dot") + GameFixture.Read<Vector2>(hazard, typeof(GambleScene), "velocity") * 0.5f;
         game.Pad.Hold(Keys.Left, aim.X > 0.05f);
         game.Pad.Hold(Keys.Right, aim.X < -0.05f);
         game.Pad.Hold(Keys.Up, aim.Y > 0.05f);
@@ -58,11 +53,11 @@ namespace FinalRift.Tests
       game.Game.RunOneFrame();
 
       GambleDetailsScene results = Assert.IsType<GambleDetailsScene>(GameFixture.LastScene);
-      Assert.True(field<int>(results, "traderAmount") >= 5);
-      Assert.Equal(gossip.hazardText, field<string>(results, "gossip"));
+      Assert.True(GameFixture.Read<int>(results, typeof(GambleDetailsScene), "traderAmount") >= 5);
+      Assert.Equal(gossip.hazardText, GameFixture.Read<string>(results, typeof(GambleDetailsScene), "gossip"));
       Assert.Empty(LocalGossip.instance.Items);
       Assert.Equal(planetsKnown + 1, Array.FindAll(PersistentData.instance.SystemInfo, known => known).Length);
-      Assert.Equal(money + field<int>(results, "cashAmount"), PersistentData.instance.Money);
+      Assert.Equal(money + GameFixture.Read<int>(results, typeof(GambleDetailsScene), "cashAmount"), PersistentData.instance.Money);
       Assert.True(LocalGossip.AllowMoneyTransation);
     }
   

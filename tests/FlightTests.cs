@@ -18,11 +18,6 @@ namespace FinalRift.Tests
       game = fixture;
     }
 
-    static T field<T>(object obj, System.Type type, string name)
-    {
-      return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
-    }
-
     // what a key held on the stand-in pad does to the ship's controls in this scheme
     float[] controlsWhileHeld(Keys key)
     {
@@ -70,7 +65,7 @@ namespace FinalRift.Tests
     static int shotsLeft()
     {
       WeaponModule gun = (WeaponModule)MainShip.instance.Modules.Find(m => m is UserInputWeaponModule);
-      return field<int>(gun, typeof(WeaponModule), "shots");
+      return GameFixture.Read<int>(gun, typeof(WeaponModule), "shots");
     }
 
     [Fact]
@@ -111,7 +106,7 @@ namespace FinalRift.Tests
     {
       game.Launch("Pilot");
       SpaceShipHUDScene hud = (SpaceShipHUDScene)GameFixture.Scenes.Find(scene => scene is SpaceShipHUDScene);
-      Gui.Panel crosshair = field<Gui.Panel>(hud, typeof(SpaceShipHUDScene), "xhairPanel");
+      Gui.Panel crosshair = GameFixture.Read<Gui.Panel>(hud, typeof(SpaceShipHUDScene), "xhairPanel");
       game.Game.Step(2);
       Assert.False(SpaceShipInputModule.LookingBackwards);
       Assert.True(crosshair.active);
@@ -176,7 +171,7 @@ namespace FinalRift.Tests
 
     static List<int> eventShips(RandomEventModule events)
     {
-      return field<List<int>>(events, typeof(RandomEventModule), "list");
+      return GameFixture.Read<List<int>>(events, typeof(RandomEventModule), "list");
     }
 
     // the event timer run out: a warning, then 4 s later the event
@@ -258,7 +253,7 @@ namespace FinalRift.Tests
       Scene.activeScene = null;
       HullModule hull = (HullModule)pirate.Modules.Find(m => m is HullModule);
       int combatCred = PersistentData.instance.CombatCredibility;
-      int experience = field<int>(hull, typeof(HullModule), "experience");
+      int experience = GameFixture.Read<int>(hull, typeof(HullModule), "experience");
       Assert.True(experience >= 2);
 
       hull.DoDamage(hull.Health + 1000, HullModule.EDamageType.ECollision, pirate.World.Translation, Vector3.Forward, MainShip.instance.Id);

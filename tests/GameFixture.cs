@@ -190,6 +190,12 @@ namespace FinalRift.Tests
       platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(platform, null);
     }
 
+    // a private field of the game's, read as the tests look into it
+    public static T Read<T>(object obj, Type type, string name)
+    {
+      return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
+    }
+
     public static List<Scene> Scenes
     {
       get { return (List<Scene>)typeof(Scene).GetField("scenes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }

@@ -19,14 +19,9 @@ namespace FinalRift.Tests
       game = fixture;
     }
 
-    static T read<T>(object obj, Type type, string name)
-    {
-      return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
-    }
-
     static int hover
     {
-      get { return read<int>(MapScene.activeMapScene, typeof(MapScene), "hoverIndex"); }
+      get { return GameFixture.Read<int>(MapScene.activeMapScene, typeof(MapScene), "hoverIndex"); }
     }
 
     static readonly Keys[][] directions =
@@ -94,7 +89,7 @@ namespace FinalRift.Tests
       game.Press(Keys.Enter);
       Assert.Null(MapScene.activeMapScene);
       Assert.Equal(destination, PersistentData.instance.SelectSystem);
-      Assert.NotNull(read<ModuleObject>(SpaceScene.spaceScene, typeof(SpaceScene), "portal"));
+      Assert.NotNull(GameFixture.Read<ModuleObject>(SpaceScene.spaceScene, typeof(SpaceScene), "portal"));
     }
 
     static bool hudShows(string text)
@@ -206,11 +201,11 @@ namespace FinalRift.Tests
       Assert.Null(MapScene.activeMapScene);
 
       // the aliens destroyed by the player, the last one once all have warped in
-      List<int> aliens = read<List<int>>(ambush, typeof(AmbushScene), "targets");
+      List<int> aliens = GameFixture.Read<List<int>>(ambush, typeof(AmbushScene), "targets");
       HashSet<int> destroyed = new HashSet<int>();
       for (int second = 0; second < 90 && PersistentData.instance.Ambush; second++)
       {
-        bool allIn = read<int>(ambush, typeof(AmbushScene), "numAttackers") == 0;
+        bool allIn = GameFixture.Read<int>(ambush, typeof(AmbushScene), "numAttackers") == 0;
         foreach (int id in aliens)
         {
           ModuleObject alien = ModuleObject.GetObject(id);

@@ -21,11 +21,6 @@ namespace FinalRift.Tests
       game = fixture;
     }
 
-    static T read<T>(object obj, System.Type type, string name)
-    {
-      return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
-    }
-
     static InGameMenu pauseMenu
     {
       get { return (InGameMenu)GameFixture.Scenes.Find(scene => scene is InGameMenu); }
@@ -73,7 +68,7 @@ namespace FinalRift.Tests
       game.Launch("Tinkerer");
       game.Game.Step(60);
       AmbientMusicScene music = (AmbientMusicScene)GameFixture.Scenes.Find(scene => scene is AmbientMusicScene);
-      SoundEffectInstance[] loops = read<SoundEffectInstance[]>(music, typeof(AmbientMusicScene), "loops");
+      SoundEffectInstance[] loops = GameFixture.Read<SoundEffectInstance[]>(music, typeof(AmbientMusicScene), "loops");
       Assert.Equal(SoundState.Playing, System.Array.Find(loops, loop => loop != null).State);
       try
       {
@@ -89,7 +84,7 @@ namespace FinalRift.Tests
         Assert.False(Controls.instance.InvertYAxis);
         game.Press(Keys.Back);
         game.Game.Step(2);
-        Assert.Null(read<SoundEffectInstance[]>(music, typeof(AmbientMusicScene), "loops"));
+        Assert.Null(GameFixture.Read<SoundEffectInstance[]>(music, typeof(AmbientMusicScene), "loops"));
       }
       finally
       {
@@ -140,7 +135,7 @@ namespace FinalRift.Tests
 
     static List<string> hintsWaiting()
     {
-      return GameFixture.Scenes.FindAll(scene => scene is TimedHint).ConvertAll(scene => read<string>(scene, typeof(TimedHint), "text"));
+      return GameFixture.Scenes.FindAll(scene => scene is TimedHint).ConvertAll(scene => GameFixture.Read<string>(scene, typeof(TimedHint), "text"));
     }
 
     [Fact]
@@ -163,7 +158,7 @@ namespace FinalRift.Tests
 
     static SoundEffectInstance track(Scene music)
     {
-      return read<SoundEffectInstance>(music, typeof(MusicScene), "track");
+      return GameFixture.Read<SoundEffectInstance>(music, typeof(MusicScene), "track");
     }
 
     [Fact]
