@@ -113,10 +113,7 @@ namespace FinalRift.Tests
     [Fact]
     public void CancelObjectiveCostsCredAndFreesItsHold()
     {
-      game.StartDocked("Quitter");
-      PersistentData.instance.SetHint(PersistentData.EHint.EFirstWarp);
-      PersistentData.instance.TraderCredibility = 100;
-      PersistentData.instance.CombatCredibility = 100;
+      game.StartDockedAfterFirstWarp("Quitter");
       DockedScene.instance.BuyObjective(GameFixture.ObjectiveOffered("Cargo"));
       LocalObjectives.PurchasedCargo cargo = (LocalObjectives.PurchasedCargo)PersistentData.instance.Objectives[0];
       int penalty = (int)(cargo.template.riskValue * 40);

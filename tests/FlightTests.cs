@@ -21,11 +21,11 @@ namespace FinalRift.Tests
     // what a key held on the stand-in pad does to the ship's controls in this scheme
     float[] controlsWhileHeld(Keys key)
     {
-      game.Hold(key, true);
+      game.Pad.Hold(key, true);
       game.Game.Step(3);
       Controls c = Controls.instance;
       float[] values = { c.Speed(), c.Pitch(), c.Yaw(), c.Roll(), c.Shooting() ? 1 : 0, c.ReverseLooking() ? 1 : 0 };
-      game.Hold(key, false);
+      game.Pad.Hold(key, false);
       game.Game.Step(3);
       return values;
     }
@@ -74,13 +74,13 @@ namespace FinalRift.Tests
       game.Launch("Pilot");
       try
       {
-        game.Hold(Keys.E, true);                  // fire (Standard scheme)
+        game.Pad.Hold(Keys.E, true);                  // fire (Standard scheme)
         int shots = shotsLeft();
         game.Game.Step(30);
         Assert.True(shotsLeft() < shots);
 
         float fuel = PersistentData.instance.Fuel;
-        game.Hold(Keys.C, true);                  // thrust, with fire still held
+        game.Pad.Hold(Keys.C, true);                  // thrust, with fire still held
         game.Game.Step(60);
         Assert.True(MainShip.instance.ThrustModule.Thrust > 1.0f);
         Assert.InRange(PersistentData.instance.Fuel, fuel - 0.8f, fuel - 0.7f);
@@ -96,8 +96,8 @@ namespace FinalRift.Tests
       }
       finally
       {
-        game.Hold(Keys.E, false);
-        game.Hold(Keys.C, false);
+        game.Pad.Hold(Keys.E, false);
+        game.Pad.Hold(Keys.C, false);
       }
     }
 
@@ -111,9 +111,9 @@ namespace FinalRift.Tests
       Assert.False(SpaceShipInputModule.LookingBackwards);
       Assert.True(crosshair.active);
 
-      game.Hold(Keys.Q, true);                    // reverse look (Standard scheme)
+      game.Pad.Hold(Keys.Q, true);                    // reverse look (Standard scheme)
       game.Game.Step(3);
-      game.Hold(Keys.Q, false);
+      game.Pad.Hold(Keys.Q, false);
       Assert.True(SpaceShipInputModule.LookingBackwards);
       Assert.False(crosshair.active);
     }
@@ -121,13 +121,9 @@ namespace FinalRift.Tests
     [Fact]
     public void HudTabsOpenTheObjectiveDetailsOrTheEmptyHold()
     {
-      game.StartDocked("Courier");
-      PersistentData.instance.CombatCredibility = 50;
-      PersistentData.instance.SetHint(PersistentData.EHint.EFirstWarp);      // objectives open after the first warp
+      game.StartDockedAfterFirstWarp("Courier");
       DockedScene.instance.BuyObjective(GameFixture.ObjectiveOffered("Escort"));
-      DockedScene.instance.Launch();
-      game.Game.Step(3);
-      game.CloseBoxes();
+      game.LaunchFromDock();
 
       game.Press(Keys.X);                         // the first tab: the escort objective
       Assert.Equal("Escort details", GameFixture.BoxTitle);
@@ -161,10 +157,10 @@ namespace FinalRift.Tests
       Assert.DoesNotContain(hud.SceneText.List, entry => entry.str == "Adjust");
 
       int visits = PersistentData.instance.SystemsVisited[0];
-      game.Hold(Keys.Up, true);
+      game.Pad.Hold(Keys.Up, true);
       for (int frame = 0; frame < 120 && DockedScene.instance == null; frame++)
         game.Game.Step(1);
-      game.Hold(Keys.Up, false);
+      game.Pad.Hold(Keys.Up, false);
       Assert.NotNull(DockedScene.instance);
       Assert.Equal(visits + 1, PersistentData.instance.SystemsVisited[0]);
     }
@@ -190,9 +186,7 @@ namespace FinalRift.Tests
       runEventTimer(events);
       Assert.Empty(eventShips(events));
 
-      DockedScene.instance.Launch();
-      game.Game.Step(3);
-      game.CloseBoxes();
+      game.LaunchFromDock();
       events = (RandomEventModule)MainShip.instance.Modules.Find(m => m is RandomEventModule);
       runEventTimer(events);
       Assert.Single(eventShips(events));
@@ -200,9 +194,7 @@ namespace FinalRift.Tests
       Assert.InRange(Vector3.Distance(ship.World.Translation, MainShip.instance.World.Translation), 0.0f, 20.0f);
 
       // a pirate attacking the player: no event while the fight lasts
-      Scene.activeScene = SpaceScene.spaceScene;
-      ObjectFactory.instance.CreatePirateShip(MainShip.instance.World * Matrix.CreateTranslation(0, 0, -30), MainShip.instance.Id, 0.0f, 0.0f, false, null);
-      Scene.activeScene = null;
+      GameFixture.InSpace(() => ObjectFactory.instance.CreatePirateShip(MainShip.instance.World * Matrix.CreateTranslation(0, 0, -30), MainShip.instance.Id, 0.0f, 0.0f, false, null));
       for (int frame = 0; frame < 600 && MainShip.instance.RegisteredCombatObjects.List.Count == 0; frame++)
         game.Game.Step(1);
       Assert.NotEmpty(MainShip.instance.RegisteredCombatObjects.List);
@@ -248,15 +240,13 @@ namespace FinalRift.Tests
     public void KillingAShipAddsItsExperienceToCombatCredAndShowsItAfterTheFight()
     {
       game.Launch("Ace");
-      Scene.activeScene = SpaceScene.spaceScene;
-      ModuleObject pirate = ObjectFactory.instance.CreatePirateShip(MainShip.instance.World * Matrix.CreateTranslation(0, 0, -30), -1, 0.0f, 0.0f, false, null);
-      Scene.activeScene = null;
-      HullModule hull = (HullModule)pirate.Modules.Find(m => m is HullModule);
+      ModuleObject pirate = GameFixture.InSpace(() => ObjectFactory.instance.CreatePirateShip(MainShip.instance.World * Matrix.CreateTranslation(0, 0, -30), -1, 0.0f, 0.0f, false, null));
+      HullModule hull = GameFixture.HullOf(pirate);
       int combatCred = PersistentData.instance.CombatCredibility;
       int experience = GameFixture.Read<int>(hull, typeof(HullModule), "experience");
       Assert.True(experience >= 2);
 
-      hull.DoDamage(hull.Health + 1000, HullModule.EDamageType.ECollision, pirate.World.Translation, Vector3.Forward, MainShip.instance.Id);
+      GameFixture.Destroy(pirate, HullModule.EDamageType.ECollision);
       Assert.Equal(combatCred + experience, PersistentData.instance.CombatCredibility);
       CombatResultsScene results = (CombatResultsScene)GameFixture.Scenes.Find(scene => scene is CombatResultsScene);
       game.Game.Step(150);

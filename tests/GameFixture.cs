@@ -66,10 +66,9 @@ namespace FinalRift.Tests
     // menu items chosen with the stick, by label: down to each, right into its submenu, A on the last
     public void Choose(Scene menuScene, params string[] labels)
     {
-      FieldInfo active = typeof(MenuScene).GetField("activeMenu", BindingFlags.NonPublic | BindingFlags.Instance);
       for (int i = 0; i < labels.Length; i++)
       {
-        MenuScene.Menu menu = (MenuScene.Menu)active.GetValue(menuScene);
+        MenuScene.Menu menu = Read<MenuScene.Menu>(menuScene, typeof(MenuScene), "activeMenu");
         int target = menu.Items.FindIndex(item => item.label == labels[i]);
         Assert.True(target >= 0, labels[i] + " is not in the menu");
         for (int n = 0; n < menu.Items.Count && menu.CurrentIndex != target; n++)
@@ -79,13 +78,27 @@ namespace FinalRift.Tests
       }
     }
 
+    // docked at the home base with the creds that objectives ask for, after the first warp (which opens them)
+    public void StartDockedAfterFirstWarp(string name)
+    {
+      StartDocked(name);
+      CloseBoxes();
+      PersistentData.instance.SetHint(PersistentData.EHint.EFirstWarp);
+      PersistentData.instance.TraderCredibility = 100;
+      PersistentData.instance.CombatCredibility = 100;
+    }
+
     // a new game launched from the home base, the hint boxes closed
     public void Launch(string name)
     {
       StartDocked(name);
+      LaunchFromDock();
+    }
+
+    public void LaunchFromDock()
+    {
       DockedScene.instance.Launch();
-      for (int frame = 0; frame < 3; frame++)
-        Game.RunOneFrame();
+      Game.Step(3);
       CloseBoxes();
     }
 
@@ -98,27 +111,16 @@ namespace FinalRift.Tests
       }
     }
 
-    public void Hold(Keys key, bool down)
-    {
-      Pad.Hold(key, down);
-    }
-
     // the dock's own objective with this label: its list drawn again, as on arriving here, until it offers one
     public static LocalObjectives.AvailableItem ObjectiveOffered(string label)
     {
       return ObjectiveOffered(label, item => true);
     }
 
-    public static LocalObjectives.AvailableItem ObjectiveOffered(string label, Predicate<LocalObjectives.Item> fits)
+    public static LocalObjectives.AvailableItem ObjectiveOffered(string label, Predicate<LocalObjectives.AvailableItem> fits)
     {
-      for (int n = 0; n < 200; n++)
-      {
-        LocalObjectives.Item offer = LocalObjectives.instance.Items.Find(item => item.label == label && fits(item));
-        if (offer != null)
-          return (LocalObjectives.AvailableItem)offer;
-        LocalObjectives.instance.initForLocalSystem(SpaceScene.EInitType.ENewGame);
-      }
-      throw new Xunit.Sdk.XunitException("no " + label + " objective offered");
+      return Offered<LocalObjectives.AvailableItem>(LocalObjectives.instance.Items,
+        () => LocalObjectives.instance.initForLocalSystem(SpaceScene.EInitType.ENewGame), label, fits);
     }
 
     // the gates of a portal, in the order they must be flown
@@ -127,7 +129,7 @@ namespace FinalRift.Tests
       List<Vector3> centres = new List<Vector3>();
       foreach (MyFramework.Module module in portal.Modules)
         if (module is GateModule)
-          centres.Add(((BoundingSphere)typeof(GateModule).GetField("boundingSphere", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(module)).Center);
+          centres.Add(Read<BoundingSphere>(module, typeof(GateModule), "boundingSphere").Center);
       return centres;
     }
 
@@ -137,7 +139,7 @@ namespace FinalRift.Tests
       PersistentData.instance.SelectSystem = destination;
       PersistentData.instance.SystemWarpSelected = destination;
       Game.Step(1);
-      return Gates((ModuleObject)typeof(SpaceScene).GetField("portal", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SpaceScene.spaceScene));
+      return Gates(Read<ModuleObject>(SpaceScene.spaceScene, typeof(SpaceScene), "portal"));
     }
 
     public void FlyThrough(Vector3 gate)
@@ -164,13 +166,13 @@ namespace FinalRift.Tests
       Game.Step(2);
     }
 
-    // the dock's own item with this label: its list drawn again, as on each visit, until it offers one
-    public static T Offered<T>(System.Collections.IList items, Action drawAgain, string label) where T : GenericDockItem
+    // the dock's own item with this label (that fits): its list drawn again, as on each visit, until it offers one
+    public static T Offered<T>(System.Collections.IList items, Action drawAgain, string label, Predicate<T> fits = null) where T : GenericDockItem
     {
       for (int n = 0; n < 300; n++)
       {
         foreach (GenericDockItem item in items)
-          if (item.label == label)
+          if (item.label == label && (fits == null || fits((T)item)))
             return (T)item;
         drawAgain();
       }
@@ -186,8 +188,28 @@ namespace FinalRift.Tests
     // the window's events taken in, as the game's own loop does before each frame (a pad plugged or unplugged)
     public void PumpEvents()
     {
-      object platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
+      object platform = Read<object>(Game, typeof(Game), "Platform");
       platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(platform, null);
+    }
+
+    // a ship or object made in the space scene, as the game's own code makes them there
+    public static ModuleObject InSpace(Func<ModuleObject> create)
+    {
+      Scene.activeScene = SpaceScene.spaceScene;
+      ModuleObject created = create();
+      Scene.activeScene = null;
+      return created;
+    }
+
+    internal static HullModule HullOf(ModuleObject ship)
+    {
+      return (HullModule)ship.Modules.Find(m => m is HullModule);
+    }
+
+    // destroyed by the player
+    internal static void Destroy(ModuleObject ship, HullModule.EDamageType type)
+    {
+      HullOf(ship).DoDamage(100000, type, ship.World.Translation, Vector3.Forward, MainShip.instance.Id);
     }
 
     // a private field of the game's, read as the tests look into it
@@ -209,7 +231,7 @@ namespace FinalRift.Tests
     // the title line of the message box on top
     public static string BoxTitle
     {
-      get { return (string)typeof(MessageBoxScene).GetField("title", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lastBox); }
+      get { return Read<string>(lastBox, typeof(MessageBoxScene), "title"); }
     }
 
     static Scene lastBox
@@ -220,7 +242,7 @@ namespace FinalRift.Tests
     // the text under the title of the message box on top
     public static string BoxText
     {
-      get { return (string)typeof(MessageBoxScene).GetField("allText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lastBox); }
+      get { return Read<string>(lastBox, typeof(MessageBoxScene), "allText"); }
     }
 
     // a clean start: no scenes, no box, pad 1, nothing paused (scenes are taken off one at a time, as a

@@ -37,10 +37,10 @@ namespace FinalRift.Tests
       {
         Keys[] keys = directions[move % directions.Length];
         foreach (Keys key in keys)
-          game.Hold(key, true);
+          game.Pad.Hold(key, true);
         game.Game.Step(3);
         foreach (Keys key in keys)
-          game.Hold(key, false);
+          game.Pad.Hold(key, false);
         game.Game.Step(120);                      // the cursor glides to the planet
         game.CloseBoxes();                        // the map's first-time hint
       }
@@ -60,9 +60,7 @@ namespace FinalRift.Tests
       game.Press(Keys.Tab);
       Assert.Null(MapScene.activeMapScene);
 
-      DockedScene.instance.Launch();
-      game.Game.Step(3);
-      game.CloseBoxes();
+      game.LaunchFromDock();
       game.Press(Keys.Tab);
       Assert.NotNull(MapScene.activeMapScene);
       game.CloseBoxes();
@@ -137,9 +135,7 @@ namespace FinalRift.Tests
     void flyTheRiftPortal()
     {
       PersistentData.instance.ClusterPortalLocation = PersistentData.instance.CurrentSystem;
-      Scene.activeScene = SpaceScene.spaceScene;
-      ModuleObject portal = ObjectFactory.instance.CreatePortal(true);
-      Scene.activeScene = null;
+      ModuleObject portal = GameFixture.InSpace(() => ObjectFactory.instance.CreatePortal(true));
       foreach (Vector3 gate in GameFixture.Gates(portal))
         game.FlyThrough(gate);
       game.Game.Step(150);
@@ -210,10 +206,7 @@ namespace FinalRift.Tests
         {
           ModuleObject alien = ModuleObject.GetObject(id);
           if (alien != null && (allIn || id != aliens[aliens.Count - 1]) && destroyed.Add(id))
-          {
-            HullModule hull = (HullModule)alien.Modules.Find(m => m is HullModule);
-            hull.DoDamage(10000, HullModule.EDamageType.ECollision, alien.World.Translation, Vector3.Forward, MainShip.instance.Id);
-          }
+            GameFixture.Destroy(alien, HullModule.EDamageType.ECollision);
         }
         game.Game.Step(60);
       }

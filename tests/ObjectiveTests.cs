@@ -17,54 +17,18 @@ namespace FinalRift.Tests
       game = fixture;
     }
 
-    // docked at the home base with the creds that objectives ask for, after the first warp
-    void startDocked(string name)
-    {
-      game.StartDocked(name);
-      game.CloseBoxes();
-      PersistentData.instance.SetHint(PersistentData.EHint.EFirstWarp);
-      PersistentData.instance.TraderCredibility = 100;
-      PersistentData.instance.CombatCredibility = 100;
-    }
-
-    void launch()
-    {
-      DockedScene.instance.Launch();
-      game.Game.Step(3);
-      game.CloseBoxes();
-    }
-
     static List<int> linksFrom(int system)
     {
       return Universe.instance.getCurrentCluster().getLinksFrom(system);
     }
 
-    static HullModule hullOf(ModuleObject ship)
-    {
-      return (HullModule)ship.Modules.Find(m => m is HullModule);
-    }
-
-    // destroyed by the player
-    static void destroy(ModuleObject ship, HullModule.EDamageType type)
-    {
-      hullOf(ship).DoDamage(100000, type, ship.World.Translation, Vector3.Forward, MainShip.instance.Id);
-    }
-
-    static ModuleObject inSpace(System.Func<ModuleObject> create)
-    {
-      Scene.activeScene = SpaceScene.spaceScene;
-      ModuleObject created = create();
-      Scene.activeScene = null;
-      return created;
-    }
-
     [Fact]
     public void BountyPaysWhenThePlayerDestroysTheTargetAndIsLostToAnyoneElse()
     {
-      startDocked("Hunter");
+      game.StartDockedAfterFirstWarp("Hunter");
       // two bounty ships in the system (more made as the space scene makes them, where fewer are about)
       for (int i = 0; i < 2 && LocalObjectives.instance.Items.FindAll(item => item.label == "Bounty").Count < 2; i++)
-        inSpace(() => ObjectFactory.instance.CreateRandomShip(new ObjectFactory.RandomShipInfo
+        GameFixture.InSpace(() => ObjectFactory.instance.CreateRandomShip(new ObjectFactory.RandomShipInfo
           { world = Matrix.CreateTranslation(40 + 10 * i, 0, 0), bountyPercentage = 1.0f }));
       List<ModuleObject> targets = new List<ModuleObject>();
       foreach (LocalObjectives.AvailableBounty offer in LocalObjectives.instance.Items.FindAll(item => item.label == "Bounty"))
@@ -74,12 +38,12 @@ namespace FinalRift.Tests
       }
       Assert.Equal(2, PersistentData.instance.Objectives.Count);
       LocalObjectives.PurchasedBounty first = (LocalObjectives.PurchasedBounty)PersistentData.instance.Objectives[0];
-      launch();
+      game.LaunchFromDock();
 
       int money = PersistentData.instance.Money;
-      destroy(targets[0], HullModule.EDamageType.ECollision);
+      GameFixture.Destroy(targets[0], HullModule.EDamageType.ECollision);
       Assert.Equal(money + first.bountyTemplate.bounty, PersistentData.instance.Money);
-      hullOf(targets[1]).DoDamage(100000, HullModule.EDamageType.ECollision, Vector3.Zero, Vector3.Forward, -1);
+      GameFixture.HullOf(targets[1]).DoDamage(100000, HullModule.EDamageType.ECollision, Vector3.Zero, Vector3.Forward, -1);
       Assert.Equal(money + first.bountyTemplate.bounty, PersistentData.instance.Money);
       Assert.Empty(PersistentData.instance.Objectives);
     }
@@ -87,11 +51,11 @@ namespace FinalRift.Tests
     [Fact]
     public void CargoDeliveredOnDockingAtItsDestinationPays()
     {
-      startDocked("Hauler");
+      game.StartDockedAfterFirstWarp("Hauler");
       DockedScene.instance.BuyObjective(GameFixture.ObjectiveOffered("Cargo",
         offer => linksFrom(0).Contains(((LocalObjectives.AvailableCargo)offer).template.destinationIndex)));
       LocalObjectives.PurchasedCargo cargo = (LocalObjectives.PurchasedCargo)PersistentData.instance.Objectives[0];
-      launch();
+      game.LaunchFromDock();
       game.WarpTo(cargo.template.destinationIndex);
       int money = PersistentData.instance.Money, combatCred = PersistentData.instance.CombatCredibility;
       game.Dock();
@@ -107,12 +71,10 @@ namespace FinalRift.Tests
     [Fact]
     public void PassengersThreeWarpsLateDoNotPay()
     {
-      startDocked("Ferry");
+      game.StartDockedAfterFirstWarp("Ferry");
       PersistentData.instance.Money = 1000;
       DockedScene.instance.BuyEquipment(GameFixture.EquipmentOffered("Convert hold"));
-      DockedScene.instance.Launch();              // the berth is fitted at launch
-      game.Game.Step(3);
-      game.CloseBoxes();
+      game.LaunchFromDock();                      // the berth is fitted at launch
       int away = linksFrom(0)[0];
       game.WarpTo(away);
       game.Dock();
@@ -121,7 +83,7 @@ namespace FinalRift.Tests
         offer => ((LocalObjectives.AvailableCargo)offer).template.destinationIndex != 0));
       LocalObjectives.PurchasedPassengers passengers = (LocalObjectives.PurchasedPassengers)PersistentData.instance.Objectives[0];
       int money = PersistentData.instance.Money;
-      launch();
+      game.LaunchFromDock();
       for (int warp = 0; warp < 3; warp++)
         game.WarpTo(warp % 2 == 0 ? 0 : away);
       game.Dock();
@@ -150,7 +112,7 @@ namespace FinalRift.Tests
       {
         foreach (ModuleObject ship in shipsInSpace())
           if (ship != escort)
-            hullOf(ship).DoDamage(100000, HullModule.EDamageType.ECollision, ship.World.Translation, Vector3.Forward, -1);
+            GameFixture.HullOf(ship).DoDamage(100000, HullModule.EDamageType.ECollision, ship.World.Translation, Vector3.Forward, -1);
         game.Game.Step(60);
       }
     }
@@ -158,11 +120,11 @@ namespace FinalRift.Tests
     [Fact]
     public void EscortPaysWhenItWarpsOutAndIsLostWhenDestroyed()
     {
-      startDocked("Guardian");
+      game.StartDockedAfterFirstWarp("Guardian");
       DockedScene.instance.BuyObjective(GameFixture.ObjectiveOffered("Escort"));
       LocalObjectives.PurchasedEscort escort = (LocalObjectives.PurchasedEscort)PersistentData.instance.Objectives[0];
       int money = PersistentData.instance.Money, combatCred = PersistentData.instance.CombatCredibility, tokens = PersistentData.instance.TraderTokens;
-      launch();
+      game.LaunchFromDock();
       ModuleObject lifter = ModuleObject.GetObject(escort.escortTarget);
       defendUntil(lifter, () => PersistentData.instance.Objectives.Count == 0, 250);
       Assert.Contains(GameFixture.Scenes, scene => scene is EscortCompleteScene);
@@ -175,9 +137,9 @@ namespace FinalRift.Tests
       DockedScene.instance.BuyObjective(GameFixture.ObjectiveOffered("Escort"));
       escort = (LocalObjectives.PurchasedEscort)PersistentData.instance.Objectives[0];
       combatCred = PersistentData.instance.CombatCredibility;
-      launch();
+      game.LaunchFromDock();
       lifter = ModuleObject.GetObject(escort.escortTarget);
-      hullOf(lifter).DoDamage(100000, HullModule.EDamageType.EWeapon, lifter.World.Translation, Vector3.Forward, -1);
+      GameFixture.HullOf(lifter).DoDamage(100000, HullModule.EDamageType.EWeapon, lifter.World.Translation, Vector3.Forward, -1);
       Assert.Empty(PersistentData.instance.Objectives);
       Assert.Equal(combatCred - (int)(escort.template.risk * 30), PersistentData.instance.CombatCredibility);
     }
@@ -185,14 +147,14 @@ namespace FinalRift.Tests
     [Fact]
     public void EscortCancelledByDockingWarpsOutAtTheEndOfItsTimerWithThePenaltyOnce()
     {
-      startDocked("Escort");
+      game.StartDockedAfterFirstWarp("Escort");
       PersistentData.instance.CombatCredibility = 40;
       PersistentData.instance.TraderCredibility = 40;
       DockedScene.instance.BuyObjective(GameFixture.ObjectiveOffered("Escort"));
       LocalObjectives.PurchasedEscort escort = (LocalObjectives.PurchasedEscort)PersistentData.instance.Objectives[0];
       int combatLoss = (int)(escort.template.risk * 30), traderLoss = combatLoss / 2;
       int money = PersistentData.instance.Money;
-      launch();
+      game.LaunchFromDock();
       ModuleObject lifter = ModuleObject.GetObject(escort.escortTarget);
       EscortModule timer = (EscortModule)lifter.Modules.Find(m => m is EscortModule);
 
@@ -213,7 +175,7 @@ namespace FinalRift.Tests
     [Fact]
     public void HiredGunCapitalShipFallsOnlyToTheLoanedIonCannonAndPays()
     {
-      startDocked("Mercenary");
+      game.StartDockedAfterFirstWarp("Mercenary");
       // a planet at war with a neighbour, in a galaxy (the fourth) where its target is a capital ship
       PersistentData.instance.CurrentCluster = 3;
       Universe.Galaxy here = Universe.instance.getCurrentSystemInCurrentCluster();
@@ -225,13 +187,13 @@ namespace FinalRift.Tests
       DockedScene.instance.BuyObjective(GameFixture.ObjectiveOffered("Hired Gun"));
       Assert.Equal("Extra Equipment!", GameFixture.BoxTitle);
       LocalObjectives.PurchasedInfiltrate hiredGun = (LocalObjectives.PurchasedInfiltrate)PersistentData.instance.Objectives[0];
-      launch();
+      game.LaunchFromDock();
       Assert.Contains(MainShip.instance.Modules, m => m is UserInputWeaponModule && ((WeaponModule)m).GetType() == typeof(UserInputWeaponModule));
       game.WarpTo(enemy);
 
       ModuleObject capital = ModuleObject.GetObject(hiredGun.target);
       Assert.Contains(capital.Modules, m => m is CapitalShipHullModule);
-      HullModule hull = hullOf(capital);
+      HullModule hull = GameFixture.HullOf(capital);
       int health = hull.Health;
       hull.DoDamage(50, HullModule.EDamageType.EWeapon, capital.World.Translation, Vector3.Forward, MainShip.instance.Id);
       Assert.Equal(health, hull.Health);
@@ -243,7 +205,7 @@ namespace FinalRift.Tests
         game.Game.Step(1);
       Assert.True(shipsInSpace().Count > fighters);
       int money = PersistentData.instance.Money;
-      destroy(capital, HullModule.EDamageType.EAntiCapitalWeapon);
+      GameFixture.Destroy(capital, HullModule.EDamageType.EAntiCapitalWeapon);
       game.Game.Step(5 * 60);
       Assert.Contains(GameFixture.Scenes, scene => scene is HiredGunRewardScene);
       Assert.Equal(money + hiredGun.template.bountyTemplate.bounty, PersistentData.instance.Money);
@@ -266,16 +228,16 @@ namespace FinalRift.Tests
     [Fact]
     public void AlienSystemSaviourDisguisesTheShipAndTheMothershipDownedRestoresItAtHome()
     {
-      startDocked("Saviour");
+      game.StartDockedAfterFirstWarp("Saviour");
       LocalObjectives.PurchasedAlienSystemSaviour saviour = takeSystemSaviour(Types.EStatus.EOccupiedAlien);
       int occupied = saviour.template.destinationValue;
       Assert.Equal(PersistentData.EDisguise.EAlien, PersistentData.instance.Disguise);
-      launch();
+      game.LaunchFromDock();
       game.WarpTo(occupied);
 
       ModuleObject mothership = ModuleObject.GetObject(saviour.target);
       Assert.Contains(mothership.Modules, m => m is MotherShipHullModule);
-      destroy(mothership, HullModule.EDamageType.EWeapon);
+      GameFixture.Destroy(mothership, HullModule.EDamageType.EWeapon);
       game.Game.Step(60);
       Assert.Equal(Types.EStatus.EPeace, Universe.instance.CurrentSystems[occupied].status);
       LocalObjectives.PurchasedCollectShip restore = Assert.IsType<LocalObjectives.PurchasedCollectShip>(Assert.Single(PersistentData.instance.Objectives));
@@ -298,11 +260,11 @@ namespace FinalRift.Tests
     [Fact]
     public void PirateSystemSaviourAbandonedIsCancelledAndTheShipIsCollectedAtHome()
     {
-      startDocked("Deserter");
+      game.StartDockedAfterFirstWarp("Deserter");
       LocalObjectives.PurchasedAlienSystemSaviour saviour = takeSystemSaviour(Types.EStatus.EOccupiedPirate);
       Assert.IsType<LocalObjectives.PurchasedPirateSystemSaviour>(saviour);
       Assert.Equal(PersistentData.EDisguise.EPirate, PersistentData.instance.Disguise);
-      launch();
+      game.LaunchFromDock();
       game.WarpTo(saviour.template.destinationValue);
       Assert.NotNull(ModuleObject.GetObject(saviour.target));    // the pirates' leader
 
@@ -317,8 +279,8 @@ namespace FinalRift.Tests
     [Fact]
     public void SystemUnderAttackPaysForEachRaiderOnceAllAreDestroyed()
     {
-      startDocked("Defender");
-      launch();
+      game.StartDockedAfterFirstWarp("Defender");
+      game.LaunchFromDock();
       int attacked = linksFrom(0)[0];
       Universe.instance.CurrentSystems[attacked].status = Types.EStatus.EPirateAttack;
       PersistentData.instance.SystemValues[attacked] = 3;
@@ -326,11 +288,10 @@ namespace FinalRift.Tests
       game.Game.Step(7 * 60);
 
       int money = PersistentData.instance.Money;
-      List<int> raiders = new List<int>((List<int>)typeof(GenericInvasionObjectiveScene).GetField("targets", BindingFlags.NonPublic | BindingFlags.Instance)
-        .GetValue(SystemObjectiveScene.instance));
+      List<int> raiders = new List<int>(GameFixture.Read<List<int>>(SystemObjectiveScene.instance, typeof(GenericInvasionObjectiveScene), "targets"));
       Assert.Equal(3, raiders.Count);
       foreach (int raider in raiders)
-        destroy(ModuleObject.GetObject(raider), HullModule.EDamageType.ECollision);
+        GameFixture.Destroy(ModuleObject.GetObject(raider), HullModule.EDamageType.ECollision);
       game.Game.Step(60);
       Assert.Contains(GameFixture.Scenes, scene => scene is SystemObjectiveCompleteScene);
       Assert.True(PersistentData.instance.Money >= money + 3 * 8);
@@ -340,11 +301,11 @@ namespace FinalRift.Tests
     [Fact]
     public void DragonDestroyedShowsTheDragonsAndPaysCombatCredAndAToken()
     {
-      startDocked("Slayer");
-      launch();
-      ModuleObject dragon = inSpace(() => ObjectFactory.instance.CreateDragon(Matrix.CreateTranslation(0, 0, -60)));
+      game.StartDockedAfterFirstWarp("Slayer");
+      game.LaunchFromDock();
+      ModuleObject dragon = GameFixture.InSpace(() => ObjectFactory.instance.CreateDragon(Matrix.CreateTranslation(0, 0, -60)));
       int combatCred = PersistentData.instance.CombatCredibility, tokens = PersistentData.instance.TraderTokens;
-      destroy(dragon, HullModule.EDamageType.EWeapon);
+      GameFixture.Destroy(dragon, HullModule.EDamageType.EWeapon);
       game.Game.Step(2);
       Assert.Contains(GameFixture.Scenes, scene => scene is DragonMessageBoxScene);
       Assert.True(PersistentData.instance.DragonsKilled[0]);
@@ -355,7 +316,7 @@ namespace FinalRift.Tests
     [Fact]
     public void RiftPortalIsSoldOnlyForTheWholeSetOfSpecialItemsAndOpensHere()
     {
-      startDocked("Collector");
+      game.StartDockedAfterFirstWarp("Collector");
       Universe.instance.getCurrentSystemInCurrentCluster().portal = true;       // the galaxy's highest-tech planet
       LocalEquipment.AvailableItem riftPortal = GameFixture.EquipmentOffered("Rift Portal");
       int left = PersistentData.instance.SpecialItems.Available.Count;
