@@ -150,13 +150,35 @@ namespace FinalRift.Tests
       Game.Step(2);                               // the gate counts it, then the portal
     }
 
-    // flown from here to a linked planet through the portal, then into its dock
+    // flown from here to a linked planet through the portal; fails at once where the ship did not arrive
     public void WarpTo(int destination)
     {
-      foreach (Vector3 gate in PortalTo(destination))
+      List<Vector3> gates = PortalTo(destination);
+      // an asteroid or a ship in a gate bounces the ship out of it before the gate counts it, and the warp
+      // is incomplete: the player flies on and chooses the destination again, for a new portal
+      for (int n = 0; n < 100 && gates.Exists(blocked); n++)
+      {
+        Game.Step(30);
+        gates = PortalTo(destination);
+      }
+      foreach (Vector3 gate in gates)
         FlyThrough(gate);
       Game.Step(150);
       CloseBoxes();
+      Assert.True(PersistentData.instance.CurrentSystem == destination && SpaceScene.spaceScene != null,
+        "the warp to planet " + destination + " did not arrive: " + where);
+    }
+
+    // something that the ship bounces off (BounceCollisionModule) where the ship would be in this gate
+    static bool blocked(Vector3 gate)
+    {
+      float ship = ((GeometryModule)MainShip.instance.Modules.Find(m => m is GeometryModule)).Radius;
+      foreach (ModuleObject obj in Objects)
+        if (obj != MainShip.instance && obj.Modules.Exists(m => m is BounceCollisionModule))
+          foreach (MyFramework.Module module in obj.Modules)
+            if (module is GeometryModule geometry && Vector3.Distance(geometry.TranslatedSphere.Center, gate) < geometry.Radius + ship + 1.0f)
+              return true;
+      return false;
     }
 
     public void Dock()
@@ -164,6 +186,18 @@ namespace FinalRift.Tests
       Matrix port = DockModule.instance.GetDockPosition();
       MainShip.instance.World = Matrix.CreateWorld(port.Translation + port.Forward * 0.1f, port.Backward, Vector3.Up);
       Game.Step(2);
+      Assert.True(DockedScene.instance != null, "not docked: " + where);
+    }
+
+    // the planet the ship is at, where it is there, and the scenes
+    static string where
+    {
+      get
+      {
+        string place = MainShip.instance == null ? "no ship" : DockModule.instance == null ? "at " + MainShip.instance.World.Translation
+          : Vector3.Distance(MainShip.instance.World.Translation, DockModule.instance.GetDockPosition().Translation) + " from the dock port";
+        return "the ship is at planet " + PersistentData.instance.CurrentSystem + ", " + place + "; scenes: " + string.Join(", ", Scenes.ConvertAll(scene => scene.GetType().Name));
+      }
     }
 
     // the dock's own item with this label (that fits): its list drawn again, as on each visit, until it offers one
@@ -216,6 +250,16 @@ namespace FinalRift.Tests
     public static T Read<T>(object obj, Type type, string name)
     {
       return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
+    }
+
+    // the objects in the game, those marked for removal left out
+    public static List<ModuleObject> Objects
+    {
+      get
+      {
+        FieldInfo list = typeof(ModuleObject).GetField("list", BindingFlags.NonPublic | BindingFlags.Static);
+        return new List<ModuleObject>(((Dictionary<int, ModuleObject>)list.GetValue(null)).Values).FindAll(obj => !obj.Remove);
+      }
     }
 
     public static List<Scene> Scenes

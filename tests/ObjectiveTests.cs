@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using MyFramework;
 using SpaceShooter;
@@ -94,15 +93,9 @@ namespace FinalRift.Tests
       Assert.Empty(PersistentData.instance.Objectives);
     }
   
-    static List<ModuleObject> objects()
-    {
-      FieldInfo list = typeof(ModuleObject).GetField("list", BindingFlags.NonPublic | BindingFlags.Static);
-      return new List<ModuleObject>(((Dictionary<int, ModuleObject>)list.GetValue(null)).Values).FindAll(obj => !obj.Remove);
-    }
-
     static List<ModuleObject> shipsInSpace()
     {
-      return objects().FindAll(obj => obj != MainShip.instance && obj.Modules.Exists(m => m is SmallShipHullModule));
+      return GameFixture.Objects.FindAll(obj => obj != MainShip.instance && obj.Modules.Exists(m => m is SmallShipHullModule));
     }
 
     // the escort kept safe: every other ship about is destroyed (not by the player) as the time goes by
@@ -329,7 +322,7 @@ namespace FinalRift.Tests
       DockedScene.instance.BuyEquipment(riftPortal);
       Assert.False(MessageBoxScene.MessageBoxSceneActive);
       Assert.Equal(0, PersistentData.instance.ClusterPortalLocation);
-      Assert.Contains(objects(), obj => obj is Portal);
+      Assert.Contains(GameFixture.Objects, obj => obj is Portal);
     }
   }
 }
