@@ -117,6 +117,38 @@ namespace FinalRift.Tests
       Assert.True(SpaceShipInputModule.LookingBackwards);
       Assert.False(crosshair.active);
     }
+
+    // a capital ship 200 units behind, past the near far plane (100) and within the long one (500): drawn once
+    // the view turns round as the space scene turns it to look back, culled while looking ahead
+    [Fact]
+    public void FarCapitalShipBehindIsDrawnWithTheLongViewWhenLookingBack()
+    {
+      game.Launch("Pilot");
+      CameraData camera = SpaceScene.spaceScene.CameraData;
+      ModuleObject ship = GameFixture.InSpace(() => ObjectFactory.instance.CreateMilitaryCapitalShip(0.0f, 0.0f, false));
+      ship.World = Matrix.CreateTranslation(camera.World.Translation + camera.World.Backward * 200.0f);
+      MeshesModule meshes = (MeshesModule)ship.Modules.Find(m => m is MeshesModule);
+      MeshesModule.ModelContainer model = GameFixture.Read<List<MeshesModule.ModelContainer>>(meshes, typeof(MeshesModule), "models")[0];
+      Microsoft.Xna.Framework.Graphics.BasicEffect effect = (Microsoft.Xna.Framework.Graphics.BasicEffect)model.model.Meshes[0].Effects[0];
+      Matrix ahead = camera.View;
+      bool drawn(Matrix view)
+      {
+        camera.View = view;
+        effect.World = Matrix.Identity;
+        MeshRenderer.drawModel(Device.instance.GraphicsDevice, model, camera, ship.World, false, true, null);
+        return effect.World != Matrix.Identity;
+      }
+      try
+      {
+        Assert.False(drawn(ahead));
+        Assert.True(drawn(ahead * Matrix.CreateRotationY(MathHelper.Pi)));
+      }
+      finally
+      {
+        camera.View = ahead;
+        ship.Remove = true;
+      }
+    }
   
     [Fact]
     public void HudTabsOpenTheObjectiveDetailsOrTheEmptyHold()

@@ -73,6 +73,8 @@ namespace MyFramework
                 remove = value;
                 if (remove && !forRemoval.Contains(id))
                     forRemoval.Add(id);
+                else if (!remove)
+                    forRemoval.Remove(id);
             }
         }
 

@@ -104,6 +104,7 @@ namespace MyFramework
       Matrix zero = view;
       zero.Translation = Vector3.Zero;
       zeroTranslationViewFrustum.Matrix = zero * projection;
+      longViewFrustum.Matrix = view * longProjection;
     }
   }
 }

@@ -40,11 +40,9 @@ namespace MyFramework
                 if (model.scale != Vector3.One)
                     model.boundingSphere.Radius *= model.scale.Length();
 
-                if (removeTranslation && !cameraData.ZeroTranslationViewFrustum.Intersects(model.boundingSphere))
-                    return;
-                else if (useLongProjection && model.longProjection && !cameraData.LongViewFrustum.Intersects(model.boundingSphere))
-                    return;
-                else if (!cameraData.StandardViewFrustum.Intersects(model.boundingSphere))
+                if (removeTranslation ? !cameraData.ZeroTranslationViewFrustum.Intersects(model.boundingSphere)
+                    : useLongProjection && model.longProjection ? !cameraData.LongViewFrustum.Intersects(model.boundingSphere)
+                    : !cameraData.StandardViewFrustum.Intersects(model.boundingSphere))
                     return;
             }
 

@@ -74,15 +74,15 @@ namespace MyFramework
 
 		    inProcess = false;
 
-		    foreach (Scene scene in toRemove)
-			    scenes.Remove(scene);
-
-		    toRemove.Clear();
-
 		    foreach (Scene scene in toAdd)
 			    scenes.Add(scene);
 
 		    toAdd.Clear();
+
+		    foreach (Scene scene in toRemove)
+			    scenes.Remove(scene);
+
+		    toRemove.Clear();
 	    }
 
 	    public static void RenderScenes(GraphicsDevice graphics)
