@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -302,6 +303,32 @@ namespace FinalRift.Tests
       PersistentData.instance.Money = 0;
       dock.BuyGossip(gossipOffered("Planet Info"));
       Assert.StartsWith("Not enough Cash", invalid("Invalid Purchase!"));
+    }
+
+    // five pieces of gossip, one of them not for sale (the dragon's location, once the dragon is slain): the
+    // canteen opens on the other four and draws
+    [Fact]
+    public void CanteenWithGossipNotForSaleOpensOnTheRestAndDraws()
+    {
+      game.StartDocked("Listener");
+      game.LaunchFromDock();
+      List<LocalGossip.Item> gossip = LocalGossip.instance.Items;
+      for (int n = 0; n < 300 && (gossip.Count < 5 || !gossip.Exists(item => item.label == "Dragon Location")); n++)
+        LocalGossip.instance.initForLocalSystem();
+      LocalGossip.Item dragon = gossip.Find(item => item.label == "Dragon Location");
+      List<LocalGossip.Item> others = gossip.FindAll(item => item != dragon).GetRange(0, 4);
+      gossip.Clear();
+      gossip.AddRange(others);
+      gossip.Add(dragon);
+      PersistentData.instance.DragonsKilled[Universe.instance.getCurrentCluster().Index] = true;
+      game.Dock();
+      game.CloseBoxes();
+
+      game.Choose(DockedScene.instance, "Canteen");
+      game.Game.RunOneFrame();
+      MenuScene.Menu menu = GameFixture.Read<MenuScene.Menu>(DockedScene.instance, typeof(MenuScene), "activeMenu");
+      Assert.Equal(4, menu.Items.Count);
+      Assert.DoesNotContain(menu.Items, item => item.label == "Dragon Location");
     }
 
     [Fact]

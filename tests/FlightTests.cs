@@ -150,6 +150,32 @@ namespace FinalRift.Tests
       }
     }
   
+    // the points that the player's guns aim at run the capital ship's whole length (45 units), whichever way it heads
+    [Fact]
+    public void CapitalShipTargetPointsRunItsWholeLengthWhateverItsHeading()
+    {
+      game.Launch("Gunner");
+      ModuleObject ship = GameFixture.InSpace(() => ObjectFactory.instance.CreateMilitaryCapitalShip(150.0f, MathHelper.PiOver2, false));
+      Vector3[] points = GameFixture.Read<Vector3[]>(ship.Modules.Find(m => m is GatherTargetsMultiTargetModule), typeof(GatherTargetsMultiTargetModule), "points");
+      ship.Remove = true;
+      Assert.Equal(22.5f, points[8].Z, 3);
+      Assert.Equal(-22.5f, points[9].Z, 3);
+    }
+
+    // the alien mothership fires its missile launcher at the ship it attacks
+    [Fact]
+    public void AlienMothershipFiresMissilesAtTheShipItAttacks()
+    {
+      game.Launch("Raider");
+      ModuleObject mothership = GameFixture.InSpace(() => ObjectFactory.instance.CreateAlienMotherShip(Matrix.CreateTranslation(MainShip.instance.World.Translation + Vector3.Backward * 20.0f)));
+      StateMachineModule machine = (StateMachineModule)mothership.Modules.Find(m => m is StateMachineModule);
+      machine.Data.target = MainShip.instance.Id;
+      machine.setState("attacked");
+      game.Game.Step(120);                        // the launcher charges for 1.5 s, then fires
+      mothership.Remove = true;
+      Assert.Contains(GameFixture.Objects, obj => obj.Modules.Exists(m => m is DamageCollisionModule && GameFixture.Read<int>(m, typeof(CollisionModule), "parentObject") == mothership.Id));
+    }
+
     [Fact]
     public void HudTabsOpenTheObjectiveDetailsOrTheEmptyHold()
     {

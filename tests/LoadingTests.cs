@@ -14,7 +14,7 @@ namespace FinalRift.Tests
     }
 
     // loading (in the fixture) ends at the title; a new game, as FrontEndScene.startGame starts it, docks at the
-    // home base and launches, drawn with every shader: models, particles, trails, starfield, bloom
+    // home base and launches, drawn with every shader: models, particles, trails, starfield, bloom; then left
     [Fact]
     public void LoadingScreenLoadsEveryAssetThenANewGameDocksAndLaunches()
     {
@@ -31,6 +31,10 @@ namespace FinalRift.Tests
         game.Game.RunOneFrame();
       Assert.Null(DockedScene.instance);
       Assert.NotNull(MainShip.instance);
+
+      // leaving space releases the particles' and trails' own vertex declarations, not the shared one
+      game.Reset();
+      Assert.False(Microsoft.Xna.Framework.Graphics.VertexPositionColorTexture.VertexDeclaration.IsDisposed);
     }
   }
 }

@@ -81,6 +81,8 @@ namespace FinalRift.Tests
       DockedScene.instance.BuyObjective(GameFixture.ObjectiveOffered("Transport",
         offer => ((LocalObjectives.AvailableCargo)offer).template.destinationIndex != 0));
       LocalObjectives.PurchasedPassengers passengers = (LocalObjectives.PurchasedPassengers)PersistentData.instance.Objectives[0];
+      // the risk levels that sort passengers by danger read back as their own names
+      Assert.Equal("Dangerous", Types.instance.getRiskString(Types.instance.getRiskValue(Types.ERisk.EDangerous)));
       int money = PersistentData.instance.Money;
       game.LaunchFromDock();
       for (int warp = 0; warp < 3; warp++)
@@ -182,6 +184,14 @@ namespace FinalRift.Tests
       LocalObjectives.PurchasedInfiltrate hiredGun = (LocalObjectives.PurchasedInfiltrate)PersistentData.instance.Objectives[0];
       game.LaunchFromDock();
       Assert.Contains(MainShip.instance.Modules, m => m is UserInputWeaponModule && ((WeaponModule)m).GetType() == typeof(UserInputWeaponModule));
+      Weapon ionCannon = MainShip.instance.Modules.ConvertAll(m => m is WeaponModule ? GameFixture.Read<Weapon>(m, typeof(WeaponModule), "weapon") : null).Find(w => w is AntiCapitalWeapon);
+      // its missile leaves from below the ship (0, -0.2, 0), with the ship rolled onto its side
+      MainShip.instance.World = Matrix.CreateRotationZ(MathHelper.PiOver2) * Matrix.CreateTranslation(MainShip.instance.World.Translation);
+      List<ModuleObject> before = GameFixture.Objects;
+      ionCannon.Fire(MainShip.instance, new Vector3(0.0f, -0.2f, 0.0f), Vector3.Zero, -1);
+      ModuleObject missile = GameFixture.Objects.Find(obj => !before.Contains(obj));
+      Assert.True(Vector3.Distance(Vector3.Transform(new Vector3(0.0f, -0.2f, 0.0f), MainShip.instance.World), missile.World.Translation) < 0.001f);
+      missile.Remove = true;
       game.WarpTo(enemy);
 
       ModuleObject capital = ModuleObject.GetObject(hiredGun.target);
@@ -283,6 +293,17 @@ namespace FinalRift.Tests
       int money = PersistentData.instance.Money;
       List<int> raiders = new List<int>(GameFixture.Read<List<int>>(SystemObjectiveScene.instance, typeof(GenericInvasionObjectiveScene), "targets"));
       Assert.Equal(3, raiders.Count);
+
+      // a local military ship hit by a raider fights it; when it turns on the player later, no one attacked it,
+      // and it sends no emergency broadcast
+      ModuleObject military = GameFixture.InSpace(() => ObjectFactory.instance.CreateMilitaryShip(MainShip.instance.World * Matrix.CreateTranslation(0, 0, -20), -1, 0.0f, false, 0.5f, Universe.instance.getCurrentSystemInCurrentCluster().government, null));
+      GameFixture.HullOf(military).DoDamage(1, HullModule.EDamageType.EWeapon, military.World.Translation, Vector3.Forward, raiders[0]);
+      game.Game.Step(2);
+      ((StateMachineModule)military.Modules.Find(m => m is StateMachineModule)).Data.target = MainShip.instance.Id;
+      game.Game.Step(2);
+      Assert.Equal(0.0f, GameFixture.Read<float>(military.Modules.Find(m => m is LocalGroupModule), typeof(LocalGroupModule), "timer"));
+      military.Remove = true;
+
       foreach (int raider in raiders)
         GameFixture.Destroy(ModuleObject.GetObject(raider), HullModule.EDamageType.ECollision);
       game.Game.Step(60);

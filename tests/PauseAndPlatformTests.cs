@@ -187,6 +187,36 @@ namespace FinalRift.Tests
       Assert.DoesNotContain(GameFixture.Scenes, scene => scene is AmbientMusicScene);
     }
 
+    // the panels that a scene's gui draws
+    static List<Gui.Panel> panels(Scene scene)
+    {
+      return GameFixture.Read<List<Gui.Panel>>(GameFixture.Read<Gui>(scene, scene.GetType(), "gui"), typeof(Gui), "panels");
+    }
+
+    // a graphics device reset (the window's settings applied again) rebuilds the HUD and the radar: the speed,
+    // thrust and fuel bars, the long range radar's blips and the starfield's stars stay
+    [Fact]
+    public void DeviceResetKeepsTheHudBarsTheRadarBlipsAndTheStars()
+    {
+      game.Launch("Reset");
+      GameFixture.InSpace(() => ObjectFactory.instance.CreatePirateShip(MainShip.instance.World * Matrix.CreateTranslation(0, 0, -300), -1, 0.0f, 0.0f, false, null));
+      game.Game.Step(2);
+      SpaceShipHUDScene hud = (SpaceShipHUDScene)GameFixture.Scenes.Find(scene => scene is SpaceShipHUDScene);
+      Gui.Panel speed = GameFixture.Read<Gui.Panel>(hud, typeof(SpaceShipHUDScene), "speedPanel");
+      Scene radar = GameFixture.Scenes.Find(scene => scene is LongRangeRadarScene);
+      int blips = panels(radar).Count;
+      Assert.True(blips > 1);
+      Assert.Contains(speed, panels(hud));
+
+      Device.instance.Graphics.PreferredBackBufferWidth = Device.instance.Width;
+      Device.instance.Graphics.ApplyChanges();
+      game.Game.Step(2);
+      Assert.Contains(speed, panels(hud));
+      Assert.Equal(blips, panels(radar).Count);
+      StarfieldModule stars = (StarfieldModule)GameFixture.Objects.Find(obj => obj.Modules.Exists(m => m is StarfieldModule)).Modules.Find(m => m is StarfieldModule);
+      Assert.All(GameFixture.Read<Microsoft.Xna.Framework.Graphics.VertexPositionColor[]>(stars, typeof(StarfieldModule), "spriteArray"), star => Assert.Equal(Color.White, star.Color));
+    }
+
     [Fact]
     public void ControllerUnpluggedStopsTheGameUntilItIsBack()
     {

@@ -181,7 +181,11 @@ namespace SpaceShooter
         public override void Reset(GraphicsDevice device)
         {
             base.Reset(device);
+            activePanels.Remove(xhairPanel);    // createPanels adds the new one; the bars built in Init are added again
             createPanels(device);
+            foreach (Panel pan in activePanels)
+                if (pan != xhairPanel)
+                    gui.AddPanel(pan);
             setXHair();
         }
 

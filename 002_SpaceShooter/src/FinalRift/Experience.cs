@@ -56,7 +56,7 @@ namespace SpaceShooter
                 {
                     again = false;
                     int lvl = levels[saveData.currentLevel - 1];
-                    if (saveData.currentExperience >= lvl)
+                    if (saveData.currentLevel < maxLevels && saveData.currentExperience >= lvl)
                     {
                         saveData.currentLevel++;
                         gainedLevel = true;

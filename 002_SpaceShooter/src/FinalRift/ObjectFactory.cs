@@ -1122,6 +1122,15 @@ namespace SpaceShooter
             new CollisionModuleTarget(module, geometryModule);
 
             List<AutoFireWeaponModule> weapons = new List<AutoFireWeaponModule>(2);
+            foreach (Vector3 offset in info.alienMissileOffsets)
+            {
+                AutoFireWeaponModule autoFireWeaponModule = new AutoFireWeaponModule(module);
+                autoFireWeaponModule.Weapon = new AlienMissileLauncher(module, 0.0f);
+                autoFireWeaponModule.FiringAngle = 0.9f;
+                autoFireWeaponModule.Offset = offset;
+                autoFireWeaponModule.Ranges = new Vector2(0.0f, 60.0f);
+                weapons.Add(autoFireWeaponModule);
+            }
 
             stateMachineModule.AddState(new Idle("idle", "", ""));
             stateMachineModule.AddState(new FireWeapons("attacked", "idle", "idle", weapons));

@@ -205,7 +205,7 @@ namespace SpaceShooter
         {
             // random orientation
             Vector3 rot = Rand.instance.Vector3(-1.0f, 1.0f);
-            Matrix world = Matrix.CreateFromYawPitchRoll(rot.X, rot.Y, rot.X);
+            Matrix world = Matrix.CreateFromYawPitchRoll(rot.X, rot.Y, rot.Z);
 
             Vector3 pos = Vector3.Transform(new Vector3(0.0f, 0.0f, -10.0f), owner.World);
             pos += Rand.instance.Vector3(-2.0f, 2.0f);

@@ -11,7 +11,7 @@ namespace SpaceShooter
         float currentValue = 0.0f;
         float maxValue = 500f;
         readonly float regenerationValue = 5.0f;
-        readonly float regenerationDelay;
+        float regenerationDelay;
         float delayBeforeRegeneration = 0.0f;
 
         public ShieldModule(ModuleObject obj, float strength, float regenDelay)
@@ -26,6 +26,7 @@ namespace SpaceShooter
         public void Upgrade(float strengthPercentage, float regenDelayPercentage)
         {
             maxValue *= strengthPercentage;
+            regenerationDelay *= regenDelayPercentage;
             delayBeforeRegeneration *= regenDelayPercentage;
         }
 

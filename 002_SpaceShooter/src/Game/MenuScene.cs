@@ -571,7 +571,7 @@ namespace SpaceShooter
 					last = menu.Items.Count;
 
 				// if not last
-				if(menu.CurrentIndex < menu.Items.Count - menu.maxVisible / 2)
+				if(menu.Items.Count > menu.maxVisible && menu.CurrentIndex < menu.Items.Count - menu.maxVisible / 2)
 				{
 					downArrows[0].active = true;
 					downArrows[0].position = menu.Items[menu.maxVisible].panel.position + new Vector2(menu.Items[menu.maxVisible].panel.size.X * 0.33f, 0.0f);
@@ -579,7 +579,7 @@ namespace SpaceShooter
 					downArrows[1].position = menu.Items[menu.maxVisible].panel.position + new Vector2(menu.Items[menu.maxVisible].panel.size.X * 0.66f, 0.0f);
 				}
 				// if not first
-				if(menu.CurrentIndex > menu.maxVisible / 2)
+				if(menu.Items.Count > menu.maxVisible && menu.CurrentIndex > menu.maxVisible / 2)
 				{
 					downArrows[2].active = true;
 					downArrows[2].position = menu.Items[0].panel.position + new Vector2(menu.Items[menu.maxVisible].panel.size.X * 0.33f, -downArrows[2].size.Y * 1.25f);

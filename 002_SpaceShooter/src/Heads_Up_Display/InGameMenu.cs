@@ -233,7 +233,7 @@ namespace SpaceShooter
             controlsPanel.texture = "invpanel";
             controlsPanel.size = new Vector2(0.5f * Device.instance.WidthMultiplier, 0.415f);
             controlsPanel.position = new Vector2(0.5f - controlsPanel.size.X * 0.5f, 0.52f);
-            controlsPanel.color = new Color(PersistentData.instance.UIColor, 190f);
+            controlsPanel.color = new Color(PersistentData.instance.UIColor, 190);
             controlsPanel.active = false;
             gui.AddPanel(controlsPanel);
 

@@ -92,7 +92,7 @@ namespace SpaceShooter
         public void Render(MyFramework.CameraData cameraData)
         {
             if (vertDecl == null)
-                vertDecl = VertexPositionColorTexture.VertexDeclaration;
+                vertDecl = new VertexDeclaration(VertexPositionColorTexture.VertexDeclaration.GetVertexElements());
             
             if (list.Count > 0)
             {

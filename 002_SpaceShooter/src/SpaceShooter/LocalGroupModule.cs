@@ -120,8 +120,9 @@ namespace SpaceShooter
 			}
 			else if( stateMachine.Data.source >= 0 )
 			{
-				stateMachine.Data.source = 0;
-				if( SystemObjectiveScene.IsObjective( stateMachine.Data.source ) )
+				int source = stateMachine.Data.source;
+				stateMachine.Data.source = -1;
+				if( SystemObjectiveScene.IsObjective( source ) )
 				{
 					return;
 				}

@@ -34,6 +34,7 @@ namespace SpaceShooter
         void createPanels(GraphicsDevice device)
         {
             gui.RemoveAllPanels();
+            shipPanels.Clear();
 
             float left = 0.2450f;
             left *= Device.instance.WidthMultiplier;

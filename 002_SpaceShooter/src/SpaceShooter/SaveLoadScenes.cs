@@ -85,6 +85,7 @@ namespace SpaceShooter
 				if (storageDevice == null)
 				{
 					lastError = "";
+                    MyFramework.Scene.RemoveScene(this);
 					return;
 				}
 

@@ -113,6 +113,7 @@ namespace SpaceShooter
                         Vector3 v = MainShip.instance.World.Forward;
                         v *= (float)intersects;
                         v += MainShip.instance.World.Translation;
+                        v -= dockPos.Translation;
 
                         float x = Math.Abs(v.X);
                         float y = Math.Abs(v.Y);

@@ -47,7 +47,7 @@ namespace SpaceShooter
 
                 Vector3 scale = Vector3.One;
 
-                if (this.warpTime < 0.0f)
+                if (this.warpTime <= 0.0f)
                 {
                     this.warpTime = 0.0f;
 

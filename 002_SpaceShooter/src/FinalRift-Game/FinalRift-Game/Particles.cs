@@ -236,7 +236,7 @@ namespace SpaceShooter
     {
       if (vertDecl == null)
       {
-        vertDecl = VertexPositionColorTexture.VertexDeclaration;
+        vertDecl = new VertexDeclaration(VertexPositionColorTexture.VertexDeclaration.GetVertexElements());
       }
 
       if (textureItems.Count > 0)

@@ -9,8 +9,8 @@ namespace SpaceShooter
   {
     public static List<GeometryModule> list = new List<GeometryModule>(32);
 
-    private BoundingSphere sphere;
-    private BoundingSphere translatedSphere;
+    protected BoundingSphere sphere;
+    protected BoundingSphere translatedSphere;
     private bool staticObject;
 
     public bool Static { get {return staticObject;} set {staticObject = value;} }
@@ -136,7 +136,9 @@ namespace SpaceShooter
         BoundingSphere sphere = mesh.BoundingSphere;
         sphere.Center *= scale;
         sphere.Radius *= scale;
+        this.sphere = BoundingSphere.CreateMerged(this.sphere, sphere);
       }
+      translatedSphere.Radius = this.sphere.Radius;
     }
 
   }

@@ -27,8 +27,8 @@ namespace SpaceShooter
         public override void Process(float time)
         {
             base.Process(time);
-            translatedBox.Min = Vector3.Transform(box.Min, owner.World);
-            translatedBox.Max = Vector3.Transform(box.Max, owner.World);
+            translatedBox.Min = box.Min + owner.World.Translation;
+            translatedBox.Max = box.Max + owner.World.Translation;
         }
 
         public override bool Intersects(Vector3 pos, GeometryModule other)

@@ -808,6 +808,7 @@ namespace SpaceShooter
             const int MaxShieldUpgrades = 2;
             public AvailableUpgradeShield()
             {
+                unique = false;
             }
             protected override PurchasedItem createPurchasedItem()
             {
@@ -838,6 +839,10 @@ namespace SpaceShooter
         [Serializable]
         public class PurchasedUpgradeShield : PurchasedItem
         {
+            public PurchasedUpgradeShield()
+            {
+                unique = false;
+            }
             public override void Activate(ModuleObject obj)
             {
                 MainShip.instance.ShieldModule.Upgrade(1.25f, 0.75f);

@@ -454,7 +454,7 @@ namespace SpaceShooter
 
         public float getRiskValue(Types.ERisk risk)
         {
-            return (int)risk / (float)riskStrings.Length;
+            return (int)risk / (float)(riskStrings.Length - 1);
         }
 
 

@@ -609,7 +609,7 @@ namespace SpaceShooter
 					}
 					else
 					{
-						if (status != Types.EStatus.EPirateAttack || status != Types.EStatus.EAlienAttack)
+						if (status != Types.EStatus.EPirateAttack && status != Types.EStatus.EAlienAttack)
 						{
 							status = Universe.instance.CurrentSystems[template.objectiveIndex].status;
 						}

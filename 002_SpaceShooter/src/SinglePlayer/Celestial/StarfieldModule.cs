@@ -20,7 +20,8 @@ namespace SpaceShooter
             pointSpritesEffect = LocalServiceProvider.instance.ContentManager.Load<Effect>("content/shaders/pointsprites");
             pointSpritesEffect.Parameters["SpriteTexture"].SetValue(Textures.instance.getTexture("dust01"));
 
-            spriteArray = new VertexPositionColor[256];
+            if (spriteArray == null)
+                spriteArray = new VertexPositionColor[256];
             vertexPosColDecl = VertexPositionColor.VertexDeclaration;
         }
 

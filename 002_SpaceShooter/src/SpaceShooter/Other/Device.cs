@@ -16,7 +16,7 @@ namespace SpaceShooter
         [Serializable]
         public class SaveData
         {
-            public static Device.EScreenRatio screenRatio = Device.EScreenRatio.E16x9;
+            public Device.EScreenRatio screenRatio = Device.EScreenRatio.E16x9;
         }
         public static Device instance;
         public static void Create(Game game)
@@ -117,14 +117,14 @@ namespace SpaceShooter
 
         public EScreenRatio ScreenRatio
         {
-            get { return Device.SaveData.screenRatio; }
+            get { return saveData.screenRatio; }
         }
 
         public void SetScreenRatio(EScreenRatio ratio)
         {
-            if (Device.SaveData.screenRatio != ratio)
+            if (saveData.screenRatio != ratio)
             {
-                Device.SaveData.screenRatio = ratio;
+                saveData.screenRatio = ratio;
             }
         }
 

@@ -12,7 +12,7 @@ namespace SpaceShooter
         protected override void createMissile(MyFramework.ModuleObject obj, Microsoft.Xna.Framework.Vector3 localOffset, Microsoft.Xna.Framework.Vector2 angle, int targetId, Microsoft.Xna.Framework.Vector3 targetOffset)
         {
             Matrix mat = obj.World;
-            Vector3 trans = Vector3.Transform(localOffset, mat);
+            Vector3 trans = mat.Translation + localOffset;
             mat.Translation = trans;
 
             ObjectFactory.instance.CreateAntiCapitalMissile(mat, obj, targetId, targetOffset);

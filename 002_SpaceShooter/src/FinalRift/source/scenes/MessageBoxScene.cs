@@ -94,7 +94,7 @@ namespace SpaceShooter
 
       string[] split = allText.Split('\n');
       title = split[0];
-      allText = allText.Substring(split[0].Length + 1);
+      allText = allText.Substring(Math.Min(split[0].Length + 1, allText.Length));
 
       createTextSegments();
     }

@@ -59,7 +59,7 @@ namespace SpaceShooter
             {
                 this.initTimeout -= time;
             }
-            if (this.showDockHint)
+            if (this.showDockHint && this.initTimeout < 0f)
             {
                 this.showDockHint = false;
                 if (this.initTimeout < 0f)
