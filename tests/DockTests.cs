@@ -338,12 +338,20 @@ namespace FinalRift.Tests
       PersistentData.instance.Money = 1000;
       PersistentData.instance.TraderCredibility = 100;
       DockedScene.instance.BuyEquipment(GameFixture.EquipmentOffered("Replenish Fuel"));
+      DockedScene.instance.BuyEquipment(GameFixture.EquipmentOffered("Fuel Tank Upgrade"));
+      // sold and bought back, each is the same equipment again
+      foreach (string label in new[] { "Replenish Fuel", "Fuel Tank Upgrade" })
+      {
+        DockedScene.instance.SellEquipment(PersistentData.instance.Equipment.Find(item => item.label == label));
+        DockedScene.instance.BuyEquipment((LocalEquipment.AvailableItem)LocalEquipment.instance.Items.Find(item => item.label == label));
+      }
       MainShip docked = MainShip.instance;
       PersistentData.instance.Fuel = 0.0f;
 
       DockedScene.instance.Launch();
       game.Game.Step(2);
       Assert.NotSame(docked, MainShip.instance);
+      Assert.Equal(ThrustModule.BasicBurnTime + ThrustModule.BurnTimeUpgrade, MainShip.instance.ThrustModule.BurnTime);
       Assert.Equal(MainShip.instance.ThrustModule.BurnTime, PersistentData.instance.Fuel);
       Assert.Contains(MainShip.instance.Modules, module => module is UserInputWeaponModule);
 

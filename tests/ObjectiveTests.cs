@@ -269,6 +269,11 @@ namespace FinalRift.Tests
       Assert.Equal(PersistentData.EDisguise.EPirate, PersistentData.instance.Disguise);
       game.LaunchFromDock();
       game.WarpTo(saviour.template.destinationValue);
+      // the new HUD's ship target marker is drawn in the pirate disguise's colour
+      MyFramework.Gui.Panel target = GameFixture.Read<MyFramework.Gui.Panel>(SpaceShipHUDScene.instance, typeof(SpaceShipHUDScene), "shipTargetPanel");
+      Assert.Equal("target", target.texture);
+      Assert.True(target.size.X > 0.0f && target.size.Y > 0.0f);
+      Assert.Equal(new Color(Color.Orange, 150), target.color);
       Assert.NotNull(ModuleObject.GetObject(saviour.target));    // the pirates' leader
 
       game.WarpTo(0);                             // left without defeating them

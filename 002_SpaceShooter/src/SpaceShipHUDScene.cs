@@ -86,6 +86,11 @@ namespace SpaceShooter
                     0.5f - xhairPanel.size.Y * 0.5f);
                 xhairPanel.texture = "hud/xhair_p";
                 xhairPanel.color = new Color(Color.Orange, 150);
+
+                shipTargetPanel.size.X = 0.05f * Device.instance.WidthMultiplier;
+                shipTargetPanel.size.Y = 0.1f;
+                shipTargetPanel.texture = "target";
+                shipTargetPanel.color = new Color(Color.Orange, 150);
             }
             else
             {

@@ -529,6 +529,7 @@ namespace SpaceShooter
 
             targets.Clear();
             complete = true;
+            DangerMusicScene.RemoveDangerMusicScene();
         }
 
         virtual protected void completedObjective()

@@ -556,6 +556,7 @@ namespace SpaceShooter
                     {
                         game.Dispose();
                         game = null;
+                        Main(args);
                     }
                 }
             }

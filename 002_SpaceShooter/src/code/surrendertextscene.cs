@@ -101,7 +101,7 @@ namespace SpaceShooter
             if (countdown > 0)
             {
                 countdown -= time;
-                if (countdown < 0)
+                if (countdown <= 0)
                 {
                     string msg =
                         "Surrendered!\n" +
@@ -111,6 +111,7 @@ namespace SpaceShooter
                     PersistentData.instance.Money -= lostMoney;
 
                     Scene.AddScene(new MessageBoxScene(msg), Device.instance.GraphicsDevice);
+                    hidden = true;
                 }
             }
             else

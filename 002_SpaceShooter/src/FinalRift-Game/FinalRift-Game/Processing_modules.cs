@@ -60,7 +60,7 @@ namespace SpaceShooter
 
     public virtual bool Intersects(Vector3 pos, GeometryModule other)
     {
-      if (other.translatedSphere.Radius == 0)
+      if (other.translatedSphere.Radius == 0 && other is BoxGeometryModule)
       {
         return other.Intersects(pos, this);
       }

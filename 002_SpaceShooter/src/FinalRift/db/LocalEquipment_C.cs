@@ -1240,6 +1240,10 @@ namespace SpaceShooter
                 base.Activate(obj);
                 new ReplenishFuelModule(MainShip.instance);
             }
+            protected override AvailableItem createAvailableItem()
+            {
+                return new AvailableReplenishFuel();
+            }
         }
         private class AvailableUpgradeThrust : AvailableItem
         {
@@ -1381,6 +1385,10 @@ namespace SpaceShooter
                 base.Activate(obj);
                 MainShip.instance.ThrustModule.UpgradeBurnTime();
             }
+            protected override AvailableItem createAvailableItem()
+            {
+                return new AvailableUpgradeFuelTank();
+            }
             public override bool Is(EDockItemType type)
             {
                 return type == EDockItemType.EFuelTankUpgrade;
@@ -1428,6 +1436,10 @@ namespace SpaceShooter
             public override void Activate(ModuleObject obj)
             {
                 base.Activate(obj);
+            }
+            protected override AvailableItem createAvailableItem()
+            {
+                return new AvailableUpgradePortal();
             }
             public override bool Is(EDockItemType type)
             {

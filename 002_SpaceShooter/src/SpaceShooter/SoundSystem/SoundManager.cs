@@ -82,6 +82,7 @@ namespace SpaceShooter
             if (active)
             {
                 SoundEffectInstance instance = getSoundEffectInstance(name);
+                instance.IsLooped = false;
                 instance.Play();
             }
         }
@@ -92,10 +93,7 @@ namespace SpaceShooter
             {
                 SoundEffectInstance instance = getSoundEffectInstance(name);
 
-                if (info.loop)
-                {
-                    instance.IsLooped = info.loop;
-                }
+                instance.IsLooped = info.loop;
                 instance.Pitch = info.pitch;
                 instance.Volume = info.volume;
                 instance.Play();

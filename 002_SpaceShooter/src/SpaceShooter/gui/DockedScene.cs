@@ -541,7 +541,7 @@ namespace SpaceShooter
             }
 
             MenuScene.Menu gossipMenu = createMenu(parent, ypos);
-            if (LocalGossip.instance.Items.Count > 4)
+            if (LocalGossip.instance.Items.FindAll(gossip => gossip.purchasable()).Count > 4)
             {
                 gossipMenu.maxVisible = 4;
             }

@@ -29,17 +29,18 @@ namespace SpaceShooter
             {
                 stream.Close();
             }
-            container.Dispose();
+            if (container != null)
+                container.Dispose();
         }
 
         public bool Process()
         {
-            if (device == null)
+            if (device == null && result.IsCompleted)
             {
                 device = Guide.EndShowStorageDeviceSelector(result);
 
                 // if we have a valid device, open container
-                if (device.IsConnected)
+                if (device != null && device.IsConnected)
                 {
                     container = device.OpenContainer("FinalRift");
                 }
@@ -50,7 +51,7 @@ namespace SpaceShooter
                 if (result.IsCompleted)
                 {
                     saving = false;
-                    if (device.IsConnected)
+                    if (device != null && device.IsConnected)
                     {
                         saveToDevice(device);
                         return true;
@@ -62,7 +63,7 @@ namespace SpaceShooter
                 if (result.IsCompleted)
                 {
                     loading = false;
-                    if (device.IsConnected)
+                    if (device != null && device.IsConnected)
                     {
                         loadFromDevice(device);
                         return true;
