@@ -73,8 +73,9 @@ namespace SpaceShooter
                     }
                     else
                     {
-                        float ratio = (float)saveData.currentExperience;
-                        ratio /= levels[saveData.currentLevel-1];
+                        int previous = saveData.currentLevel > 1 ? levels[saveData.currentLevel - 2] : 0;
+                        float ratio = (float)(saveData.currentExperience - previous);
+                        ratio /= levels[saveData.currentLevel-1] - previous;
                         ratio *= 100.0f;
 
                         int perc = (int)ratio;

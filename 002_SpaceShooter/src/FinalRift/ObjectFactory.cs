@@ -564,7 +564,7 @@ namespace SpaceShooter
             shipInfo.fightingFlightInfo.speed = 5.0f;
             shipInfo.fightingFlightInfo.turnSpeed = 2.0f;
             shipInfo.groupType = SmallShipInfo.EGroupType.EMilitary;
-            if (currentSystem.government == Types.EGovernment.ERogueMilitary)
+            if (government == Types.EGovernment.ERogueMilitary)
             {
                 shipInfo.pickTargetType = SmallShipInfo.EPickTargetType.ERogueMilitary;
                 shipInfo.dynamicTargetType = SmallShipInfo.EDynamicTargetType.ERogueMilitary;

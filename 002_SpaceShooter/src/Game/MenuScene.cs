@@ -268,7 +268,7 @@ namespace SpaceShooter
 							bool vis = i < maxVisible;
 							item.panel.active = vis;
 							if(item.icon != null)
-								item.icon.active = active;
+								item.icon.active = vis;
 
 						}
 					}
@@ -551,8 +551,9 @@ namespace SpaceShooter
 			if(!menu.Active) 
 				return;
 
-			foreach(MyFramework.Gui.Panel a in downArrows)
-				a.active = false;
+			if(menu == mainMenu)
+				foreach(MyFramework.Gui.Panel a in downArrows)
+					a.active = false;
 
 			int last = menu.Items.Count;
 			int first = menu.firstIndex;

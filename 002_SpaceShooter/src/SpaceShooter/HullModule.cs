@@ -94,9 +94,10 @@ namespace SpaceShooter
 		public override void DoDamage(int amount, EDamageType type, Vector3 pos, Vector3 dir, int source)
 		{
 			shipLauncher.Active = true;
+			int oldHealth = Health;
 			base.DoDamage( amount, type, pos, dir, source );
 			SystemObjectiveScene.instance.Health = ( float )Health / ( float )MaxHealth;
-			if (Health <= 0)
+			if (oldHealth > 0 && Health <= 0)
 			{
 				owner.Remove = true;
 

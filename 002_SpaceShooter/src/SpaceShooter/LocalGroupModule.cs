@@ -106,7 +106,7 @@ namespace SpaceShooter
 				return;
 			if( timer > 0 )
 			{
-				if( stateMachine.Data.target == 0 )
+				if( stateMachine.Data.target < 0 )
 				{
 					timer = 0;
 					return;

@@ -666,7 +666,7 @@ namespace SpaceShooter
 			{
 				get 
 				{
-					if(!PersistentData.instance.Hold.CanContain(Types.EHoldType.ECargo))
+					if(!PersistentData.instance.Hold.CanContain(template.holdType))
 						return "Cargo hold too small to carry this cargo.\n\nCalneVo Hint:\nEither free up some space by selling existing Goods, take Cargo to its correct destination, cancel Cargo objectives, or increasing the size of your hold by purchasing them from the Equipment section.";
 					
 					return base.FailureText;

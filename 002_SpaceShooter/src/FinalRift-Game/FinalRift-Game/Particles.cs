@@ -158,6 +158,18 @@ namespace SpaceShooter
         vertDecl.Dispose();
         vertDecl = null;
       }
+      foreach (TextureItem item in textureItems)
+      {
+        if (item.vertexBuffer[0] != null)
+        {
+          for (int i = 0; i < 2; ++i)
+          {
+            item.vertexBuffer[i].Dispose();
+            item.indexBuffer[i].Dispose();
+          }
+        }
+      }
+      textureItems.Clear();
 
       instance = null;
     }

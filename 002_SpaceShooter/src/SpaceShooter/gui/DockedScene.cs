@@ -225,7 +225,7 @@ namespace SpaceShooter
 
             if (ignore != 3)
             {
-                scene.updateGossipMenu(scene.MainMenu, scene.MainMenu.Items[3], 0.42f);
+                scene.updateGossipMenu(scene.MainMenu, scene.MainMenu.Items[3], 0.34f);
             }
         }
 
@@ -1191,7 +1191,7 @@ namespace SpaceShooter
             updateAllBuyMenus(this, 3);
 
             // update gossip menu by itself
-            activeMenu = updateGossipMenu(MainMenu, MainMenu.Items[3], 0.1f + 0.08f + 0.08f + 0.08f + 0.08f);
+            activeMenu = updateGossipMenu(MainMenu, MainMenu.Items[3], 0.1f + 0.08f + 0.08f + 0.08f);
             if (activeMenu == null)
             {
                 activeMenu = MainMenu;
@@ -1206,7 +1206,7 @@ namespace SpaceShooter
             {                
                 gossip.purchase();
 
-                goss = updateGossipMenu(MainMenu, MainMenu.Items[3], 0.1f + 0.08f + 0.08f + 0.08f + 0.08f);
+                goss = updateGossipMenu(MainMenu, MainMenu.Items[3], 0.1f + 0.08f + 0.08f + 0.08f);
                 updateAllBuyMenus(this, 3);
 
                 if (gossip.purchasedText.Length > 0)

@@ -172,7 +172,7 @@ namespace RibbonTrails
         public void Draw(GraphicsDevice device, CameraData cameraData)
         {
             if (CalcVertices(cameraData))
-                device.DrawUserPrimitives(PrimitiveType.TriangleStrip, vertices, 0, info.length * 2 + 1);
+                device.DrawUserPrimitives(PrimitiveType.TriangleStrip, vertices, 0, info.length * 2);
         }
 
         private bool CalcVertices(CameraData cameraData)
