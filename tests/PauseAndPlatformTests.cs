@@ -201,7 +201,7 @@ namespace FinalRift.Tests
       game.Launch("Reset");
       GameFixture.InSpace(() => ObjectFactory.instance.CreatePirateShip(MainShip.instance.World * Matrix.CreateTranslation(0, 0, -300), -1, 0.0f, 0.0f, false, null));
       game.Game.Step(2);
-      SpaceShipHUDScene hud = (SpaceShipHUDScene)GameFixture.Scenes.Find(scene => scene is SpaceShipHUDScene);
+      SpaceShipHUDScene hud = SpaceShipHUDScene.instance;
       Gui.Panel speed = GameFixture.Read<Gui.Panel>(hud, typeof(SpaceShipHUDScene), "speedPanel");
       Scene radar = GameFixture.Scenes.Find(scene => scene is LongRangeRadarScene);
       int blips = panels(radar).Count;

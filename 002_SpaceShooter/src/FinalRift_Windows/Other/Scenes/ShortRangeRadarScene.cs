@@ -59,11 +59,11 @@ namespace SpaceShooter
             {
                 this.initTimeout -= time;
             }
-            if (this.showDockHint && this.initTimeout < 0f)
+            if (this.showDockHint)
             {
-                this.showDockHint = false;
                 if (this.initTimeout < 0f)
                 {
+                    this.showDockHint = false;
                     TimedHint next = new TimedHint("Hint\nObjects show up as blips on both long range (left) and short range radars (center).\n\nTo point towards a specific ship, maneuver your vessel until their radar blip is directly 'up' from the center of the radar, showing as a single dot without any lines.\n\nIf their radar dot is below the radar center, they are behind you!\n\nShips showing on the long range radar will also show as a triangle on your HUD", 1f);
                     next.Next = new TimedHint("Hint\nThe Dock's entrance is always facing towards the local planet.\n\nLargeLaser Hint:\nThe easiest way to enter the Dock is to line it up with the planet, fly past it, do a 180, then fly straight into the auto-docking mechanism!", 2f);
                     Scene.AddScene(next, Device.instance.GraphicsDevice);
