@@ -80,8 +80,7 @@ namespace MyFramework
 
       public void initEffects()
       {
-        Color shade = Color.Black;
-        Vector3 spec = shade.ToVector3();
+        Vector3 spec = Color.Black.ToVector3();
         Vector3 fogColor = Color.Black.ToVector3();
         float fogEnd = 100;
         InitFinalWorldMtxs();
@@ -220,9 +219,9 @@ namespace MyFramework
     {
       models[index].forceTexture = force;
     }
-    public void useLongProjection(int index, bool force)
+    public void useLongProjection(int index, bool use)
     {
-      models[index].longProjection = force;
+      models[index].longProjection = use;
     }
 
     public void setLit(int index, bool lit)
@@ -263,14 +262,14 @@ namespace MyFramework
       return models[index].model;
     }
 
-    public int getMesh(int index, string name, ref Vector3 mtx)
+    public int getMesh(int index, string name, ref Vector3 translation)
     {
       int i = 0;
       foreach (ModelMesh mesh in models[index].model.Meshes)
       {
         if (mesh.Name == name)
         {
-          mtx = mesh.ParentBone.Parent.Transform.Translation;
+          translation = mesh.ParentBone.Parent.Transform.Translation;
           return i;
         }
         ++i;

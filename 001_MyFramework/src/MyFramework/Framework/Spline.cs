@@ -141,9 +141,9 @@ namespace MyFramework
       {
         Vector3 ctr = (Vector3)control[k];
         float b = blend(k, t, u, v);
-        result.X = result.X + ((float)ctr.X) * b;
-        result.Y = result.Y + ((float)ctr.Y) * b;
-        result.Z = result.Z + ((float)ctr.Z) * b;
+        result.X = result.X + ctr.X * b;
+        result.Y = result.Y + ctr.Y * b;
+        result.Z = result.Z + ctr.Z * b;
       }
 
       return result;
