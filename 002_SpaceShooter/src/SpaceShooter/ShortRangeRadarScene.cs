@@ -86,16 +86,14 @@ namespace SpaceShooter
                     base.CameraData.View = Matrix.CreateLookAt(this.pos, this.look, Vector3.Up);
                     MeshRenderer.drawModel(graphics, this.plane, base.CameraData, Matrix.Identity, false, true, null);
                     this.gui.RemoveAllPanels();
-                    int height = Device.instance.Height;
-                    int width = Device.instance.Width;
-                    Color uIColor = PersistentData.instance.UIColor;
+                    Color uiColor = PersistentData.instance.UIColor;
                     Gui.Panel panel = null;
-                    bool flag = false;
+                    bool newContact = false;
                     foreach (RadarModule module in list)
                     {
-                        Vector3 vector5 = Vector3.Transform(module.Owner.World.Translation, view);
-                        float num5 = vector5.Length();
-                        if (num5 > 200f)
+                        Vector3 relativePos = Vector3.Transform(module.Owner.World.Translation, view);
+                        float distance = relativePos.Length();
+                        if (distance > MaxRange)
                         {
                             if (this.currentlyTracked.Contains(module.Owner.Id))
                             {
@@ -107,44 +105,44 @@ namespace SpaceShooter
                             if (!this.currentlyTracked.Contains(module.Owner.Id))
                             {
                                 this.currentlyTracked.Add(module.Owner.Id);
-                                flag = true;
+                                newContact = true;
                                 if (!PersistentData.instance.DoneHint(PersistentData.EHint.EDock) && (PersistentData.instance.DoneHint(PersistentData.EHint.EFirstWarp) && (module.Color == Color.White)))
                                 {
                                     this.showDockHint = true;
                                     PersistentData.instance.SetHint(PersistentData.EHint.EDock);
                                 }
                             }
-                            num5 /= 200f;
-                            num5 *= 100f;
-                            num5 = (float)Math.Log10((double)(num5 + 1f));
-                            num5 /= 2f;
-                            vector5.Normalize();
-                            vector5 *= num5 * 0.5f;
-                            float y = vector5.Y;
+                            distance /= MaxRange;
+                            distance *= 100f;
+                            distance = (float)Math.Log10(distance + 1f);
+                            distance /= 2f;
+                            relativePos.Normalize();
+                            relativePos *= distance * 0.5f;
+                            float y = relativePos.Y;
                             Viewport viewport = graphics.Viewport;
-                            Vector3 vector = viewport.Project(vector5, base.CameraData.Projection, base.CameraData.View, Matrix.Identity);
-                            Vector3 position = vector5;
-                            position.Y -= y;
-                            position = graphics.Viewport.Project(position, base.CameraData.Projection, base.CameraData.View, Matrix.Identity);
-                            float f = position.Y - vector.Y;
-                            float num8 = Math.Abs(f);
-                            if (num8 >= 2f)
+                            Vector3 blipPos = viewport.Project(relativePos, base.CameraData.Projection, base.CameraData.View, Matrix.Identity);
+                            Vector3 basePos = relativePos;
+                            basePos.Y -= y;
+                            basePos = graphics.Viewport.Project(basePos, base.CameraData.Projection, base.CameraData.View, Matrix.Identity);
+                            float stickOffset = basePos.Y - blipPos.Y;
+                            float stickLength = Math.Abs(stickOffset);
+                            if (stickLength >= 2f)
                             {
-                                Vector3 vector7 = vector;
-                                vector7.Y = vector.Y + (f * 0.5f);
+                                Vector3 stickCentre = blipPos;
+                                stickCentre.Y = blipPos.Y + (stickOffset * 0.5f);
                                 panel = new Gui.Panel();
-                                panel.size = new Vector2(6f, num8);
-                                panel.position.X = vector7.X - (panel.size.X * 0.5f);
-                                panel.position.Y = vector7.Y - (panel.size.Y * 0.5f);
+                                panel.size = new Vector2(6f, stickLength);
+                                panel.position.X = stickCentre.X - (panel.size.X * 0.5f);
+                                panel.position.Y = stickCentre.Y - (panel.size.Y * 0.5f);
                                 panel.texture = "radarstick";
-                                panel.color = uIColor;
+                                panel.color = uiColor;
                                 panel.absolute = true;
                                 this.gui.AddPanel(panel);
                             }
                             panel = new Gui.Panel();
                             panel.size = Vector2.One * 10f;
-                            panel.position.X = vector.X - (panel.size.X * 0.5f);
-                            panel.position.Y = vector.Y - (panel.size.Y * 0.5f);
+                            panel.position.X = blipPos.X - (panel.size.X * 0.5f);
+                            panel.position.Y = blipPos.Y - (panel.size.Y * 0.5f);
                             panel.texture = module.Texture;
                             panel.color = module.Color;
                             panel.absolute = true;
@@ -153,8 +151,8 @@ namespace SpaceShooter
                             {
                                 panel = new Gui.Panel();
                                 panel.size = Vector2.One * 4f;
-                                panel.position.X = vector.X - (panel.size.X * 0.5f);
-                                panel.position.Y = vector.Y - (panel.size.Y * 0.5f);
+                                panel.position.X = blipPos.X - (panel.size.X * 0.5f);
+                                panel.position.Y = blipPos.Y - (panel.size.Y * 0.5f);
                                 panel.texture = module.Texture;
                                 panel.color = Color.Red;
                                 panel.absolute = true;
@@ -162,7 +160,7 @@ namespace SpaceShooter
                             }
                         }
                     }
-                    if (flag && (this.pingTimeout <= 0f))
+                    if (newContact && (this.pingTimeout <= 0f))
                     {
                         Audio.instance.Play("ui36");
                         this.pingTimeout = 0.2f;
