@@ -466,10 +466,10 @@ namespace SpaceShooter
 
         private Rectangle getRect(Vector2 pos,Vector2 size, int width, int height)
         {
-            int x = (int)(pos.X * (float)width);
-            int y = (int)(pos.Y * (float)height);
-            int w = (int)(size.X * (float)width);
-            int h = (int)(size.Y * (float)height);
+            int x = (int)(pos.X * width);
+            int y = (int)(pos.Y * height);
+            int w = (int)(size.X * width);
+            int h = (int)(size.Y * height);
             return new Rectangle(x,y,w,h);
         }
 

@@ -37,7 +37,7 @@ namespace SpaceShooter
                 background.position = new Vector2(0.3f, 0.07f);
                 background.size = new Vector2(0.4f, 0.14f);
                 background.texture = "mbox";
-                background.color = new Color(PersistentData.instance.UIColor, (byte)100);
+                background.color = new Color(PersistentData.instance.UIColor, 100);
                 gui.AddPanel(background);
 
                 renderText(WelcomeText, 0.1f, 5, Color.White);
@@ -49,7 +49,7 @@ namespace SpaceShooter
                     loadingBg.position = new Vector2(0.4f, 0.15f);
                     loadingBg.size = new Vector2(0.2f, 0.03f);
                     loadingBg.texture = "invpanel";
-                    loadingBg.color = new Color(PersistentData.instance.UIColor, (byte)220);
+                    loadingBg.color = new Color(PersistentData.instance.UIColor, 220);
                     loadingBg.active = false;
                     gui.AddPanel(loadingBg);
 
@@ -91,7 +91,7 @@ namespace SpaceShooter
             textPanel.position = new Vector2(0.5f + 0.255f * Device.instance.WidthMultiplier, 0.09f);
             textPanel.size = new Vector2(0.2f, 0.06f);
             textPanel.texture = "mbox";
-            textPanel.color = new Color(PersistentData.instance.UIColor, (byte)100);
+            textPanel.color = new Color(PersistentData.instance.UIColor, 100);
             textPanel.active = false;
 
             gui.AddPanel(textPanel);

@@ -74,7 +74,7 @@ namespace SpaceShooter
                     else
                     {
                         int previous = saveData.currentLevel > 1 ? levels[saveData.currentLevel - 2] : 0;
-                        float ratio = (float)(saveData.currentExperience - previous);
+                        float ratio = saveData.currentExperience - previous;
                         ratio /= levels[saveData.currentLevel-1] - previous;
                         ratio *= 100.0f;
 

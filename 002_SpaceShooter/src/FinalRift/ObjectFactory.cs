@@ -1145,7 +1145,7 @@ namespace SpaceShooter
         {
             float equipmentMultiplier = getEquipmentMultiplier();
 
-            info.health = (int)((float)info.health * equipmentMultiplier);
+            info.health = (int)(info.health * equipmentMultiplier);
 
             float rating = info.rating;
             if (rating == 0.0f)

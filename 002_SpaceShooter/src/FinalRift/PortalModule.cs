@@ -283,7 +283,7 @@ namespace SpaceShooter
                         }
                         else
                         {
-                            float c = (float)(obj.completedGates.Count + 1) / (float)(portals + 1);
+                            float c = (float)(obj.completedGates.Count + 1) / (portals + 1);
                             updateCameraShake(c);
                             updateSound(c);
                             c *= 100.0f;
@@ -291,7 +291,7 @@ namespace SpaceShooter
                             txt += (int)c;
                             txt += "% complete";
 
-                            if ((int)obj.completedGates.Count == portals)
+                            if (obj.completedGates.Count == portals)
                             {
                                 float t = 2;
                                 obj.currentTimeout = t;

@@ -449,8 +449,8 @@ namespace SpaceShooter
             {
                 if (doneResolve)
                 {
-                    float x = (float)Device.instance.Width;
-                    float y = (float)Device.instance.Height;
+                    float x = Device.instance.Width;
+                    float y = Device.instance.Height;
                     float indentX = x * 0.04f * rawToThrust;
                     float indentY = y * 0.04f * rawToThrust;
                     

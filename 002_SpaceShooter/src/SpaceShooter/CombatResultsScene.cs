@@ -42,7 +42,7 @@ namespace SpaceShooter
             credsPanel.position = new Vector2(0.5f - credsPanel.size.X * 0.5f, 0.1f);
 			credsPanel.texture = "mbox";
             credsPanel.active = false;
-            credsPanel.color = new Color(PersistentData.instance.UIColor, (byte)100);
+            credsPanel.color = new Color(PersistentData.instance.UIColor, 100);
 			gui.AddPanel( credsPanel );
             anchorCreds = PersistentData.instance.CombatCredibility;
 		}

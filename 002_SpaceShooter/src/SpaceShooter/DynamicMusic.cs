@@ -37,7 +37,7 @@ namespace SpaceShooter
         {
             if (List.Count > 0)
             {
-                float maxDist = (float)(200*200);
+                float maxDist = 200*200;
                 foreach (DynamicMusicObject item in List)
                 {
                     Matrix camWorld = SpaceScene.spaceScene.CameraData.World;

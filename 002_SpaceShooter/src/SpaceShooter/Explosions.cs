@@ -123,7 +123,7 @@ namespace SpaceShooter
             {
                 Matrix m = obj.World;
                 m.Translation = Vector3.Zero;
-                Matrix m1 = Matrix.CreateFromAxisAngle(m.Forward, (float)i);
+                Matrix m1 = Matrix.CreateFromAxisAngle(m.Forward, i);
                 m = m * m1;
                 Vector3 up = Vector3.Transform(Vector3.Up * 1.6f * 2.5f, m);
 

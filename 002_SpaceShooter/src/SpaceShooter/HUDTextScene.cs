@@ -674,7 +674,7 @@ namespace SpaceShooter
                 button.position.Y += 0.0f + (panel.size.Y * 0.5f - button.size.Y) * 0.5f;
                 button.position.X += (panel.size.X - (this.button.size.X * 1.75f));
                 button.texture = "gamepad/button_x";
-                button.color.A = (byte)100;
+                button.color.A = 100;
                 
                 gui.AddPanel(button);
 

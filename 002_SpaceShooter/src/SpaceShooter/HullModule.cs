@@ -96,7 +96,7 @@ namespace SpaceShooter
 			shipLauncher.Active = true;
 			int oldHealth = Health;
 			base.DoDamage( amount, type, pos, dir, source );
-			SystemObjectiveScene.instance.Health = ( float )Health / ( float )MaxHealth;
+			SystemObjectiveScene.instance.Health = ( float )Health / MaxHealth;
 			if (oldHealth > 0 && Health <= 0)
 			{
 				owner.Remove = true;

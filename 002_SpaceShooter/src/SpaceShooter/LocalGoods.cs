@@ -113,7 +113,7 @@ namespace SpaceShooter
 				if (galaxy.index == cluster.DragonGoodsIndex)
 				{
 					int dragonIndex = cluster.DragonIndex;
-					string dragonName = Types.instance.getDragonName((int)PersistentData.instance.CurrentCluster);
+					string dragonName = Types.instance.getDragonName(PersistentData.instance.CurrentCluster);
 					goodsTemplate.dragonIndex = dragonIndex;
 					goodsTemplate.objectiveText = "Objective: " + dragonName;
 				}

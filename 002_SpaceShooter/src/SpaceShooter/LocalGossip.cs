@@ -52,7 +52,7 @@ namespace SpaceShooter
             {
                 set 
                 {
-                    float calc = (float)value;
+                    float calc = value;
                     calc += PersistentData.instance.CombatCredAddition;
                     combatCred = (int)calc;
                 }
@@ -61,7 +61,7 @@ namespace SpaceShooter
             {
                 set
                 {
-                    float calc = (float)value;
+                    float calc = value;
                     switch (Universe.instance.getCurrentSystemInCurrentCluster().stability)
                     {
                         case Types.EStability.EVeryStable:
@@ -250,7 +250,7 @@ namespace SpaceShooter
                 int n = 0;
                 while (ints.Count > 0)
                 {
-                    int p = Rand.instance.Int(0.0f, (float)(ints.Count - 1));
+                    int p = Rand.instance.Int(0.0f, ints.Count - 1);
                     randomised[n++] = ints[p];
                     ints.RemoveAt(p);
                 }
@@ -298,7 +298,7 @@ namespace SpaceShooter
             {
                 max = 2;
             }
-            int times = LocalRand.rand.Int(0.0f, (float)(max));
+            int times = LocalRand.rand.Int(0.0f, max);
             for (int n = 0; n < times; ++n)
             {
                 GambleTemplate template = new GambleTemplate();
@@ -441,7 +441,7 @@ namespace SpaceShooter
             int index = currentIndex;
             while (index == currentIndex)
             {
-                index = LocalRand.rand.Int(0.0f, (float)(availableGalaxies.Count - 1));
+                index = LocalRand.rand.Int(0.0f, availableGalaxies.Count - 1);
                 index = availableGalaxies[index].index;
             }
             galaxy = Universe.instance.getCurrentCluster().Systems[index];
@@ -461,7 +461,7 @@ namespace SpaceShooter
             while (times > 0)
             {
                 --times;
-                int index = LocalRand.rand.Int(0.0f, (float)(Universe.instance.CurrentSystems.Count - 1));
+                int index = LocalRand.rand.Int(0.0f, Universe.instance.CurrentSystems.Count - 1);
                 if (index != currentGalaxy.index && PersistentData.instance.SystemInfo[index] == false)
                 {
                     Universe.Galaxy galaxy = Universe.instance.CurrentSystems[index];
@@ -495,7 +495,7 @@ namespace SpaceShooter
             {
                 while (true)
                 {
-                    int index = Rand.instance.Int(0.0f, (float)(Items.Count - 1));
+                    int index = Rand.instance.Int(0.0f, Items.Count - 1);
                     Item item = Items[index];
                     if (item.CanBeWon())
                     {

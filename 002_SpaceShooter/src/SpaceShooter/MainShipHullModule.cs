@@ -42,7 +42,7 @@ namespace SpaceShooter
 
 		public float Percent()
 		{
-			return (float)Health / ( float )MaxHealth;
+			return (float)Health / MaxHealth;
 		}
 
 

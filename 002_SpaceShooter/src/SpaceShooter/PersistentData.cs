@@ -547,7 +547,7 @@ namespace SpaceShooter
                         {
                             if (saveData.healths[q] < targetValue)
                             {
-                                int moduleMissingHealth = (int)MathHelper.Min(giving, targetValue - saveData.healths[q]);
+                                int moduleMissingHealth = MathHelper.Min(giving, targetValue - saveData.healths[q]);
                                 saveData.healths[q] += moduleMissingHealth;
                                 giving -= moduleMissingHealth;
                             }

@@ -64,7 +64,7 @@ namespace SpaceShooter
 
                 pulseDelay += 0.1f;
 
-                Color col = Color.Lerp(color, Color.LightBlue, (float)i / (float)portalModule.Portals);
+                Color col = Color.Lerp(color, Color.LightBlue, (float)i / portalModule.Portals);
                 addGateMesh(col, gateMtx, pulseDelay);
 
                 float threshold = 0.5f;

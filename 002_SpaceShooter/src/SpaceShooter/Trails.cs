@@ -116,7 +116,7 @@ namespace SpaceShooter
                 {
                     if(item.texture != tex)
                     {
-                        effect.Parameters["xTexture"].SetValue((Texture)MyFramework.Textures.instance.getTexture(item.texture));
+                        effect.Parameters["xTexture"].SetValue(MyFramework.Textures.instance.getTexture(item.texture));
                         tex = item.texture;
                     }
 

@@ -375,7 +375,7 @@ namespace SpaceShooter
 
             for (int i = 0; i < num; i++)
             {
-                int index = (int)LocalRand.rand.Int(0.0f, selectable.Count - 1);
+                int index = LocalRand.rand.Int(0.0f, selectable.Count - 1);
                 selected.Add(selectable[index]);
                 selectable.RemoveAt(index);
             }

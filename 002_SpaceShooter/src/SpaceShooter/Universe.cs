@@ -136,7 +136,7 @@ namespace SpaceShooter
                         planet.color = Color.Lerp(Color.LightSalmon, Color.LightCoral, Rand.Float(rand)).ToVector3();
 
                     int r = (int)(Rand.Float(rand) * 11.0f);
-                    r = (int)MathHelper.Clamp(r, 2, 10);
+                    r = MathHelper.Clamp(r, 2, 10);
 
                     planet.texture = "planet";
                     if (r < 10)

@@ -76,7 +76,7 @@ namespace SpaceShooter
 			count = Math.Min(count, candidates.Count - 1);
 			for(; count > 0; count--)
 			{
-				int pick = LocalRand.rand.Int(0f, (float)(candidates.Count - 1));
+				int pick = LocalRand.rand.Int(0f, candidates.Count - 1);
 				systems.Add(candidates[pick]);
 				candidates.RemoveAt(pick);
 			}
@@ -826,7 +826,7 @@ namespace SpaceShooter
 			
 			private string getRandomPassengerType(string[] list)
 			{
-				int rand = LocalRand.rand.Int(0f, (float)(list.Length - 1));
+				int rand = LocalRand.rand.Int(0f, list.Length - 1);
 				return list[rand];
 			}
 

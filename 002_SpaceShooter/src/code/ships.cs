@@ -25,7 +25,7 @@ namespace SpaceShooter
         {
             if (amount > 0 && base.Health > 0)
             {
-                Explosions.instance.SmallShipHit(pos, dir, owner, meshWobbleModule, 1.0f - ((float)Health / (float)MaxHealth));
+                Explosions.instance.SmallShipHit(pos, dir, owner, meshWobbleModule, 1.0f - ((float)Health / MaxHealth));
             }
         }
 
@@ -104,7 +104,7 @@ namespace SpaceShooter
         {
             base.DoDamage(amount, type, pos, dir, source);
             if (m_hiredGunTarget)
-                SystemObjectiveScene.instance.Health = (float)Health / (float)MaxHealth;
+                SystemObjectiveScene.instance.Health = (float)Health / MaxHealth;
             if (health <= 0)
                 Explosions.instance.CapitalShipDeath(owner);
         }
@@ -119,8 +119,8 @@ namespace SpaceShooter
         public override void DoDamage(Int32 amount, EDamageType type, Vector3 pos, Vector3 dir, Int32 source)
         {
             Int32 prev = health;
-            Int32 mid = (Int32)((float)MaxHealth * 0.5f);
-            Int32 min = (Int32)((float)MaxHealth * 0.25f);
+            Int32 mid = (Int32)(MaxHealth * 0.5f);
+            Int32 min = (Int32)(MaxHealth * 0.25f);
 
             base.DoDamage(amount, type, pos, dir, source);
             if (source == MainShip.instance.Id)

@@ -27,8 +27,8 @@ namespace SpaceShooter
         {
             base.Init(device);
 
-            pos.X *= (float)Device.instance.GraphicsDevice.Viewport.Width;
-            pos.Y *= (float)Device.instance.GraphicsDevice.Viewport.Height;
+            pos.X *= Device.instance.GraphicsDevice.Viewport.Width;
+            pos.Y *= Device.instance.GraphicsDevice.Viewport.Height;
             pos.X -= Text.instance.getDimensions(txt).X * 0.56f;
 
             Gui.Panel panel = new Gui.Panel();

@@ -156,9 +156,9 @@ namespace SpaceShooter
                 }
 
                 //these calculations describe a circle when projected onto the x/y plane
-                shake.X = (float)Math.Cos((double)angle) * amount * shakeScale;
-                shake.Y = (float)Math.Sin((double)angle) * amount * shakeScale;
-                shake.Z = (float)Math.Cos((double)angle) * amount * shakeScale;
+                shake.X = (float)Math.Cos(angle) * amount * shakeScale;
+                shake.Y = (float)Math.Sin(angle) * amount * shakeScale;
+                shake.Z = (float)Math.Cos(angle) * amount * shakeScale;
             }
         }
 

@@ -44,7 +44,7 @@ namespace SpaceShooter
 
         private void calcAspectRatio()
         {
-            aspectRatio = (float)width / (float)height;
+            aspectRatio = (float)width / height;
         }
 
 
@@ -110,8 +110,8 @@ namespace SpaceShooter
         public Vector2 ConvertToScreenCoords(Vector2 perc)
         {
             Vector2 pos = new Vector2();
-            pos.X = perc.X * (float)width;
-            pos.Y = perc.Y * (float)height;
+            pos.X = perc.X * width;
+            pos.Y = perc.Y * height;
             return pos;
         }
 

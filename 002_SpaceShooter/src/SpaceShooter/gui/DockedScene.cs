@@ -296,7 +296,7 @@ namespace SpaceShooter
 
                 ypos += buttonHeight * buttonHeightScalar;
             }
-            item.menu.CurrentIndex = (int)MathHelper.Min(index, item.menu.Items.Count - 1);
+            item.menu.CurrentIndex = MathHelper.Min(index, item.menu.Items.Count - 1);
             setFirstIndex(item.menu, firstIndex);
 
             buyObjectives.Active = false;
@@ -349,7 +349,7 @@ namespace SpaceShooter
                 }
             }
 
-            item.menu.CurrentIndex = (int)MathHelper.Min(index, item.menu.Items.Count - 1);
+            item.menu.CurrentIndex = MathHelper.Min(index, item.menu.Items.Count - 1);
             setFirstIndex(item.menu, firstIndex);
 
             sellObjectives.Active = false;
@@ -419,7 +419,7 @@ namespace SpaceShooter
                 }
             }
 
-            item.menu.CurrentIndex = (int)MathHelper.Min(index, item.menu.Items.Count - 1);
+            item.menu.CurrentIndex = MathHelper.Min(index, item.menu.Items.Count - 1);
             setFirstIndex(item.menu, firstIndex);
 
             buyEquipment.Active = false;
@@ -508,7 +508,7 @@ namespace SpaceShooter
                 }
             }
 
-            item.menu.CurrentIndex = (int)MathHelper.Min(index, item.menu.Items.Count - 1);
+            item.menu.CurrentIndex = MathHelper.Min(index, item.menu.Items.Count - 1);
             setFirstIndex(item.menu, firstIndex);
 
             sellEquipment.Active = false;
@@ -567,7 +567,7 @@ namespace SpaceShooter
                 }                
             }
 
-            item.menu.CurrentIndex = (int)MathHelper.Min(index, item.menu.Items.Count - 1);
+            item.menu.CurrentIndex = MathHelper.Min(index, item.menu.Items.Count - 1);
             setFirstIndex(item.menu, firstIndex);
 
             gossipMenu.Active = false;
@@ -617,7 +617,7 @@ namespace SpaceShooter
                 ypos += buttonHeight * buttonHeightScalar;
             }
 
-            item.menu.CurrentIndex = (int)MathHelper.Min(index, item.menu.Items.Count - 1);
+            item.menu.CurrentIndex = MathHelper.Min(index, item.menu.Items.Count - 1);
             setFirstIndex(item.menu, firstIndex);
 
             buyGoodsMenu.Active = false;
@@ -677,7 +677,7 @@ namespace SpaceShooter
                 }
             }
 
-            item.menu.CurrentIndex = (int)MathHelper.Min(index, item.menu.Items.Count - 1);
+            item.menu.CurrentIndex = MathHelper.Min(index, item.menu.Items.Count - 1);
             setFirstIndex(item.menu, firstIndex);
 
             sellGoodsMenu.Active = false;

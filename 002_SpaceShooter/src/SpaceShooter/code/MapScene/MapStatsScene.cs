@@ -32,7 +32,7 @@ namespace SpaceShooter
             panel.position.X = left - 0.01f;
             panel.position.Y = up - 0.01f;
             panel.texture = "mbox";
-            panel.color = new Color(PersistentData.instance.UIColor, (byte)180);
+            panel.color = new Color(PersistentData.instance.UIColor, 180);
             gui.AddPanel(panel);
 
             panel = new Panel();
@@ -41,7 +41,7 @@ namespace SpaceShooter
             panel.position.X = 1.0f - left - 0.01f - width;
             panel.position.Y = up - 0.01f;
             panel.texture = "mbox";
-            panel.color = new Color(PersistentData.instance.UIColor, (byte)180);
+            panel.color = new Color(PersistentData.instance.UIColor, 180);
             gui.AddPanel(panel);
 
             statsPanels = new Panel[8];
