@@ -184,7 +184,7 @@ namespace SpaceShooter
                                     PersistentData.instance.ClusterWarpSelected = PersistentData.instance.CurrentCluster + 1;
 
                                     // on last portal, go to end game scene
-                                    if (PersistentData.instance.ClusterWarpSelected == 6)
+                                    if (PersistentData.instance.ClusterWarpSelected == Universe.MaxClusters)
                                     {
                                         SpaceShipInputModule.drawGui = false;
                                         FinalScene fscene = new FinalScene(Story.Endings(0));

@@ -7,7 +7,7 @@ namespace SpaceShooter
 	class MainShipHullModule : HullModule
 	{
 		int random = 0;
-		public MainShipHullModule( ModuleObject obj) : base(obj, 300 ) {}
+		public MainShipHullModule( ModuleObject obj) : base(obj, PersistentData.MaxHealth ) {}
 
 		public override void doShieldFX( int amount )
 		{

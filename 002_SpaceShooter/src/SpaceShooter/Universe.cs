@@ -188,7 +188,7 @@ namespace SpaceShooter
                 for (; starCount > 0; --starCount)
                     strangeStars.Add(Rand.Int(rand, 0.0f, 11.0f));
 
-                for (int i = 0; i < 12; ++i)
+                for (int i = 0; i < Cluster.MaxGalaxies; ++i)
                 {
                     Vector3 pos = Vector3.Zero;
                     do

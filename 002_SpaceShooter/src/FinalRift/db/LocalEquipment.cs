@@ -1258,7 +1258,7 @@ namespace SpaceShooter
             public override bool canPurchase()
             {
                 int upgrades = PersistentData.instance.GetNumberOf(EDockItemType.EThrustUpgrade);
-                if (upgrades >= 2)
+                if (upgrades >= ThrustModule.MaxThrustUpgrades)
                 {
                     return false;
                 }
@@ -1269,7 +1269,7 @@ namespace SpaceShooter
                 get
                 {
                     int upgrades = PersistentData.instance.GetNumberOf(EDockItemType.EThrustUpgrade);
-                    if (upgrades >= 2)
+                    if (upgrades >= ThrustModule.MaxThrustUpgrades)
                     {
                         return "Thrust boosters already fully upgraded";
                     }
@@ -1354,7 +1354,7 @@ namespace SpaceShooter
             public override bool canPurchase()
             {
                 int upgrades = PersistentData.instance.GetNumberOf(EDockItemType.EFuelTankUpgrade);
-                if (upgrades >= 2)
+                if (upgrades >= ThrustModule.MaxFuelTankUpgrades)
                 {
                     return false;
                 }
@@ -1365,7 +1365,7 @@ namespace SpaceShooter
                 get
                 {
                     int upgrades = PersistentData.instance.GetNumberOf(EDockItemType.EFuelTankUpgrade);
-                    if (upgrades >= 2)
+                    if (upgrades >= ThrustModule.MaxFuelTankUpgrades)
                     {
                         return "Fuel tank already fully upgraded";
                     }
@@ -1407,7 +1407,7 @@ namespace SpaceShooter
             public override bool canPurchase()
             {
                 int upgrades = PersistentData.instance.GetNumberOf(EDockItemType.EPortalDriveUpgrade);
-                if (upgrades >= 2)
+                if (upgrades >= Portal.MaxUpgrades)
                 {
                     return false;
                 }
@@ -1418,7 +1418,7 @@ namespace SpaceShooter
                 get
                 {
                     int upgrades = PersistentData.instance.GetNumberOf(EDockItemType.EPortalDriveUpgrade);
-                    if (upgrades >= 2)
+                    if (upgrades >= Portal.MaxUpgrades)
                     {
                         return "Portal drive already fully upgraded";
                     }
@@ -1501,7 +1501,7 @@ namespace SpaceShooter
             }
             public override bool canPurchase()
             {
-                if (PersistentData.instance.Hold.hold.Count == 4)
+                if (PersistentData.instance.Hold.hold.Count == Hold.MaxCargoSlots)
                 {
                     return false;
                 }
@@ -1511,7 +1511,7 @@ namespace SpaceShooter
             {
                 get
                 {
-                    if (PersistentData.instance.Hold.hold.Count == 4)
+                    if (PersistentData.instance.Hold.hold.Count == Hold.MaxCargoSlots)
                     {
                         return "Your ship already has the maximum number of cargo slots.";
                     }
@@ -1588,7 +1588,7 @@ namespace SpaceShooter
             {
                 float f = 10.0f + 40.0f * PersistentData.instance.GetProgressionPercentage();
                 Cost = (int)(f * Types.instance.getEqupmentCostMult(Universe.instance.getCurrentSystemInCurrentCluster().type));
-                int leftToRepair = 300 - PersistentData.instance.Health;
+                int leftToRepair = PersistentData.MaxHealth - PersistentData.instance.Health;
                 if (leftToRepair < 100)
                 {
                     description = "Fully repair any damage to your ship's hull";
@@ -1600,7 +1600,7 @@ namespace SpaceShooter
             }
             public override bool canPurchase()
             {
-                if (PersistentData.instance.Health == 300)
+                if (PersistentData.instance.Health == PersistentData.MaxHealth)
                 {
                     return false;
                 }
@@ -1610,7 +1610,7 @@ namespace SpaceShooter
             {
                 get
                 {
-                    if (PersistentData.instance.Health == 300)
+                    if (PersistentData.instance.Health == PersistentData.MaxHealth)
                     {
                         return "Your ship's hull is already in pristine condition.";
                     }
@@ -1620,13 +1620,13 @@ namespace SpaceShooter
 
             public override bool purchasable()
             {
-                return (PersistentData.instance.Health < 300);
+                return (PersistentData.instance.Health < PersistentData.MaxHealth);
             }
             public override void purchase()
             {
                 base.purchase();
                 int health = PersistentData.instance.Health + 100;
-                health = Math.Min(health, 300);
+                health = Math.Min(health, PersistentData.MaxHealth);
                 PersistentData.instance.Health = health;
             }
             protected override PurchasedItem createPurchasedItem()
