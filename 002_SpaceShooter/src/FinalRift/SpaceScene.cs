@@ -272,10 +272,10 @@ namespace SpaceShooter
                 {
                     Vector3 offset = LocalRand.rand.Vector3(-150.0f, 150.0f);
                     Matrix mat = Matrix.CreateTranslation(offset + Rand.instance.Vector3(-10.0f, 10.0f));
-                    ModuleObject cap2 = ObjectFactory.instance.CreateMilitaryShip(mat, -1, 0.0f, false, PersistentData.instance.GetProgressionDependantLevel(), cs.government, null);
+                    ModuleObject leader = ObjectFactory.instance.CreateMilitaryShip(mat, -1, 0.0f, false, PersistentData.instance.GetProgressionDependantLevel(), cs.government, null);
 
                     mat = Matrix.CreateTranslation(offset + Rand.instance.Vector3(-10.0f, 10.0f));
-                    ModuleObject ship = ObjectFactory.instance.CreateMilitaryShip(mat, cap2.Id, 0.0f, false, PersistentData.instance.GetProgressionDependantLevel(), os.government, null);
+                    ModuleObject ship = ObjectFactory.instance.CreateMilitaryShip(mat, leader.Id, 0.0f, false, PersistentData.instance.GetProgressionDependantLevel(), os.government, null);
                 }
             }
         }

@@ -30,7 +30,7 @@ namespace SpaceShooter
             instance = null;
         }
 
-        private float aangle = 0.0f;
+        private float angle = 0.0f;
 
         private void addAdvancedPanels()
         {
@@ -93,7 +93,7 @@ namespace SpaceShooter
         
         public override void Process(float time)
         {
-            aangle += time;
+            angle += time;
             gui.RemoveAllPanels();
             if (!SpaceShipInputModule.LookingBackwards)
             {

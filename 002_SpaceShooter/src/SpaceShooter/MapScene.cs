@@ -235,8 +235,8 @@ namespace SpaceShooter
             CameraData.Projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(45.0f),
                 Device.instance.AspectRatio, 1f, 50f);
 
-            MeshesModule bgmm = null;
-            int bgm = 0;
+            MeshesModule meshes = null;
+            int mesh = 0;
 
             for (int i = -16; i <= 16; i += 8)
             {
@@ -244,11 +244,11 @@ namespace SpaceShooter
                 {
                     ModuleObject bg = new ModuleObject();
                     bg.World = Matrix.CreateTranslation(new Vector3(j, -1, i));
-                    bgmm = new MeshesModule(bg);
-                    bgm = bgmm.addMesh("mappane");
-                    bgmm.setDiffuseColor(bgm, PersistentData.instance.UIColor.ToVector3());
-                    bgmm.setScale(0, Vector3.One * 8);
-                    bgmm.EnableZBufferWrite = false;
+                    meshes = new MeshesModule(bg);
+                    mesh = meshes.addMesh("mappane");
+                    meshes.setDiffuseColor(mesh, PersistentData.instance.UIColor.ToVector3());
+                    meshes.setScale(0, Vector3.One * 8);
+                    meshes.EnableZBufferWrite = false;
                 }
             }
 
@@ -270,18 +270,17 @@ namespace SpaceShooter
             foreach (Universe.Galaxy galaxy in Universe.instance.CurrentSystems)
             {
                 ModuleObject mo = new ModuleObject();
-                bgmm = new MeshesModule(mo);
-                bgm = bgmm.addMesh("universe/star");
-                bgmm.setSpecular(bgm, false);
-                bgmm.setDiffuseColor(bgm, galaxy.starColor);
-                bgmm.setScale(bgm, Vector3.One * galaxy.starSize);
+                meshes = new MeshesModule(mo);
+                mesh = meshes.addMesh("universe/star");
+                meshes.setSpecular(mesh, false);
+                meshes.setDiffuseColor(mesh, galaxy.starColor);
+                meshes.setScale(mesh, Vector3.One * galaxy.starSize);
                 mo.World = Matrix.CreateTranslation(galaxy.position);
 
                 float x = Text.instance.getDimensions(galaxy.name).X + 20;
                 planetPaneSizes[k].X = x;
                 planetPaneSizes[k].Y = 30;
-                Panel tmp = new Panel();
-                planetPanes[k] = tmp;
+                planetPanes[k] = new Panel();
 
                 planetPanes[k].size = new Vector2(x, 30);
                 planetPanes[k].color = new Color(PersistentData.instance.UIColor, 150);
@@ -360,16 +359,16 @@ namespace SpaceShooter
                     mid *= 0.5f;
                     
                     ModuleObject linkMesh = new ModuleObject();
-                    bgmm = new MeshesModule(linkMesh);
-                    bgm = bgmm.addMesh("cylinder");
-                    bgmm.setScale(bgm, new Vector3(0.05f, 0.05f, dir.Length()));
+                    meshes = new MeshesModule(linkMesh);
+                    mesh = meshes.addMesh("cylinder");
+                    meshes.setScale(mesh, new Vector3(0.05f, 0.05f, dir.Length()));
                     if (link.index1 == currentIndex || link.index2 == currentIndex)
                     {
-                        bgmm.setDiffuseColor(bgm, Color.Blue.ToVector3());
+                        meshes.setDiffuseColor(mesh, Color.Blue.ToVector3());
                     }
                     else
                     {
-                        bgmm.setDiffuseColor(bgm, Color.Red.ToVector3());
+                        meshes.setDiffuseColor(mesh, Color.Red.ToVector3());
                     }
                     Matrix m = Matrix.CreateLookAt(from, to, Vector3.Up);
                     m.Translation = Vector3.Zero;
@@ -638,10 +637,10 @@ namespace SpaceShooter
                 }
                 else
                 {
-                    Universe.Galaxy temp3 = Universe.instance.getSystemInCurrentCluster(hoverIndex);
+                    Universe.Galaxy hovered = Universe.instance.getSystemInCurrentCluster(hoverIndex);
                     input.ActiveInput = true;
-                    pos = temp3.position;
-                    scale = temp3.starSize;
+                    pos = hovered.position;
+                    scale = hovered.starSize;
 
                     if (Input.instance.IsClicked(Input.EButton.A))
                     {

@@ -1506,8 +1506,8 @@ namespace SpaceShooter
 				
 				int ccred = (int)(5f + (10f * template.risk));
 
-				string expla = "Escort Objective\nYour Consort has successfully warped to their destination!";
-				MyFramework.Scene.AddScene(new EscortCompleteScene(expla, template.reward, ccred, 1), Device.instance.GraphicsDevice);
+				string message = "Escort Objective\nYour Consort has successfully warped to their destination!";
+				MyFramework.Scene.AddScene(new EscortCompleteScene(message, template.reward, ccred, 1), Device.instance.GraphicsDevice);
 				PersistentData.instance.Money += template.reward;
 				PersistentData.instance.CombatCredibility += ccred;
 				PersistentData.instance.TraderTokens += 1;

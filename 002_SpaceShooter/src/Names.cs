@@ -11,7 +11,7 @@ namespace SpaceShooter
        static public Names instance = new Names();
 
         private string[] vowels = new string[5];
-        private string[] consts = new string[21];
+        private string[] consonants = new string[21];
         private List<string> subWords = new List<string>();
         private List<string> softs = new List<string>();
 
@@ -30,7 +30,7 @@ namespace SpaceShooter
                 char[] ar = { b };
                 if (!isVowel(b))
                 {
-                    consts[count++] = new string(ar);
+                    consonants[count++] = new string(ar);
                 }
                 if (isSoft(b))
                 {
@@ -44,9 +44,9 @@ namespace SpaceShooter
                 {
                     for (int g = 0; g < 21; g++)
                     {
-                        if (!badStartingLetter(consts[c][0]))
+                        if (!badStartingLetter(consonants[c][0]))
                         {
-                            string word = consts[c] + vowels[f] + consts[g];
+                            string word = consonants[c] + vowels[f] + consonants[g];
                             subWords.Add(word);
                         }
                       }
