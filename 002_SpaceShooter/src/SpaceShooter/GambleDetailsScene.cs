@@ -45,12 +45,12 @@ namespace SpaceShooter
                 base.drawText(device, 2, "Cash: ");
                 base.drawText(device, 2, this.cashAmount.ToString(), false);
             }
-            string[] strArray = this.gossip.Split(new char[] { '\n' });
+            string[] lines = this.gossip.Split(new char[] { '\n' });
             base.drawText(device, 3, "Information: ", true, false);
-            base.drawText(device, 3, strArray[0], false, false);
-            if (strArray.Length > 1)
+            base.drawText(device, 3, lines[0], false, false);
+            if (lines.Length > 1)
             {
-                string text = strArray[1];
+                string text = lines[1];
                 Vector2 position = base.textPanels[3].position;
                 position.X += base.textPanels[3].size.X / 2f;
                 position.Y += 0.0125f;

@@ -370,7 +370,7 @@ namespace SpaceShooter
                 selectable.Add(e);
             }
 
-            num = (int)MathHelper.Min((float)num, length);
+            num = MathHelper.Min(num, length);
             List<int> selected = new List<int>(num);
 
             for (int i = 0; i < num; i++)
