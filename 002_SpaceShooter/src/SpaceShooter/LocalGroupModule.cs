@@ -45,9 +45,9 @@ namespace SpaceShooter
 		private bool receiveBroadCast( LocalGroup.GroupItem item, ModuleObject obj, int index )
 		{
 			bool activeBounty = false;
-			foreach( LocalObjectives.PurchasedItem obj2 in PersistentData.instance.Objectives )
+			foreach( LocalObjectives.PurchasedItem objective in PersistentData.instance.Objectives )
 			{
-				if( obj2.isBountyTarget( owner.Id ) && obj2.GetInfiltrationTemplate() == null )
+				if( objective.isBountyTarget( owner.Id ) && objective.GetInfiltrationTemplate() == null )
 				{
 					activeBounty = true;
 					break;
