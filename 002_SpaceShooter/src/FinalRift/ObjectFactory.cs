@@ -1082,6 +1082,23 @@ namespace SpaceShooter
             }
         }
 
+        private void addAlienMissileLaunchers(ModuleObject module, SmallShipInfo info, List<AutoFireWeaponModule> weapons)
+        {
+            if (info.alienMissileOffsets != null)
+            {
+                foreach (Vector3 offset in info.alienMissileOffsets)
+                {
+                    AutoFireWeaponModule autoFireWeaponModule;
+                    autoFireWeaponModule = new AutoFireWeaponModule(module);
+                    autoFireWeaponModule.Weapon = new AlienMissileLauncher(module, 0.0f);
+                    autoFireWeaponModule.FiringAngle = 0.9f;
+                    autoFireWeaponModule.Offset = offset;
+                    autoFireWeaponModule.Ranges = new Vector2(0.0f, 60.0f);
+                    weapons.Add(autoFireWeaponModule);
+                }
+            }
+        }
+
         private ModuleObject createBigShip(SmallShipInfo info)
         {
             ModuleObject module = new ModuleObject();
@@ -1122,15 +1139,7 @@ namespace SpaceShooter
             new CollisionModuleTarget(module, geometryModule);
 
             List<AutoFireWeaponModule> weapons = new List<AutoFireWeaponModule>(2);
-            foreach (Vector3 offset in info.alienMissileOffsets)
-            {
-                AutoFireWeaponModule autoFireWeaponModule = new AutoFireWeaponModule(module);
-                autoFireWeaponModule.Weapon = new AlienMissileLauncher(module, 0.0f);
-                autoFireWeaponModule.FiringAngle = 0.9f;
-                autoFireWeaponModule.Offset = offset;
-                autoFireWeaponModule.Ranges = new Vector2(0.0f, 60.0f);
-                weapons.Add(autoFireWeaponModule);
-            }
+            addAlienMissileLaunchers(module, info, weapons);
 
             stateMachineModule.AddState(new Idle("idle", "", ""));
             stateMachineModule.AddState(new FireWeapons("attacked", "idle", "idle", weapons));
@@ -1382,19 +1391,7 @@ namespace SpaceShooter
                 }
             }
 
-            if (info.alienMissileOffsets != null)
-            {
-                foreach (Vector3 offset in info.alienMissileOffsets)
-                {
-                    AutoFireWeaponModule autoFireWeaponModule;
-                    autoFireWeaponModule = new AutoFireWeaponModule(module);
-                    autoFireWeaponModule.Weapon = new AlienMissileLauncher(module, 0.0f);
-                    autoFireWeaponModule.FiringAngle = 0.9f;
-                    autoFireWeaponModule.Offset = offset;
-                    autoFireWeaponModule.Ranges = new Vector2(0.0f, 60.0f);
-                    weapons.Add(autoFireWeaponModule);
-                }
-            }
+            addAlienMissileLaunchers(module, info, weapons);
 
             if (info.alienLaserOffsets != null)
             {
